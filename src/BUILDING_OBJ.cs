@@ -45,7 +45,7 @@ public class BUILDING_OBJ : OBJs
     public void buildinginit(string name)
     {
         movingObject = false;
-        instance = (GameObject)Instantiate(Resources.Load(name,typeof(GameObject)));
+        instance = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(name,typeof(GameObject)));
         tr = instance.transform;
         danimation = instance.GetComponent<d_animation>();
         audioMNG = audiomanager.audioMNG;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using audiomanager;
-using s_data;
 
 /// <summary>
 /// Flying ranged unit that fires splash fireballs and doubles its damage and fire rate while no

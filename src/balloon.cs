@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using audiomanager;
-using s_data;
 
 /// <summary>
 /// Flying bomber that first seeks defence buildings. Its bomb splashes ground targets, and

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using audiomanager;
-using s_data;
 
 /// <summary>
 /// Flying unit whose breath damages the target and everything within splash_around (0.3) of the hit

@@ -42,11 +42,11 @@ public class eagleartillery : node4_3
         // field.
         for( int i = 0; i < 3; i++ )
         {
-            instance = (GameObject)Instantiate( Resources.Load("bullet_eg", typeof( GameObject )));
+            instance = (GameObject)Object.Instantiate( Resources.Load("bullet_eg", typeof( GameObject )));
             bullets[i] = instance.GetComponent<bullet_eagle>();
             bullets[i].auiomng = audioMNG;
 
-            instance = (GameObject)Instantiate( Resources.Load("targetmark_eagle", typeof( GameObject )));
+            instance = (GameObject)Object.Instantiate( Resources.Load("targetmark_eagle", typeof( GameObject )));
             targetmark = instance.transform;
             targetmark.gameObject.SetActive(false);
         }

@@ -47,6 +47,10 @@ public class msg : MonoBehaviour {
 		}
 	}
 
+	public void clear() {
+		resetMSG();
+	}
+
 	public void SetMSG(string str, int time)
 	{
 		msg1 tmsg = GetElements ();

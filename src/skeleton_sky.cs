@@ -1,9 +1,7 @@
 using UnityEngine;
 
 
-using audiomanager;
 
-using s_data;
 
 
 /// <summary>

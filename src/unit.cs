@@ -486,7 +486,7 @@ public class unit : OBJs
     }
     public void unitinit(string name)
     {
-        instance = (GameObject)Instantiate(Resources.Load(name, typeof(GameObject)));
+        instance = (GameObject)Object.Instantiate(Resources.Load(name, typeof(GameObject)));
         tr = instance.transform;
         uanimation = instance.GetComponent<u_animation>();
         mrenderer = uanimation.body_renderer;

@@ -15,7 +15,7 @@ public class wall : BUILDING_OBJ
     public wall()
     {
         movingObject = false;
-        instance = (GameObject)Instantiate(Resources.Load("wall", typeof(GameObject)));
+        instance = (GameObject)Object.Instantiate(Resources.Load("wall", typeof(GameObject)));
         tr = instance.transform;
         renderer = tr.GetComponent<Renderer>();
         danimation = instance.GetComponent<d_animation>();

@@ -1,0 +1,6 @@
+public enum DETECT_MODE
+{
+    NORMAL,
+    DEFENSE,
+    RESOURCE
+}

@@ -1,0 +1,13 @@
+public enum DISPLAYMODE
+{
+    READY,
+    DEFFENSE,
+    OFFENSE,
+    CHALLENGE_OFFENSE,
+    ATTACK,
+    REPLAY,
+    MISSION,
+    INIT,
+    READY_REPLAY,
+    REATTACK
+}

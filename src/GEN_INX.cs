@@ -1,0 +1,45 @@
+/// <summary>
+/// Unit, spell and hero index. 0..18 troops, 19..22 summoned units, 23..32 spells, 33..35 heroes;
+/// the value is also the unit's master_Index and its icon cell in the 8x8 atlas.
+/// </summary>
+public enum GEN_INX
+{
+    BABARIAN = 0,
+    ARCHER,
+    GIANT,
+    GOBLIN,
+    WALLBREAKER,
+    BALLON,
+    WIZARD,
+    HEALER,
+    DRAGON,
+    PEKKA,
+    BABYDRAGON,
+    MINER,
+    MINION,
+    HOGRIDER,
+    VALKYRIE,
+    GOLEM,
+    WITCH,
+    LAVAHOUND,
+    BOWLER,
+    GOLEMITE = 19,
+    LAVAPUP,
+    SKELETON,
+    SKELETON_SKY,
+    LIGHTENING_S = 23,
+    HEALING_S,
+    RAGE_S,
+    JUMP_S,
+    FREEZE_S,
+    COPY_S,
+    POISON_S,
+    EARTHQUAKE_S,
+    HASTE_S,
+    SUMMON_S,
+    BABARIANKING = 33,
+    ARCHERQUEEN,
+    GRANDWARDEN,
+    CLANCASTLE,
+    HERO_MOUNTAINKING
+}

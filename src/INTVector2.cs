@@ -1,0 +1,5 @@
+public struct INTVector2
+{
+    public int x;
+    public int y;
+}

@@ -1,0 +1,7 @@
+public enum KINDTROOP
+{
+    GENERAL_TROOP,
+    OCASTLE_TROOP,
+    OSUMMON_TROOP,
+    DEFENSE_TROOP
+}

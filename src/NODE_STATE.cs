@@ -1,0 +1,6 @@
+public enum NODE_STATE
+{
+    OPEN,
+    CLOSED,
+    PATH
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Request ids of WWWHelper; the results board posts its clip with the literal 2.
+/// </summary>
+public enum REQ
+{
+    MAPLIST = 0,
+    MAP_DOWN = 1,
+    CLIP_UP = 2,
+    CD_DOWN,
+    CLIP_DOWN,
+    CK_CALLENGE_CD,
+    CK_CALLENGE_MAP,
+    DEL,
+    UPLOAD
+}

@@ -1,0 +1,5 @@
+public enum UNIT_MODE
+{
+    OFFENSE,
+    DEFENSE
+}

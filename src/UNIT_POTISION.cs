@@ -1,0 +1,5 @@
+public enum UNIT_POTISION
+{
+    IDLE = 0,
+    ATTACK = 1
+}

@@ -1,0 +1,9 @@
+public enum condition_State_Color
+{
+    NOT_USEING,
+    NORMAL_LEVEL,
+    MAX_LEVEL,
+    SELECTED_NOT_USEING,
+    SELECTED_NORMAL_LEVEL,
+    SELECTED_MAX_LEVEL
+}

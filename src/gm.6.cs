@@ -11,17 +11,92 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// An empty base: nothing placed.
+    /// </summary>
     void SetDefenseObj()
     {
-        throw new System.NotImplementedException();
+        clear_environment();
+        for (int a = 0; a < gmdata.allobjectNumber; a++)
+        {
+            gd.MasterArray[a].useInMap = 0;
+            gd.MasterArray[a].alive = false;
+            gd.MasterArray[a].disappear();
+        }
+        gd.maps_clancastle_unit[gd.current_map_namenumber].Clear();
     }
 
     void SetDefenseObj(int nameinx)
     {
-        throw new System.NotImplementedException();
+        sub_SetDefenseObj(gd.maps[nameinx], gd.maps_addtion[nameinx]);
     }
 
+    /// <summary>
+    /// Lays a stored base onto the MasterArray objects and registers what is placed: buildings in
+    /// list_building and ck_building, walls in walls and ck_wall, traps in list_trap.
+    /// </summary>
     public void sub_SetDefenseObj(Info_update[] ius, addtion_Info addi)
+    {
+        clear_environment();
+        for (int a = 0; a < gmdata.allobjectNumber; a++)
+        {
+            OBJs obj = gd.MasterArray[a];
+            obj.SetInfo(ius[a]);
+            if (obj.useInMap == 0)
+            {
+                obj.disappear();
+                continue;
+            }
+            obj.tr.gameObject.SetActive(true);
+            if (obj is building)
+            {
+                gd.list_building.Add((building)obj);
+                obj.set_wall();
+            }
+            else if (obj is wall)
+            {
+                wall w = (wall)obj;
+                gd.walls.Add(w);
+                gd.ck_wall[w.x, w.y] = w;
+            }
+            else if (obj is trap)
+            {
+                gd.list_trap.Add((trap)obj);
+            }
+        }
+        ((mortar)gd.MasterArray[building_round_inx[1, 0]]).setTwoTwo(((mortar)gd.MasterArray[building_round_inx[1, 0]]).twotwo);
+        ((cannon)gd.MasterArray[building_round_inx[3, 0]]).setTwoTwo(((cannon)gd.MasterArray[building_round_inx[3, 0]]).twotwo);
+        ((archertower)gd.MasterArray[building_round_inx[4, 0]]).setTwoTwo(((archertower)gd.MasterArray[building_round_inx[4, 0]]).twotwo);
+        bool[] xbow_ground = { addi.xbow1_ground, addi.xbow2_ground, addi.xbow3_ground, addi.xbow4_ground };
+        for (int i = 0; i < xbow_ground.Length; i++)
+        {
+            ((xbow)gd.MasterArray[gd.xbow_ginx_start + i]).SetAttack_Mode_Earth(xbow_ground[i]);
+        }
+        ((airsweeper)gd.MasterArray[gd.sw_ginx_start]).SetAngle(addi.sw1);
+        ((airsweeper)gd.MasterArray[gd.sw_ginx_start + 1]).SetAngle(addi.sw2);
+        bool[] st_ground = { addi.st1_ground, addi.st2_ground, addi.st3_ground };
+        for (int i = 0; i < st_ground.Length; i++)
+        {
+            ((skeletontrap)gd.MasterArray[gd.st_ginx_start + i]).SetAttack_Mode_Earth(st_ground[i]);
+        }
+        ((infernotower)gd.MasterArray[gd.inf_ginx_start]).SetSingleMode(addi.inferno1_single);
+        ((infernotower)gd.MasterArray[gd.inf_ginx_start + 1]).SetSingleMode(addi.inferno2_single);
+    }
+
+    void clear_environment()
+    {
+        gd.list_building.Clear();
+        gd.walls.Clear();
+        gd.list_trap.Clear();
+        gd.gwalls.Clear();
+        System.Array.Clear(gd.ck_wall, 0, gd.ck_wall.Length);
+        System.Array.Clear(gd.ck_building, 0, gd.ck_building.Length);
+    }
+
+    /// <summary>
+    /// A touch on the map while editing a base.
+    /// </summary>
+    void edit_touch()
     {
         throw new System.NotImplementedException();
     }

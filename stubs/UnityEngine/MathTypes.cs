@@ -80,6 +80,8 @@ namespace UnityEngine
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int RoundToInt(float f) => (int)Math.Round(f); // to even, like Unity
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float Clamp(float v, float min, float max) => v < min ? min : (v > max ? max : v);
+        public static int Max(int a, int b) => Math.Max(a, b);
 
         internal static float Clamp01(float v) => v < 0f ? 0f : (v > 1f ? 1f : v);
     }

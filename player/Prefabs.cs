@@ -86,7 +86,7 @@ namespace Player
             foreach (string name in ArcherBullets) Add(name, Bullet<bullet_archer>(name, (b, r) => b.mrenderer = r));
             foreach (string name in WizardBullets) Add(name, Bullet<bullet_wizard>(name, (b, r) => b.renderer = r));
             Add("bullet_bowler", Bullet<bullet_bowler>("bullet_bowler", (b, r) => b.renderer = r));
-            Add("bullet_wing", Bullet<bullet_wing>("bullet_wing", (b, r) => { }));
+            Add("bullet_wing", Bullet<bullet_wing>("bullet_wing", (b, r) => b.tr = b.transform));
             Add("bullet_eg", Bullet<bullet_eagle>("bullet_eg", (b, r) => b.mrenderer = r));
             Add("targetmark_eagle", PicturePrefab("targetmark_eagle"));
             Add("mortar_ball", Bullet<d_arrow>("mortar_ball", (b, r) => b.renderer = r));

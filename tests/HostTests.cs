@@ -387,6 +387,38 @@ public class HostTests : IDisposable
     }
 
     [Fact]
+    public void TheUploadCameraSeesTheThirtyTwoConditionTiles()
+    {
+        Boot();
+        gm g = Host.GM;
+        Camera cam = g.msup.mbCamera;
+        Transform s1 = g.ms.mb.s1;
+        g.ms.mb.gameObject.SetActive(true); // as the upload board (mission_upload.OnUse) shows it
+        Assert.Equal(32, s1.childCount);
+        for (int i = 0; i < s1.childCount; i++)
+        {
+            Transform tile = s1.GetChild(i);
+            Assert.Equal(i.ToString(), tile.name);
+            Vector3 sp = cam.WorldToScreenPoint(tile.position);
+            Assert.InRange(sp.x, 0f, 0.4f * 1280f); // left of the upload window (40% from the left)
+            Assert.InRange(sp.y, 0f, 720f);
+            Assert.True(Physics.Raycast(cam.ScreenPointToRay(sp), out RaycastHit hit, 50f));
+            Assert.Equal(tile, hit.transform);
+            Assert.Equal("mission", hit.transform.tag);
+        }
+    }
+
+    [Fact]
+    public void RoyalLoadsSceneOne()
+    {
+        Boot();
+        Assert.True(Host.Tap("royal"));
+        Host.Frames(2);
+        Assert.Null(Host.GM);
+        NoExceptions();
+    }
+
+    [Fact]
     public void EscapeOpensTheQuitDialog()
     {
         Boot();

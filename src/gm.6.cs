@@ -101,17 +101,61 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// A touch began on a bar (sv or cou); only the war-base editor's building bar uses it.
+    /// </summary>
     public void OnBegan(RaycastHit hit)
     {
-        throw new System.NotImplementedException();
+        if (displayMode == DISPLAYMODE.DEFFENSE)
+        {
+            defense_bar_began(hit);
+        }
     }
 
+    /// <summary>
+    /// A tap on bar item `name` ("0".."n"): the building bar in the editor, the troop or castle
+    /// list on the army screen, the deploy bar in a battle.
+    /// </summary>
     public void OnTouchedObj(string name)
+    {
+        int inx = int.Parse(name);
+        switch (displayMode)
+        {
+            case DISPLAYMODE.DEFFENSE:
+                defense_bar_touched(inx);
+                break;
+            case DISPLAYMODE.OFFENSE:
+            case DISPLAYMODE.CHALLENGE_OFFENSE:
+                army_bar_touched(inx);
+                break;
+            case DISPLAYMODE.ATTACK:
+                attack_bar_touched(inx);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// The finger moves on a bar; in the editor it drags the picked building out onto the map.
+    /// </summary>
+    public void OnMoved()
+    {
+        if (displayMode == DISPLAYMODE.DEFFENSE)
+        {
+            defense_bar_moved();
+        }
+    }
+
+    void defense_bar_began(RaycastHit hit)
     {
         throw new System.NotImplementedException();
     }
 
-    public void OnMoved()
+    void defense_bar_touched(int inx)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    void defense_bar_moved()
     {
         throw new System.NotImplementedException();
     }
@@ -141,8 +185,4 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
-    void reset_stage(bool b)
-    {
-        throw new System.NotImplementedException();
-    }
 }

@@ -79,7 +79,17 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
-    void replay_mode(DISPLAYMODE from)
+    void reset_stage(bool b)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    void army_bar_touched(int inx)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    void attack_bar_touched(int inx)
     {
         throw new System.NotImplementedException();
     }

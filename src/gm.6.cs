@@ -180,9 +180,25 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
+    List<levmark> list_levmark = new List<levmark>();
+
+    /// <summary>
+    /// A level label from the pool, or a new one.
+    /// </summary>
     levmark GetTMESH()
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < list_levmark.Count; i++)
+        {
+            if (!list_levmark[i].gameObject.activeSelf)
+            {
+                list_levmark[i].gameObject.SetActive(true);
+                return list_levmark[i];
+            }
+        }
+        GameObject go = (GameObject)Instantiate(Resources.Load("levmark", typeof(GameObject)));
+        levmark lm = go.GetComponent<levmark>();
+        list_levmark.Add(lm);
+        return lm;
     }
 
 }

@@ -25,9 +25,16 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Takes every level label off its building and back to the pool.
+    /// </summary>
     public void levelReleaseAll()
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < list_levmark.Count; i++)
+        {
+            list_levmark[i].transform.parent = null;
+            list_levmark[i].gameObject.SetActive(false);
+        }
     }
 
     public void resetOptions()

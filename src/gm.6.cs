@@ -101,17 +101,61 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// A touch began on a bar (sv or cou); only the war-base editor's building bar uses it.
+    /// </summary>
     public void OnBegan(RaycastHit hit)
     {
-        throw new System.NotImplementedException();
+        if (displayMode == DISPLAYMODE.DEFFENSE)
+        {
+            defense_bar_began(hit);
+        }
     }
 
+    /// <summary>
+    /// A tap on bar item `name` ("0".."n"): the building bar in the editor, the troop or castle
+    /// list on the army screen, the deploy bar in a battle.
+    /// </summary>
     public void OnTouchedObj(string name)
+    {
+        int inx = int.Parse(name);
+        switch (displayMode)
+        {
+            case DISPLAYMODE.DEFFENSE:
+                defense_bar_touched(inx);
+                break;
+            case DISPLAYMODE.OFFENSE:
+            case DISPLAYMODE.CHALLENGE_OFFENSE:
+                army_bar_touched(inx);
+                break;
+            case DISPLAYMODE.ATTACK:
+                attack_bar_touched(inx);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// The finger moves on a bar; in the editor it drags the picked building out onto the map.
+    /// </summary>
+    public void OnMoved()
+    {
+        if (displayMode == DISPLAYMODE.DEFFENSE)
+        {
+            defense_bar_moved();
+        }
+    }
+
+    void defense_bar_began(RaycastHit hit)
     {
         throw new System.NotImplementedException();
     }
 
-    public void OnMoved()
+    void defense_bar_touched(int inx)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    void defense_bar_moved()
     {
         throw new System.NotImplementedException();
     }
@@ -136,13 +180,25 @@ public partial class gm : MonoBehaviour, iscrollview
         throw new System.NotImplementedException();
     }
 
+    List<levmark> list_levmark = new List<levmark>();
+
+    /// <summary>
+    /// A level label from the pool, or a new one.
+    /// </summary>
     levmark GetTMESH()
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < list_levmark.Count; i++)
+        {
+            if (!list_levmark[i].gameObject.activeSelf)
+            {
+                list_levmark[i].gameObject.SetActive(true);
+                return list_levmark[i];
+            }
+        }
+        GameObject go = (GameObject)Instantiate(Resources.Load("levmark", typeof(GameObject)));
+        levmark lm = go.GetComponent<levmark>();
+        list_levmark.Add(lm);
+        return lm;
     }
 
-    void reset_stage(bool b)
-    {
-        throw new System.NotImplementedException();
-    }
 }

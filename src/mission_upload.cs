@@ -359,10 +359,10 @@ public class mission_upload : MonoBehaviour {
 						
 						webhelper.post_upload_map(titlestr, bckpack, bcon);
 
-						// The flag is set after the post and stays set until the reply arrives or
-						// the screen closes.
-						GM.gd.uploading=true;
+						// Closing the screen clears the flag, so it is set after closing and stays
+						// set until the reply arrives.
 						OnUse(false);
+						GM.gd.uploading=true;
 					}else {
 						GM.MSG.SetMSG("Can't Upload. Not enough number of building");
 					}

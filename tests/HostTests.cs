@@ -284,7 +284,10 @@ public class HostTests : IDisposable
     [Fact]
     public void TypedCommands()
     {
-        Boot();
+        // A map server that never answers, so the board's list request neither fills nor closes it.
+        System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        silent.Start();
+        Boot("--map-port", ((System.Net.IPEndPoint)silent.LocalEndpoint).Port.ToString());
         Assert.False(Host.Command("quit"));
         Assert.True(Host.Command("frobnicate"));
         Assert.Contains(Host.Usage, output.ToString());
@@ -307,6 +310,7 @@ public class HostTests : IDisposable
         Assert.DoesNotContain("Stratege Board", Engine.GuiText);
         Assert.Equal(new[] { "defense", "offense", "mission" }, Host.VisibleButtons());
         NoExceptions();
+        silent.Stop();
     }
 
     // Draws two buttons whose labels end in a space, as some of the game's do.

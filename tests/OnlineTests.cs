@@ -154,4 +154,144 @@ public class OnlineTests : IDisposable
         Host.Wait(1);
         Assert.False(Directory.Exists(Path.Combine(dir, "maps")));
     }
+
+    // Troops 235, spells 9, castle tier 6, one unit allowed: archers up to level 3.
+    static readonly byte[] Limits = { 0, 235, 9, 6, 1, 1, 3 };
+
+    // A town hall 9 with a cannon, an archer tower, an air defence, a mortar, an x-bow in ground
+    // mode (addtion bit 22), one for air and ground, and a gold mine.
+    static readonly byte[] Defences = Pack(9, 1 << 22, (10, 5, 5, 5), (17, 5, 10, 5), (25, 5, 15, 5),
+        (1, 5, 25, 5), (76, 2, 30, 5), (77, 2, 35, 5), (93, 3, 5, 30));
+
+    // Shares maps straight into the server's store, numbered from 1, before it starts.
+    void Share(params byte[][] maps)
+    {
+        MapStore store = new MapStore(dir);
+        for (int i = 0; i < maps.Length; i++) store.Add("Map " + (i + 1), maps[i], Limits);
+    }
+
+    // The home menu's "mission": the board, once its list has come.
+    static void OpenBoard(string firstRow)
+    {
+        Assert.True(Host.Tap("mission"));
+        Until(() => Shows(firstRow));
+    }
+
+    [Fact]
+    public void BoardListsPagesFindsAndChallenges()
+    {
+        Share(Enumerable.Repeat(Defences, 12).ToArray());
+        gm g = Boot();
+        OpenBoard("12 | Map 12 | [9] | - | - | - | [Challenge]");
+        Assert.True(Shows("3 | Map 3 |") && !Shows("Map 2 |"));
+        Host.Click(">");
+        Until(() => Shows("2 | Map 2 |"));
+        Assert.True(Shows("1 | Map 1 |") && !Shows("Map 3 |"));
+        Host.Click(">");
+        Assert.Contains("End Of List", Host.Messages);
+        Host.Click("<");
+        Until(() => Shows("12 | Map 12 |"));
+        Host.Type("5");
+        Host.Click("Find");
+        Until(() => Shows("State\n5 | Map 5 |"));
+        Assert.True(Shows("1 | Map 1 |") && !Shows("Map 6 |"));
+        Host.Type("five");
+        Host.Click("Find");
+        Assert.Contains("Not Map Number", Host.Messages);
+
+        Host.Click("Challenge");
+        Until(() => g.displayMode == DISPLAYMODE.CHALLENGE_OFFENSE);
+        Assert.Equal(9, g.gd.MasterArray[0].lev);
+        Assert.Equal(8, g.gd.list_building.Count);
+        Assert.Equal("Troops 0/235  Spells 0/9", g.tx_troop_info.text);
+        Assert.Equal("Castle Troops 0/35  Spells 0/1", g.tx_castle_info.text);
+        Host.Tap("u1");                  // barbarians: not allowed
+        Assert.Equal("Troops 0/235  Spells 0/9", g.tx_troop_info.text);
+        Host.Tap("u2");
+        Assert.Equal("Troops 1/235  Spells 0/9", g.tx_troop_info.text);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void PreviewPansAndShowsReachRingsAndLevels()
+    {
+        Share(Defences, Pack(9, 0, (10, 5, 5, 5)));
+        gm g = Boot();
+        OpenBoard("1 | Map 1 |");
+        Host.Click("9", 1);
+        Until(() => Shows("[Ground]"));
+        Assert.Equal("No.1", g.number_text.text);
+        Assert.Equal("Troop :235  Spell :9  Castle Lev :6", g.ms.mb.text.text);
+        Vector3 cam = g.mainCamTr.position;
+        Host.Drag(640, 360, 440, 360);
+        Assert.True(g.mainCamTr.position.x > cam.x + 1f, "the map did not pan");
+
+        // Ground: cannon 9, archer tower 10, mortar 11, x-bows 14 (ground mode) and 11; rings are
+        // twice the reach across, on the defence.
+        Host.Click("Ground");
+        Assert.True(g.Option_ground.gameObject.activeInHierarchy);
+        Assert.Equal(new[] { 18f, 20f, 22f, 22f, 28f }, Rings(g.Option_ground));
+        foreach (Transform ring in Children(g.Option_ground))
+            Assert.Contains(g.gd.list_building, b => b.tr.position.x == ring.position.x && b.tr.position.z == ring.position.z);
+        // Sky: archer tower 10, air defence 10, the air-and-ground x-bow 11.
+        Host.Click("Sky");
+        Assert.Equal(new[] { 20f, 20f, 22f }, Rings(g.Option_sky));
+        Assert.False(g.Option_ground.gameObject.activeInHierarchy);
+
+        Host.Click("Level");
+        levmark[] marks = Marks();
+        Assert.Equal(8, marks.Length);
+        Assert.Equal("9", marks.Single(m => m.transform.parent == g.gd.MasterArray[0].tr).text.text);
+        Host.Click("Level");
+        Assert.Empty(Marks());
+
+        // "back " to the board; the next map builds its own rings.
+        Host.Click("back ");
+        Host.Frame();
+        Assert.True(Shows("Stratege Board"));
+        Assert.False(g.Option_sky.gameObject.activeInHierarchy);
+        Host.Click("9", 0);
+        Until(() => Shows("[Ground]"));
+        Host.Click("Ground");
+        Assert.Equal(new[] { 18f }, Rings(g.Option_ground));
+        NoExceptions();
+    }
+
+    static Transform[] Children(Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild).ToArray();
+
+    static float[] Rings(Transform parent) => Children(parent).Select(t => t.localScale.x).OrderBy(x => x).ToArray();
+
+    static levmark[] Marks() =>
+        Engine.Objects.Select(o => o.GetComponent<levmark>()).Where(m => m != null && m.gameObject.activeInHierarchy).ToArray();
+
+    [Fact]
+    public void AServerThatStoppedShowsCantConnectAfterTheWait()
+    {
+        Share(Defences);
+        gm g = Boot();
+        OpenBoard("1 | Map 1 |");
+        app.StopAsync().GetAwaiter().GetResult();
+        app = null;
+        Host.Click("9");
+        Host.Wait(1);
+        Assert.True(Shows("Loading..."));
+        Host.Wait(13.5f);
+        Assert.Empty(Host.Messages);
+        Host.Wait(1);
+        Assert.Equal(new[] { "Can't Connect to server" }, Host.Messages);
+        Assert.Equal(DISPLAYMODE.READY, g.displayMode);
+        NoExceptions();
+    }
+
+    [Theory]
+    [InlineData("", false)]
+    [InlineData("<!DOCTYPE html><html><body>404 Not Found</body></html>", false)]
+    [InlineData("\n <HTML><title>Error</title></HTML>", false)]
+    [InlineData("[]", true)]
+    [InlineData("Uploaded No.1\n", true)]
+    public void OnlyARealReplyIsAGoodPage(string body, bool good)
+    {
+        Host.Boot(new string[0]);
+        Assert.Equal(good, Host.GM.isGoodPage(System.Text.Encoding.UTF8.GetBytes(body)));
+    }
 }

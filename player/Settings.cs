@@ -4,7 +4,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 
 namespace Player
 {
@@ -77,19 +76,11 @@ namespace Player
             }
         }
 
-        // s_data.host1 (the map server) and s_data.host1ip (the match server's address). s_data
-        // is internal to the game, so its two fields are set by reflection.
+        // s_data.host1 (the map server) and s_data.host1ip (the match server's address).
         public void Apply()
         {
-            Type t = typeof(gm).Assembly.GetType("s_data", true);
-            t.GetField("host1", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, MapUrl);
-            t.GetField("host1ip", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, Host);
-        }
-
-        public static string Read(string field)
-        {
-            Type t = typeof(gm).Assembly.GetType("s_data", true);
-            return (string)t.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+            s_data.host1 = MapUrl;
+            s_data.host1ip = Host;
         }
     }
 }

@@ -108,7 +108,6 @@ public class HomeTests : GameTest
     [Theory]
     [InlineData("defense", DISPLAYMODE.DEFFENSE)]
     [InlineData("offense", DISPLAYMODE.OFFENSE)]
-    [InlineData("mission", DISPLAYMODE.MISSION)]
     public void TheHomeMenuOpensEachScreen(string button, DISPLAYMODE mode)
     {
         Home();

@@ -10,26 +10,17 @@ using Xunit;
 
 // Issue 7, shared maps online: the upload board (J13), the mission board and its preview (J14).
 // The map server stand-in runs in-process on a free port.
-public class OnlineTests : IDisposable
+public class OnlineTests : GameTest, IDisposable
 {
-    readonly StringWriter output = new StringWriter();
-    readonly StringWriter errors = new StringWriter();
-    readonly TextWriter oldError = Console.Error;
     readonly string dir = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
     WebApplication app;
 
-    public OnlineTests()
-    {
-        Host.Out = output;
-        Console.SetError(errors);
-    }
-
-    public void Dispose()
+    // Stops the map server and drops its folder, then GameTest's clean-up.
+    void IDisposable.Dispose()
     {
         app?.StopAsync().GetAwaiter().GetResult();
-        Console.SetError(oldError);
-        Host.Out = Console.Out;
         if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        Dispose();
     }
 
     // Starts the map server (on what dir holds) and boots the game pointed at it, on the home menu.
@@ -41,8 +32,6 @@ public class OnlineTests : IDisposable
         Host.Tap("view");
         return Host.GM;
     }
-
-    void NoExceptions() => Assert.DoesNotContain("[exception]", errors.ToString());
 
     // Replies come over real HTTP while the frames run as fast as they can: runs frames until the
     // condition holds (at most 20 s).
@@ -174,6 +163,7 @@ public class OnlineTests : IDisposable
     static void OpenBoard(string firstRow)
     {
         Assert.True(Host.Tap("mission"));
+        Assert.Equal(DISPLAYMODE.MISSION, Host.GM.displayMode);
         Until(() => Shows(firstRow));
     }
 

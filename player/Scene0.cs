@@ -226,10 +226,12 @@ namespace Player
             Wire(nameof(gm.edit), Make.Button(cam, "edit", 1190, 580).transform);
             Wire(nameof(gm.left), Make.Button(cam, "left", 70, 420).transform);
             Wire(nameof(gm.right), Make.Button(cam, "right", 1190, 420).transform);
-            Make.Button(cam, "castle", 70, 580);
-            Make.Button(cam, "up", 1070, 580);
-            Make.Button(cam, "down", 1070, 500);
-            Make.Button(cam, "mode", 1070, 420);
+            // The selected object's buttons, shown by gm while a base is edited.
+            Wire(nameof(gm.castle), Make.Button(cam, "castle", 70, 580).transform);
+            Wire(nameof(gm.up), Make.Button(cam, "up", 1070, 580).transform);
+            Wire(nameof(gm.down), Make.Button(cam, "down", 1070, 500).transform);
+            Wire(nameof(gm.mode), Make.Button(cam, "mode", 1070, 420).transform);
+            foreach (string name in new[] { "castle", "up", "down", "mode" }) ((Transform)gmFields[name]).gameObject.SetActive(false);
             Wire(nameof(gm.tx_mapstate), Make.Label(cam, "tx_mapstate", 640, 600));
 
             // The delete-all confirmation.

@@ -223,6 +223,7 @@ public partial class gm : MonoBehaviour
         if (On)
         {
             bgstate = false;
+            group_continue = false;
             sv.On();
             if (gd.maps[gd.current_map_namenumber] == null)
             {

@@ -75,13 +75,10 @@ public class OnlineTests : GameTest, IDisposable
     }
 
     // War bases, then "upload" (the war-base screen's own button).
-    static void OpenUpload(gm g)
+    static void OpenUpload()
     {
-        Host.Tap("defense");
-        // TODO(defense): Host.Tap("upload") once the war-base screen takes touches.
-        g.msup.gameObject.SetActive(true);
-        g.msup.OnUse(true);
-        Host.Frame();
+        Assert.True(Host.Tap("defense"));
+        Assert.True(Host.Tap("upload"));
     }
 
     // Clicks an IMGUI repeat button n times, 0.2 s apart (the board lets one through every 0.15 s).
@@ -99,7 +96,7 @@ public class OnlineTests : GameTest, IDisposable
     {
         gm g = Boot();
         LoadBase(g, Mines(8, 9));
-        OpenUpload(g);
+        OpenUpload();
         Assert.True(Shows("Offense Conditions"));
         Host.Type("My base");
         Assert.True(Host.Tap("1"));      // Archer: down to 0, forbidden
@@ -125,7 +122,7 @@ public class OnlineTests : GameTest, IDisposable
         Assert.Contains(((byte)2, (byte)6), limits);
         Assert.Contains(((byte)23, (byte)g.unitmamager.unit_max_level[19]), limits); // Lightning
         Assert.Contains("\"My base\"", File.ReadAllText(Path.Combine(dir, "index.json")));
-        // TODO(defense): NoExceptions() once the war-base screen takes touches.
+        NoExceptions();
     }
 
     [Theory]
@@ -136,12 +133,34 @@ public class OnlineTests : GameTest, IDisposable
     {
         gm g = Boot();
         if (hall > 0) LoadBase(g, Mines(hall, mines));
-        OpenUpload(g);
+        OpenUpload();
         Host.Click("Upload");
         Assert.Equal(new[] { refusal }, Host.Messages);
         Assert.False(g.gd.uploading);
         Host.Wait(1);
         Assert.False(Directory.Exists(Path.Combine(dir, "maps")));
+    }
+
+    [Fact]
+    public void ASecondUploadWaitsForTheFirstReply()
+    {
+        // A map server that takes the upload and never answers.
+        System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        silent.Start();
+        Host.Boot(new[] { "--map-port", ((System.Net.IPEndPoint)silent.LocalEndpoint).Port.ToString() });
+        Host.Tap("coc");
+        Host.Tap("view");
+        gm g = Host.GM;
+        LoadBase(g, Mines(8, 9));
+        OpenUpload();
+        Host.Click("Upload");
+        Host.Frame();
+        Assert.True(g.gd.uploading);
+        Assert.True(Host.Tap("upload"));
+        Assert.False(Shows("Offense Conditions"));
+        Assert.Equal(1, g.defensemode_event_state);
+        silent.Stop();
+        NoExceptions();
     }
 
     // Troops 235, spells 9, castle tier 6, one unit allowed: archers up to level 3.

@@ -41,14 +41,22 @@ namespace UnityEngine
             if (!m_done) cancel.Cancel();
         }
 
+        // A file:// address is read at once (the frames run faster than real time, so a read on
+        // another thread could still be pending when the next command acts); HTTP runs on a thread.
         void Begin(string url, WWWForm form)
         {
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                try { ReadFile(url); }
+                catch (Exception e) { m_error = e.Message; }
+                m_done = true;
+                return;
+            }
             Task.Run(async () =>
             {
                 try
                 {
-                    if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) ReadFile(url);
-                    else await Fetch(url, form);
+                    await Fetch(url, form);
                 }
                 catch (OperationCanceledException)
                 {

@@ -33,7 +33,7 @@ namespace Player
 
         public static Settings Settings { get; private set; } = new Settings();
 
-        // The picture the Android image picker would hand back (--image), kept for a later worker.
+        // The picture the Android image picker hands back (--image).
         public static string ImagePath => Settings.ImagePath;
 
         // The scene's gm, once scene 0 is built.
@@ -50,6 +50,7 @@ namespace Player
             Settings.Apply();
             Engine.SetScreen(ScreenWidth, ScreenHeight);
             Engine.SceneBuilder = BuildScene;
+            Engine.AndroidHandler = Android;
             UnityEngine.Random.InitState(1);
             Engine.LoadScene(0);
             Frames(3);
@@ -65,6 +66,25 @@ namespace Player
                 case 1: Scene1.Build(); break;
                 default: throw new ArgumentOutOfRangeException(nameof(index), "no scene " + index);
             }
+        }
+
+        // ---- the Android side ----
+
+        // The device's answers to the game's calls (Engine.AndroidHandler). "open" is the image
+        // picker: it hands back the --image file as Android does, by a message to the object that
+        // carries bgimage (UnitySendMessage(object, "loadimage", url)).
+        static void Android(string method, object[] args)
+        {
+            if (method != "open") return;
+            if (string.IsNullOrEmpty(ImagePath))
+            {
+                Out.WriteLine("[android] open: nothing picked (no --image)");
+                return;
+            }
+            string url = "file://" + Path.GetFullPath(ImagePath);
+            bgimage b = Engine.Objects.Select(o => o.GetComponent<bgimage>()).First(c => c != null);
+            Out.WriteLine("[android] open: picked " + url + ", sent to " + b.name + ".loadimage");
+            b.loadimage(url);
         }
 
         // ---- frames ----

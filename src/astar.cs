@@ -2022,8 +2022,8 @@ public class astar
     }
 
     /// <summary>
-    /// Open nodes already marked PATH are kept for the current path. Closed nodes are always
-    /// released.
+    /// Nodes already marked PATH are kept for the current path; releasePathnode and
+    /// decountPathnode free them.
     /// </summary>
     void releaseList()
     {
@@ -2039,6 +2039,7 @@ public class astar
 
         for (i = 0; i < closedlist.Count; i++)
         {
+            if (closedlist[i].node_state != NODE_STATE.PATH)
             closedlist[i].releaseNode();
         }
         closedlist.Clear();

@@ -357,9 +357,8 @@ public partial class gm : MonoBehaviour, iscrollview
                 break;
 
             case 4://33-35
-                // Page 4 passes slot 3, giving 36, which is past the 33-35 range noted on the
-                // case.
-                if (i >= 4)
+                // Page 4 has 3 slots, starting at unit 33.
+                if (i >= 3)
                 {
                     return -1;
                 }

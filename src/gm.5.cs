@@ -227,6 +227,12 @@ public partial class gm : MonoBehaviour, iscrollview
         cou.Off();
         Time.timeScale = 1;
         displayMode = m;
+        // Leaving a battle (the results board leaves it by way of ATTACK) stops what is still on
+        // the map.
+        if (from == DISPLAYMODE.ATTACK)
+        {
+            reset_stage(false);
+        }
         switch (m)
         {
             case DISPLAYMODE.READY:

@@ -255,7 +255,7 @@ public class archerqueen : earth {
         replay_action_ani = 0;
         attackspeed = base_attackspeed;
         ChangeMode(UNIT_ACT_STATE.DETECT);
-        if (umode == UNIT_MODE.OFFENSE) {
+        if (umode == UNIT_MODE.DEFENSE) {
             if (GM.displayMode == DISPLAYMODE.ATTACK) {
                 GM.set_replay_gen_element(this);
                 rgen.kindofunit = KINDTROOP.DEFENSE_TROOP;
@@ -269,7 +269,7 @@ public class archerqueen : earth {
             SUPER = false;
             preColor.a = 1.0f;
             mrenderer.material.color = preColor;
-            // Attackers are placed 1.5 units further along z than the drop point.
+            // Defenders are placed 1.5 units further along z than the given point.
             startPosition.z += 1.5f;
         } else {
             super_done = false;

@@ -1,0 +1,478 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// J8 choosing an army (OFFENSE), J10 the battle (ATTACK).
+public class AttackTests : GameTest
+{
+    static gm G => Host.GM;
+    static gmdata GD => Host.GM.gd;
+
+    // A base pack as the game stores it: the placed objects (index, level, corner x, y), then the
+    // clan castle's one kind of troops.
+    static byte[] Pack(IEnumerable<(int index, int lev, int x, int y)> objs, dbar_subjects castle)
+    {
+        int n = gmdata.allobjectNumber;
+        byte[] pack = new byte[n * 4 + 9];
+        for (int a = 0; a < n; a++) pack[a * 4] = 1;
+        foreach (var o in objs)
+        {
+            pack[o.index * 4] = (byte)o.lev;
+            pack[o.index * 4 + 1] = (byte)o.x;
+            pack[o.index * 4 + 2] = (byte)o.y;
+            pack[o.index * 4 + 3] = 1;
+        }
+        pack[n * 4 + 4] = 1;
+        BitConverter.GetBytes(castle.GETDB()).CopyTo(pack, n * 4 + 5);
+        return pack;
+    }
+
+    // War base 1 through the game's own load path: a town hall in a ring of walls, two cannons, an
+    // archer tower, a mortar, and a clan castle holding two archers (or the ringed town hall alone).
+    static void SaveBase(bool defences = true)
+    {
+        var objs = new List<(int index, int lev, int x, int y)> { (0, 7, 18, 18) };
+        if (defences) objs.AddRange(new[] { (10, 5, 12, 18), (11, 5, 26, 19), (17, 5, 19, 12), (1, 3, 19, 26), (90, 3, 12, 12) });
+        int w = GD.start_wall_index;
+        for (int x = 17; x <= 23; x++)
+            for (int y = 17; y <= 23; y++)
+                if (x == 17 || x == 23 || y == 17 || y == 23) objs.Add((w++, 3, x, y));
+        GD.maps[0] = new Info_update[gmdata.allobjectNumber];
+        GD.maps_addtion[0] = new addtion_Info();
+        G.setpack_map(0, Pack(objs, new dbar_subjects { inx = 1, Level = 5, Number = 2 }));
+    }
+
+    static void Home(bool defences = true)
+    {
+        Host.Boot(new string[0]);
+        SaveBase(defences);
+        Host.Tap("coc");
+        Host.Tap("view");
+    }
+
+    static void ArmyScreen(bool defences = true)
+    {
+        Home(defences);
+        Assert.True(Host.Tap("offense"));
+    }
+
+    static void Add(string button, int times = 1)
+    {
+        for (int i = 0; i < times; i++) Assert.True(Host.Tap(button));
+    }
+
+    // The army screen's unit pages: 0 troops, 2 the first spells, 4 the heroes.
+    static void Page(int page)
+    {
+        while (G.unit_screen_index != page) Assert.True(Host.Tap("right"));
+    }
+
+    // Chooses the army (button, count on its page) and starts the battle.
+    static void Attack(params (int page, string button, int times)[] army) => Attack(true, army);
+
+    static void Attack(bool defences, params (int page, string button, int times)[] army)
+    {
+        ArmyScreen(defences);
+        foreach (var a in army)
+        {
+            Page(a.page);
+            Add(a.button, a.times);
+        }
+        Assert.True(Host.Tap("challenge"));
+    }
+
+    static Vector2 OnScreen(Camera cam, Vector3 p)
+    {
+        Vector3 s = cam.WorldToScreenPoint(p);
+        return new Vector2(s.x, s.y);
+    }
+
+    static Vector2 Map(float x, float z) => OnScreen(G.mainCam, new Vector3(x, 0f, z));
+
+    static void TapMap(float x, float z)
+    {
+        Vector2 p = Map(x, z);
+        Host.Touch(p.x, p.y);
+    }
+
+    static int Slot(GEN_INX ginx) => GD.list_attack_subject_units.FindIndex(d => d.inx == (int)ginx);
+
+    // A tap on the bar item of that slot (the deploy bar, or the army screen's troop list).
+    static void TapSlot(int i)
+    {
+        Vector2 p = OnScreen(G.sv.scCamera, G.dbarmanager.dbarObjs[i].transform.position);
+        Host.Touch(p.x, p.y);
+    }
+
+    static void Deploy(GEN_INX ginx, float x, float z)
+    {
+        TapSlot(Slot(ginx));
+        TapMap(x, z);
+    }
+
+    // One frame with these fingers down.
+    static void Fingers(TouchPhase phase, params Vector2[] at)
+    {
+        Engine.SetTouches(at.Select((p, i) => new Touch(i, p, Vector2.zero, phase)).ToArray());
+        Host.Frame();
+    }
+
+    // n fingers along a row, lifted together: one of the selected slot under each.
+    static void Drop(GEN_INX ginx, int n, float z)
+    {
+        TapSlot(Slot(ginx));
+        Vector2[] at = Enumerable.Range(0, n).Select(i => Map(4f + i * 36f / n, z)).ToArray();
+        Fingers(TouchPhase.Began, at);
+        Fingers(TouchPhase.Ended, at);
+    }
+
+    static int Left(GEN_INX ginx) => GD.list_attack_subject_units[Slot(ginx)].Number;
+
+    [Fact]
+    public void ChoosingAnArmy()
+    {
+        ArmyScreen();
+        Add("u1", 2);
+        Add("u3");
+        Assert.Equal("Troops 7/240  Spells 0/11", G.tx_troop_info.text);
+        Assert.True(Host.Tap("right"));
+        Assert.Equal(1, G.unit_screen_index);
+        Add("u1");
+        Assert.Equal(new[] { 0, 2, 10 }, GD.list_ready_subject_units.Select(d => d.inx));
+        Page(2);
+        Add("u1");
+        Assert.Equal("Troops 17/240  Spells 2/11", G.tx_troop_info.text);
+        Page(4);
+        Add("u3");
+        Assert.Equal(35, GD.list_ready_subject_units.Last().inx);
+        Assert.True(Host.Tap("gwmode"));
+        Assert.True(GD.GW_earth_mode);
+        Assert.True(Host.Tap("level_down"));
+        Assert.Equal(19, GD.list_ready_subject_units.Last().Level);
+        // The troop list's first entry: two barbarians, one more, one fewer, then removed.
+        TapSlot(0);
+        Assert.True(Host.Tap("num_up"));
+        Assert.Equal(3, GD.list_ready_subject_units[0].Number);
+        Assert.True(Host.Tap("num_down"));
+        Assert.True(Host.Tap("u_delete"));
+        Assert.Equal(new[] { 2, 10, 23, 35 }, GD.list_ready_subject_units.Select(d => d.inx));
+        Assert.Equal("Troops 15/240  Spells 2/11", G.tx_troop_info.text);
+        // The castle list: a touch over the castle bar, then two archers and a lightning.
+        Host.Touch(960, 180);
+        Assert.True(G.selected_castle_dbar);
+        Page(0);
+        Add("u2", 2);
+        Page(2);
+        Add("u1");
+        Assert.Equal("Castle Troops 2/35  Spells 2/2", G.tx_castle_info.text);
+        Assert.True(Host.Tap("exit2"));
+        Assert.Equal(DISPLAYMODE.READY, G.displayMode);
+        Assert.True(Host.Tap("offense"));
+        Assert.Equal(4, GD.list_ready_subject_units.Count);
+        Assert.True(Host.Tap("challenge"));
+        Assert.Equal(DISPLAYMODE.ATTACK, G.displayMode);
+        // The deploy bar: the army, the castle's spell, and the clan-castle slot for its troops.
+        Assert.Equal(new[] { 2, 10, 23, 35, 23, 36 }, GD.list_attack_subject_units.Select(d => d.inx));
+        Assert.Equal(new[] { 1 }, GD.list_attack_subject_units_castle.Select(d => d.inx));
+        Assert.Equal(-1, GD.selected_dbar_index);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TheArmyScreenKeepsToItsLimits()
+    {
+        ArmyScreen();
+        // P.E.K.K.A takes 25: the tenth would pass 240.
+        Add("u10", 10);
+        Assert.Equal(9, GD.list_ready_subject_units[0].Number);
+        Assert.True(Host.Tap("num_up"));
+        Assert.Equal("Troops 225/240  Spells 0/11", G.tx_troop_info.text);
+        Add("u1", 16);
+        Assert.Equal("Troops 240/240  Spells 0/11", G.tx_troop_info.text);
+        // Spells: five lightnings (2 each), then only a one-place haste fits.
+        Page(2);
+        Add("u1", 6);
+        Page(3);
+        Add("u3", 2);
+        Assert.Equal("Troops 240/240  Spells 11/11", G.tx_troop_info.text);
+        // Levels stay within UnitManager's caps, numbers at 1 or more.
+        Assert.True(Host.Tap("level_up"));
+        Assert.Equal(4, GD.list_ready_subject_units.Last().Level);
+        Assert.EndsWith(" limit level 4", Host.Messages.Last());
+        for (int i = 0; i < 4; i++) Assert.True(Host.Tap("level_down"));
+        Assert.Equal(1, GD.list_ready_subject_units.Last().Level);
+        Assert.True(Host.Tap("num_down"));
+        Assert.Equal(1, GD.list_ready_subject_units.Last().Number);
+        // The hero page has three slots; the fourth holds nothing.
+        Page(4);
+        Add("u4");
+        Assert.Equal(new[] { 0, 9, 23, 31 }, GD.list_ready_subject_units.Select(d => d.inx));
+        // The castle list: 35 places and 2 spell places, no heroes.
+        Host.Touch(960, 180);
+        Add("u1");
+        Page(0);
+        Add("u3", 8);
+        Assert.Equal("Castle Troops 35/35  Spells 0/2", G.tx_castle_info.text);
+        Page(2);
+        Add("u1", 2);
+        Assert.Equal("Castle Troops 35/35  Spells 2/2", G.tx_castle_info.text);
+        Assert.Equal(new[] { 2, 23 }, GD.list_ready_subject_units_castle.Select(d => d.inx));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AnAttack()
+    {
+        Attack((0, "u1", 5), (0, "u2", 5), (0, "u3", 2));
+        Host.Wait(1f);
+        Assert.Equal("Battle starts in", G.playtitle.text);
+        Assert.Equal("29s", G.playtime.text);
+        Assert.Equal(6, G.total_building_count);
+        Deploy(GEN_INX.GIANT, 8, 30);
+        Assert.Equal("Battle ends in", G.playtitle.text);
+        Assert.Equal("3m 0s", G.playtime.text);
+        Deploy(GEN_INX.BABARIAN, 10, 30);
+        Deploy(GEN_INX.ARCHER, 12, 30);
+        Assert.Equal(3, GD.offense_army.Count);
+        Assert.Equal(4, Left(GEN_INX.BABARIAN));
+        Host.Wait(20f);
+        Assert.Equal("2m 40s", G.playtime.text);
+        // The defences fought back and buildings fell.
+        Assert.True(GD.offense_army.Count < 3 || GD.offense_army.Any(u => u.hp < u.maxhp));
+        Assert.True(GD.destroyed_building_count > 0);
+        Assert.Equal(Mathf.CeilToInt(100f / 6 * GD.destroyed_building_count) + "%", G.playpercent.text);
+        Assert.NotEmpty(G.rep.clip.list_unit_skill);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TroopsGoDownByTapHoldAndTwoFingersButSpellsAloneOnTheBuildings()
+    {
+        Attack((0, "u1", 30), (2, "u1", 2));
+        TapSlot(Slot(GEN_INX.BABARIAN));
+        TapMap(8, 30);
+        Assert.Equal(29, Left(GEN_INX.BABARIAN));
+        // A finger held for a second: one after 0.3 s, then one every 0.3 s.
+        Vector2 a = Map(8, 32), b = Map(12, 32);
+        Fingers(TouchPhase.Began, a);
+        for (int i = 0; i < 36; i++) Fingers(TouchPhase.Stationary, a);
+        Fingers(TouchPhase.Ended, a);
+        Assert.Equal(26, Left(GEN_INX.BABARIAN));
+        // Two fingers: a quick tap drops one under each, held still they drop one each every 0.2 s.
+        Fingers(TouchPhase.Began, a, b);
+        Fingers(TouchPhase.Ended, a, b);
+        Assert.Equal(24, Left(GEN_INX.BABARIAN));
+        Fingers(TouchPhase.Began, a, b);
+        for (int i = 0; i < 30; i++) Fingers(TouchPhase.Stationary, a, b);
+        Fingers(TouchPhase.Ended, a, b);
+        Assert.InRange(Left(GEN_INX.BABARIAN), 16, 18);
+        Assert.Equal(30 - Left(GEN_INX.BABARIAN), GD.offense_army.Count);
+        // On a building a troop is refused and the touch-limit mesh flashes; a spell is cast there.
+        int left = Left(GEN_INX.BABARIAN);
+        TapMap(13.5f, 19.5f);
+        Assert.Equal(left, Left(GEN_INX.BABARIAN));
+        Assert.True(G.TouchLimitMesh.GetComponent<Renderer>().enabled);
+        Host.Wait(4f);
+        Assert.False(G.TouchLimitMesh.GetComponent<Renderer>().enabled);
+        building cannon = (building)GD.MasterArray[10];
+        Deploy(GEN_INX.LIGHTENING_S, 13.5f, 19.5f);
+        Assert.Equal(1, Left(GEN_INX.LIGHTENING_S));
+        Host.Wait(2f);
+        Assert.True(cannon.currentHP < cannon.maxHP);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void WallsBlockTheWayAndWallBreakersOpenIt()
+    {
+        Attack(false, (0, "u1", 10), (0, "u5", 2));
+        for (int i = 0; i < 10; i++) Deploy(GEN_INX.BABARIAN, 10 + i, 31);
+        int broken = 0;
+        for (int f = 0; f < 90; f++)
+        {
+            Host.Frame();
+            // Every path runs cell by cell: no search takes over a cell of another's path.
+            foreach (earth e in GD.offense_army.OfType<earth>())
+                for (int j = 1; j < e.mystar.pathNode.Count; j++)
+                    if (Math.Abs(e.mystar.pathNode[j].pos_x - e.mystar.pathNode[j - 1].pos_x) > 1
+                        || Math.Abs(e.mystar.pathNode[j].pos_y - e.mystar.pathNode[j - 1].pos_y) > 1) broken++;
+        }
+        Assert.Equal(0, broken);
+        Assert.All(GD.offense_army, u => Assert.True(u.wallAttack && ((earth)u).target_wall != null));
+        // Nobody is inside the ring yet.
+        Assert.All(GD.offense_army, u => Assert.False(u.tr.position.x > 18f && u.tr.position.x < 23f
+            && u.tr.position.z > 18f && u.tr.position.z < 23f));
+        Assert.Equal(24, GD.walls.Count(w => w.alive));
+        Deploy(GEN_INX.WALLBREAKER, 20, 30);
+        Deploy(GEN_INX.WALLBREAKER, 21, 30);
+        Host.Wait(6f);
+        Assert.True(GD.walls.Count(w => w.alive) < 24);
+        Host.Wait(10f);
+        building hall = (building)GD.MasterArray[0];
+        Assert.True(hall.currentHP < hall.maxHP);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void SpellsTheCastleFlagAndTheHeroesAbilities()
+    {
+        ArmyScreen();
+        Add("u1", 3);
+        Page(2);
+        Add("u3");
+        Page(4);
+        Add("u1");
+        Add("u2");
+        Add("u3");
+        Host.Touch(960, 180);
+        Page(0);
+        Add("u2", 2);
+        Assert.True(Host.Tap("challenge"));
+        for (int i = 0; i < 3; i++) Deploy(GEN_INX.BABARIAN, 8 + i, 30);
+        Deploy(GEN_INX.RAGE_S, 9, 30);
+        Host.Wait(1.5f);
+        Assert.Contains(GD.offense_army, u => u.ragestate);
+        // The flag: the castle's troops come out under it, one every 0.4 s.
+        Deploy(GEN_INX.CLANCASTLE, 30, 32);
+        Assert.True(GD.flag.activeSelf);
+        Assert.Equal(30f, GD.flag.transform.position.x, 1);
+        Assert.Equal(32f, GD.flag.transform.position.z, 1);
+        Host.Wait(1f);
+        Assert.Equal(0, GD.list_attack_subject_units_castle[0].Number);
+        Assert.Equal(2, G.rep.clip.list_unit_skill.Count(r => r.kindofunit == KINDTROOP.OCASTLE_TROOP));
+        // A hero on the map: a second tap on its slot fires its ability, once.
+        Deploy(GEN_INX.BABARIANKING, 6, 32);
+        TapSlot(Slot(GEN_INX.BABARIANKING));
+        Assert.True(GD.offense_babarian.super_done);
+        Deploy(GEN_INX.ARCHERQUEEN, 6, 34);
+        TapSlot(Slot(GEN_INX.ARCHERQUEEN));
+        Assert.True(GD.ACRoyalCloak);
+        Assert.True(GD.offense_archerqueen.hiding);
+        Deploy(GEN_INX.GRANDWARDEN, 8, 34);
+        Assert.False(GD.offense_grandwarden.super_done);
+        TapSlot(Slot(GEN_INX.GRANDWARDEN));
+        Assert.True(GD.offense_grandwarden.super_done);
+        TapSlot(Slot(GEN_INX.GRANDWARDEN));
+        Assert.Equal(Slot(GEN_INX.GRANDWARDEN), GD.selected_dbar_index);
+        // One record for each troop, spell and hero put down.
+        Assert.Equal(7, G.rep.clip.list_unit_skill.Count(r => r.kindofunit == KINDTROOP.GENERAL_TROOP));
+        Host.Wait(2f);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void VictoryWhenEveryBuildingHasFallen()
+    {
+        Attack((0, "u1", 40), (0, "u2", 40), (0, "u3", 8));
+        Drop(GEN_INX.GIANT, 8, 31);
+        Drop(GEN_INX.BABARIAN, 40, 33);
+        Drop(GEN_INX.ARCHER, 40, 35);
+        for (int i = 0; i < 120 && G.running_state != 3; i++) Host.Wait(1f);
+        Assert.Contains("Victory", Host.Messages);
+        Assert.Equal("100%", G.playpercent.text);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(G.rep.clip.recordingDone);
+        Assert.Equal(100, G.rep.clip.percent);
+        NoExceptions();
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void DefeatWhenTheArmyIsSpentOrTheTimeRunsOut(bool spent)
+    {
+        Attack((0, "u1", 1));
+        if (spent)
+        {
+            Deploy(GEN_INX.BABARIAN, 13.5f, 22f);
+            while (GD.offense_army.Count > 0) Host.Frame();
+            Host.Wait(1.8f);
+            Assert.DoesNotContain(Host.Messages, m => m.StartsWith("Defeat"));
+            Host.Wait(0.3f);
+        }
+        else
+        {
+            Host.Wait(211f);
+            Assert.Equal("Time Over", G.playtime.text);
+        }
+        Assert.Equal("Defeat 0%", Host.Messages.Last());
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(G.rep.clip.recordingDone);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void BackYesEndsTheBattleAndRetryAttacksTheSameBaseAgain()
+    {
+        Attack((0, "u1", 10), (2, "u1", 1));
+        Drop(GEN_INX.BABARIAN, 10, 31);
+        Deploy(GEN_INX.LIGHTENING_S, 20.5f, 27.5f);
+        Host.Wait(8f);
+        Assert.True(GD.destroyed_building_count > 0);
+        List<unit> fought = GD.offense_army.ToList();
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        // The battle stopped, its recording closed, and the results board opened over it.
+        Assert.Empty(GD.offense_army);
+        Assert.Empty(GD.spellobjs);
+        Assert.All(fought, u => Assert.False(u.tr.gameObject.activeSelf));
+        Assert.True(G.rep.clip.recordingDone);
+        Assert.True(G.challengeboard.gameObject.activeSelf);
+        Assert.Equal(DISPLAYMODE.INIT, G.displayMode);
+        Assert.Contains("[retry]", Engine.GuiText);
+        Host.Click("retry");
+        Host.Frames(3);
+        Assert.Equal(DISPLAYMODE.ATTACK, G.displayMode);
+        Assert.Equal(0, GD.destroyed_building_count);
+        Assert.Equal(6, GD.list_building.Count(b => b.alive));
+        Assert.Equal(10, Left(GEN_INX.BABARIAN));
+        Assert.Empty(G.rep.clip.list_unit_skill);
+        Assert.Equal("Battle starts in", G.playtitle.text);
+        // Quit on the board goes home.
+        Drop(GEN_INX.BABARIAN, 3, 31);
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        Host.Click("Quit");
+        Assert.Equal(DISPLAYMODE.READY, G.displayMode);
+        Assert.Empty(GD.offense_army);
+        Assert.Equal(1f, Time.timeScale);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AChallengeAttacksTheDownloadedMapAndItsCastleTroops()
+    {
+        Home();
+        // A shared map as the board hands it over: a town hall and a castle holding three giants;
+        // the challenge allows barbarians up to level 3.
+        G.ms.lists[0].maps = Pack(new[] { (0, 7, 30, 30), (90, 3, 12, 30) }, new dbar_subjects { inx = 2, Level = 2, Number = 3 });
+        G.ms.lists[0].condition = new byte[] { 0, 240, 11, 7, 1, 0, 3 };
+        G.ms.current_using_list_index = 0;
+        G.mission_challenge();
+        Assert.Equal(DISPLAYMODE.CHALLENGE_OFFENSE, G.displayMode);
+        Add("u1", 2);
+        Assert.True(Host.Tap("challenge"));
+        clancastle castle = (clancastle)GD.MasterArray[GD.cc_binx];
+        for (int round = 0; round < 2; round++)
+        {
+            Assert.True(GD.challenge_attack);
+            Assert.Equal(2, G.total_building_count);
+            Assert.Equal(new[] { 2 }, castle.ce.Select(d => d.inx));
+            Assert.Equal(3, GD.list_attack_subject_units[0].Level);
+            Assert.True(Host.Tap("back"));
+            Assert.True(Host.Tap("yes"));
+            Host.Click(round == 0 ? "retry" : "Quit");
+            Host.Frames(3);
+        }
+        // A plain attack afterwards is on the war base again.
+        Assert.True(Host.Tap("offense"));
+        Assert.True(Host.Tap("challenge"));
+        Assert.False(GD.challenge_attack);
+        Assert.Equal(6, G.total_building_count);
+        Assert.Equal(new[] { 1 }, castle.ce.Select(d => d.inx));
+        NoExceptions();
+    }
+}

@@ -35,6 +35,8 @@ public partial class gm : MonoBehaviour, iscrollview
         cou.SetObjectw(dbarmanager.DOBJ_CASTLE);
         dbarmanager.SetList(gd.list_ready_subject_units, false, false);
         sv.SetObjectw(dbarmanager.DOBJ);
+        // The bars' items are shared with the deploy bar, which greys what a battle used up.
+        dbarmanager.RebootColor();
         sv.On();
         cou.On();
         unit_screen_index = 0;
@@ -150,7 +152,10 @@ public partial class gm : MonoBehaviour, iscrollview
         {
             for (int i = 0; i < armies[k].Count; i++)
             {
-                armies[k][i].force_death();
+                if (armies[k][i].alive || armies[k][i].hiding)
+                {
+                    armies[k][i].force_death();
+                }
                 armies[k][i].ready_for_regen = true;
             }
             armies[k].Clear();

@@ -376,6 +376,15 @@ public class AttackTests : GameTest
         Assert.Equal(0f, Time.timeScale);
         Assert.True(G.rep.clip.recordingDone);
         Assert.Equal(100, G.rep.clip.percent);
+        // The army still stands on the won field until the battle is left.
+        List<unit> won = GD.offense_army.ToList();
+        Assert.NotEmpty(won);
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        Host.Click("Quit");
+        Assert.Equal(DISPLAYMODE.READY, G.displayMode);
+        Assert.Empty(GD.offense_army);
+        Assert.All(won, u => Assert.False(u.tr.gameObject.activeSelf));
         NoExceptions();
     }
 
@@ -412,6 +421,8 @@ public class AttackTests : GameTest
         Deploy(GEN_INX.LIGHTENING_S, 20.5f, 27.5f);
         Host.Wait(8f);
         Assert.True(GD.destroyed_building_count > 0);
+        Material used = G.dbarmanager.dbarObjs[0].IMG_bg.material;
+        Assert.Equal(0f, used.mainTextureOffset.x);
         List<unit> fought = GD.offense_army.ToList();
         Assert.True(Host.Tap("back"));
         Assert.True(Host.Tap("yes"));
@@ -429,16 +440,23 @@ public class AttackTests : GameTest
         Assert.Equal(0, GD.destroyed_building_count);
         Assert.Equal(6, GD.list_building.Count(b => b.alive));
         Assert.Equal(10, Left(GEN_INX.BABARIAN));
+        Assert.Equal(0.25f, used.mainTextureOffset.x);
         Assert.Empty(G.rep.clip.list_unit_skill);
         Assert.Equal("Battle starts in", G.playtitle.text);
         // Quit on the board goes home.
+        Deploy(GEN_INX.LIGHTENING_S, 20.5f, 27.5f);
         Drop(GEN_INX.BABARIAN, 3, 31);
+        Material spell = G.dbarmanager.dbarObjs[1].IMG_bg.material;
+        Assert.Equal(0f, spell.mainTextureOffset.x);
         Assert.True(Host.Tap("back"));
         Assert.True(Host.Tap("yes"));
         Host.Click("Quit");
         Assert.Equal(DISPLAYMODE.READY, G.displayMode);
         Assert.Empty(GD.offense_army);
         Assert.Equal(1f, Time.timeScale);
+        // The army screen shows the army whole again.
+        Assert.True(Host.Tap("offense"));
+        Assert.Equal(0.25f, spell.mainTextureOffset.x);
         NoExceptions();
     }
 

@@ -255,7 +255,7 @@ public class AttackTests : GameTest
         TapSlot(Slot(GEN_INX.BABARIAN));
         TapMap(8, 30);
         Assert.Equal(29, Left(GEN_INX.BABARIAN));
-        // A finger held for a second: one after 0.3 s, then one every 0.3 s.
+        // A finger held 1.2 s: one after 0.3 s, then one every 0.3 s.
         Vector2 a = Map(8, 32), b = Map(12, 32);
         Fingers(TouchPhase.Began, a);
         for (int i = 0; i < 36; i++) Fingers(TouchPhase.Stationary, a);

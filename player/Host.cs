@@ -21,7 +21,7 @@ namespace Player
         const float RayLength = 50f;
 
         public const string Usage =
-            "commands: tap NAME | touch X Y | drag X1 Y1 X2 Y2 | pinch | hold NAME SECONDS | key KEY | " +
+            "commands: tap NAME | touch X Y | touch2 X1 Y1 X2 Y2 [SECONDS] | drag X1 Y1 X2 Y2 | pinch | hold NAME SECONDS | key KEY | " +
             "click LABEL [#N] | type TEXT | wait SECONDS | show | quit";
 
         // Where the host prints (game messages, show, usage). The game's Debug.Log and the Android
@@ -148,6 +148,18 @@ namespace Player
             Settle();
         }
 
+        // Two fingers at once: both down, held still for the given game time (0: a quick tap), up.
+        public static void Touch2(float x1, float y1, float x2, float y2, float seconds)
+        {
+            Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2);
+            Feed(Finger(0, a, Vector2.zero, TouchPhase.Began), Finger(1, b, Vector2.zero, TouchPhase.Began));
+            int n = (int)Math.Round(seconds / FrameTime);
+            for (int i = 0; i < n; i++)
+                Feed(Finger(0, a, Vector2.zero, TouchPhase.Stationary), Finger(1, b, Vector2.zero, TouchPhase.Stationary));
+            Feed(Finger(0, a, Vector2.zero, TouchPhase.Ended), Finger(1, b, Vector2.zero, TouchPhase.Ended));
+            Settle();
+        }
+
         // Taps the visible object with that name or tag; false (and a note) when none is visible.
         public static bool Tap(string nameOrTag)
         {
@@ -189,6 +201,23 @@ namespace Player
                 if (Sees(go, cameras, nameOrTag, out point, out _)) return true;
             }
             return false;
+        }
+
+        // A game message (msg1 popup) is shown on the screen itself, whatever the cameras see.
+        static bool IsMessage(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (t.GetComponent<msg1>() != null) return true;
+            return false;
+        }
+
+        // Inside the camera's pixel rect and in front of it, within the game's ray length.
+        static bool InView(Camera c, Vector3 world)
+        {
+            Vector3 sp = c.WorldToScreenPoint(world);
+            Rect r = c.rect;
+            return sp.z >= 0f && sp.z <= RayLength && sp.x >= r.x * ScreenWidth && sp.x <= r.xMax * ScreenWidth
+                && sp.y >= r.y * ScreenHeight && sp.y <= r.yMax * ScreenHeight;
         }
 
         static List<Camera> LiveCameras() =>
@@ -288,12 +317,14 @@ namespace Player
         public static string Show()
         {
             StringBuilder sb = new StringBuilder();
+            List<Camera> cameras = LiveCameras();
             foreach (GameObject go in Engine.Objects)
             {
                 TextMesh tm = go.GetComponent<TextMesh>();
                 if (tm == null || string.IsNullOrEmpty(tm.text) || !go.activeInHierarchy) continue;
                 Renderer r = go.GetComponent<Renderer>();
                 if (r != null && !r.enabled) continue;
+                if (!IsMessage(go) && !cameras.Any(c => InView(c, go.transform.position))) continue;
                 sb.Append(go.name).Append(": ").Append(tm.text.Replace("\r", "").Replace("\n", " | ")).Append('\n');
             }
             List<string> buttons = VisibleButtons();
@@ -367,6 +398,10 @@ namespace Player
                     case "drag" when words.Length == 4 && Num(words[0], out float x1) && Num(words[1], out float y1)
                                      && Num(words[2], out float x2) && Num(words[3], out float y2):
                         Drag(x1, y1, x2, y2);
+                        break;
+                    case "touch2" when (words.Length == 4 || words.Length == 5) && Num(words[0], out float ax) && Num(words[1], out float ay)
+                                       && Num(words[2], out float bx) && Num(words[3], out float by):
+                        Touch2(ax, ay, bx, by, words.Length == 5 && Num(words[4], out float held) ? held : 0f);
                         break;
                     case "pinch" when words.Length == 0:
                         Pinch();

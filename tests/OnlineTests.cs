@@ -303,4 +303,35 @@ public class OnlineTests : GameTest, IDisposable
         Host.Boot(new string[0]);
         Assert.Equal(good, Host.GM.isGoodPage(System.Text.Encoding.UTF8.GetBytes(body)));
     }
+
+    [Fact]
+    public void AChallengeEndsOnTheResultsBoardWhichRefusesNoBetterScoreRetriesAndQuits()
+    {
+        Share(Mines(7, 9));
+        gm g = Boot();
+        OpenBoard("1 | Map 1 |");
+        Host.Click("Challenge");
+        Until(() => g.displayMode == DISPLAYMODE.CHALLENGE_OFFENSE);
+        Assert.True(Host.Tap("challenge"));
+        Assert.Equal(DISPLAYMODE.ATTACK, g.displayMode);
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        Assert.True(Shows("Best : 0%\nResult\n0%\n{Guest} | [register]"));
+        Host.Click("register");
+        Assert.Equal(new[] { "Not Best Score" }, Host.Messages);
+
+        Host.Click("retry");
+        Host.Frame();
+        Assert.Equal(DISPLAYMODE.ATTACK, g.displayMode);
+        Assert.Equal(10, g.gd.list_building.Count);
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        Host.Click("Quit");
+        Host.Frame();
+        Assert.Equal(DISPLAYMODE.READY, g.displayMode);
+        Assert.False(g.during_challenge);
+        Assert.Equal(new[] { "defense", "offense", "mission" }, Host.VisibleButtons());
+        Assert.False(Directory.Exists(Path.Combine(dir, "clips")));
+        NoExceptions();
+    }
 }

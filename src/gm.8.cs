@@ -36,10 +36,10 @@ public partial class gm : MonoBehaviour, iscrollview
             building b = gd.list_building[i];
             float range = reach(b, sky);
             if (range <= 0) continue;
-            Renderer ring = ((GameObject)Instantiate(Resources.Load("circle", typeof(GameObject)))).GetComponent<Renderer>();
-            ring.transform.parent = parent;
-            ring.transform.position = new Vector3(b.tr.position.x, 0.05f, b.tr.position.z);
-            ring.transform.localScale = new Vector3(range * 2, 0, range * 2);
+            Transform ring = ((GameObject)Instantiate(Resources.Load("circle", typeof(GameObject)))).transform;
+            ring.parent = parent;
+            ring.position = new Vector3(b.tr.position.x, 0.05f, b.tr.position.z);
+            ring.localScale = new Vector3(range * 2, 0, range * 2);
         }
     }
 

@@ -96,7 +96,7 @@ public class earth : unit {
 		
 		body_anchor.LookAt(destination_node);
 		// Stores the clip's remaining duration as the denominator for
-		// ON_replay_move/ON_replay_sweep; if checktime equals endtime this is zero.
+		// ON_replay_move/ON_replay_sweep; replay_update plays only a clip ending after checktime.
 		replay_interpolate_moving_starttime=rae.endtime-checktime;
 	}
 	

@@ -125,6 +125,7 @@ public class skeletontrap:trap
                         u.rgen = rel;
                         rel.ginx = GEN_INX.SKELETON_SKY;
                     }
+                    rel.ID = u.ID;
                     rel.lev = 1;
                     rel.pos_x = tr.position.x;
                     rel.pos_z = tr.position.z;

@@ -146,8 +146,8 @@ public class sky : unit {
         destination_node.x = rae.d_x;
         destination_node.z = rae.d_z;
         destination_node.y = y_coordinate;
-        // This span is the divisor in ON_replay_move; if endtime equals checktime it is zero and
-        // the lerp factor becomes NaN or infinite.
+        // This span is the divisor in ON_replay_move; replay_update plays only a clip ending after
+        // checktime.
         replay_interpolate_moving_starttime = rae.endtime - checktime;
     }
     public override void set_replay_move(float checktime, replay_active_element rae)

@@ -289,12 +289,12 @@ public class unit : OBJs
             }
 
         }
-        // Active clips run one after another. When the current clip's endtime passes, it is marked
-        // used and the next unused clip takes over. Once no clips remain, playback of actions
-        // stops for good.
+        // Active clips run one after another. Each clip whose endtime has been reached is marked
+        // used and the next unused clip takes over, so the clip played ends after checktime. Once
+        // no clips remain, playback of actions stops for good.
         if (!ck_replay_active_end)
         {
-            if (current_replay_clip.endtime < checktime)
+            while (!ck_replay_active_end && current_replay_clip.endtime <= checktime)
             {
                 current_replay_clip.usethis = false;
                 if (!setactive(checktime))
@@ -558,6 +558,7 @@ public class unit : OBJs
         if (GM.displayMode == DISPLAYMODE.ATTACK)
         {
             recording_event_die();
+            recording_dead();
         }
 
     }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// One unit or spell that appeared during a recorded attack, with what it did (r_active) and what
-/// happened to it (r_event).
+/// happened to it (r_event). usethis stays true until playback has put it down.
 /// </summary>
 public class replay_gen_element
 {

@@ -64,6 +64,7 @@ public class archerqueen : earth {
     }
 
     public override void ON_event_partially(REPLAYMODE rpm) {
+        base.ON_event_partially(rpm);
         switch (rpm) {
             case REPLAYMODE.EVENT_ABILITY_QUEEN_START:
                 SUPER = true;

@@ -512,6 +512,7 @@ public class babarianking : earth {
 	/// </summary>
 	public override void ON_event_partially (REPLAYMODE rpm)
 	{
+		base.ON_event_partially(rpm);
 		switch(rpm){
 		case REPLAYMODE.EVENT_ABILITY_KING_START:
 			SUPER = true;

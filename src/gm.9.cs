@@ -18,12 +18,38 @@ public partial class gm : MonoBehaviour, iscrollview
             gd.flag = new GameObject("flag");
         }
         reset_stage(from == DISPLAYMODE.READY_REPLAY);
+        if (from != DISPLAYMODE.READY_REPLAY)
+        {
+            replay_bar();
+        }
         readyforsystem();
         rep.StartReplay();
         recordtime_starttime = Time.time;
         attackmode_cam.enabled = true;
         reset_attackmode_menu(true);
         replay_bt_use(true);
+    }
+
+    /// <summary>
+    /// A downloaded clip comes without its army: the deploy bar (not shown in a replay) gets a slot
+    /// for each kind the attacker put down, for a hero's ability to grey its slot as in the battle.
+    /// </summary>
+    void replay_bar()
+    {
+        gd.list_attack_subject_units.Clear();
+        for (int i = 0; i < rep.clip.list_unit_skill.Count; i++)
+        {
+            replay_gen_element g = rep.clip.list_unit_skill[i];
+            if (g.kindofunit == KINDTROOP.GENERAL_TROOP && !gd.list_attack_subject_units.Exists(d => d.inx == (int)g.ginx))
+            {
+                dbar_subjects d;
+                d.inx = (int)g.ginx;
+                d.Level = g.lev;
+                d.Number = 0;
+                gd.list_attack_subject_units.Add(d);
+            }
+        }
+        dbarmanager.SetList(gd.list_attack_subject_units, false, false);
     }
 
     /// <summary>

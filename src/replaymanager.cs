@@ -175,6 +175,14 @@ public class replaymanager
         u.rgen = g;
         UNIT_MODE umode = g.kindofunit == KINDTROOP.DEFENSE_TROOP ? UNIT_MODE.DEFENSE : UNIT_MODE.OFFENSE;
         gd.GenUnit(u, g.lev, umode, new Vector3(g.pos_x, 0f, g.pos_z));
+        // A hero's ability greys its slot on the deploy bar.
+        int slot = gd.list_attack_subject_units.FindIndex(d => d.inx == (int)g.ginx);
+        switch (g.ginx)
+        {
+            case GEN_INX.BABARIANKING: ((babarianking)u).dbar_index = slot; break;
+            case GEN_INX.ARCHERQUEEN: ((archerqueen)u).dbar_index = slot; break;
+            case GEN_INX.GRANDWARDEN: ((grandwarden)u).dbar_index = slot; break;
+        }
         u.replay_event = g.r_event;
         u.ck_replay_event_end = false;
         u.ck_replay_active_end = g.r_active.Count == 0;

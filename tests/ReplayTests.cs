@@ -125,7 +125,7 @@ public class ReplayTests : GameTest
     // fall a little later).
     static void SameAsRecorded(replayclip clip, Seen fought, Seen replayed)
     {
-        foreach (replay_gen_element g in clip.list_unit_skill.Where(g => g.ginx < GEN_INX.LIGHTENING_S))
+        foreach (replay_gen_element g in clip.list_unit_skill.Where(g => g.ginx < GEN_INX.LIGHTENING_S || g.ginx > GEN_INX.SUMMON_S))
         {
             var (t, p) = replayed.units[g.ID];
             Assert.InRange(t - g.gentime, 0f, 0.05f);

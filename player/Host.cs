@@ -89,11 +89,14 @@ namespace Player
 
         // ---- frames ----
 
-        // One frame, then the game messages that appeared in it are printed.
+        // One frame, then the game messages that appeared in it are printed. The frames run faster
+        // than real time, except while an HTTP request is on its way: then a frame takes its real
+        // time, so that waiting in game time gives the reply the time it takes.
         public static void Frame()
         {
             Engine.Step(FrameTime);
             CheckMessages();
+            if (Engine.RequestsPending) System.Threading.Thread.Sleep((int)(FrameTime * 1000));
         }
 
         public static void Frames(int n)

@@ -31,6 +31,9 @@ namespace UnityEngine
 
         public static string GuiText => GuiRecord.lastText;
 
+        // An HTTP request (WWW) is on its way.
+        public static bool RequestsPending => WWW.AnyRunning;
+
         // Ends the running game: behaviours get OnApplicationQuit, then everything is dropped.
         // The host's SceneBuilder and the screen size are kept.
         public static void Reset()
@@ -43,6 +46,7 @@ namespace UnityEngine
             behaviours.Clear();
             prefabs.Clear();
             destroyQueue.Clear();
+            WWW.CancelAll();
             pendingScene = -1;
             building = 0;
             foreach (Coroutine c in Scheduler.running) c.done = true;

@@ -14,6 +14,9 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(40) };
 
+        // HTTP requests on their way: while there are any the host keeps its frames to real time.
+        static readonly HashSet<WWW> running = new HashSet<WWW>();
+
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         byte[] m_bytes = new byte[0];
         string m_error;
@@ -52,6 +55,7 @@ namespace UnityEngine
                 m_done = true;
                 return;
             }
+            lock (running) running.Add(this);
             Task.Run(async () =>
             {
                 try
@@ -73,8 +77,24 @@ namespace UnityEngine
                 finally
                 {
                     m_done = true;
+                    lock (running) running.Remove(this);
                 }
             });
+        }
+
+        internal static bool AnyRunning
+        {
+            get { lock (running) return running.Count > 0; }
+        }
+
+        // The game ended (Engine.Reset): its requests are dropped.
+        internal static void CancelAll()
+        {
+            lock (running)
+            {
+                foreach (WWW w in running) w.cancel.Cancel();
+                running.Clear();
+            }
         }
 
         void ReadFile(string url)

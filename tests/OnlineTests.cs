@@ -334,4 +334,40 @@ public class OnlineTests : GameTest, IDisposable
         Assert.False(Directory.Exists(Path.Combine(dir, "clips")));
         NoExceptions();
     }
+
+    [Fact]
+    public void RegisterKeepsABetterScoreWhichTheBoardListsAndReplays()
+    {
+        Share(Mines(7, 9));
+        gm g = Boot();
+        OpenBoard("1 | Map 1 |");
+        Host.Click("Challenge");
+        Until(() => g.displayMode == DISPLAYMODE.CHALLENGE_OFFENSE);
+        Assert.True(Host.Tap("u2"));
+        Assert.True(Host.Hold("num_up", 3));
+        Assert.True(Host.Tap("challenge"));
+        Host.Touch(71, 65);              // the archers' slot, then three drops
+        foreach (float x in new[] { 300f, 500f, 700f }) Host.Touch(x, 180);
+        Host.Wait(60);
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        int percent = g.percent;
+        Assert.InRange(percent, 1, 99);
+        Host.Type("Tester");
+        Host.Click("register");
+        Until(() => Host.Messages.Any(m => m.StartsWith("Saved: Tester " + percent + "%")));
+        Assert.Equal(DISPLAYMODE.READY, g.displayMode);
+        byte[] clip = g.rep.clip.getPack();
+        Assert.Equal(clip, File.ReadAllBytes(Path.Combine(dir, "clips", "1.clip")));
+
+        OpenBoard("1 | Map 1 | [7] | " + percent + "% | Tester | [>] | [Challenge]");
+        Host.Click(">");
+        Until(() => g.displayMode == DISPLAYMODE.REPLAY);
+        Assert.Equal(percent, g.rep.clip.percent);
+        Assert.Contains("[android] admobhide()", Engine.AndroidCalls);
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        Assert.Equal(DISPLAYMODE.MISSION, g.displayMode);
+        NoExceptions();
+    }
 }

@@ -2022,7 +2022,7 @@ public class astar
     }
 
     /// <summary>
-    /// Open nodes already marked PATH are kept for the current path. Closed nodes are always
+    /// Nodes already marked PATH, open or closed, are kept for the current path; the others are
     /// released.
     /// </summary>
     void releaseList()
@@ -2039,7 +2039,10 @@ public class astar
 
         for (i = 0; i < closedlist.Count; i++)
         {
-            closedlist[i].releaseNode();
+            if (closedlist[i].node_state != NODE_STATE.PATH)
+            {
+                closedlist[i].releaseNode();
+            }
         }
         closedlist.Clear();
     }

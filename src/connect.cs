@@ -332,7 +332,6 @@ public class connect : MonoBehaviour {
 			return;
 		
 		m_Socket.Close();
-		m_Socket = null;
 	}
 
 	public void changename(string _name)

@@ -59,6 +59,7 @@ namespace Player
         // wired before Awake.
         public static void BuildScene(int index)
         {
+            scene = index;
             switch (index)
             {
                 case 0: Scene0.Build(); break;
@@ -69,9 +70,21 @@ namespace Player
 
         // ---- frames ----
 
-        // One frame, then the game messages that appeared in it are printed.
+        // The scene built last.
+        static int scene;
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static double nextFrame;
+
+        // One frame, then the game messages that appeared in it are printed. Scene 1 plays against
+        // another copy of the game over the network, so there the frames keep to real time.
         public static void Frame()
         {
+            if (scene == 1)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                if (nextFrame > now) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(nextFrame - now));
+                nextFrame = Math.Max(nextFrame, now) + FrameTime;
+            }
             Engine.Step(FrameTime);
             CheckMessages();
         }
@@ -296,6 +309,15 @@ namespace Player
                 if (r != null && !r.enabled) continue;
                 sb.Append(go.name).Append(": ").Append(tm.text.Replace("\r", "").Replace("\n", " | ")).Append('\n');
             }
+            // The units on the field, by the name of their object.
+            List<string> units = new List<string>();
+            foreach (GameObject go in Engine.Objects)
+            {
+                if (!go.activeInHierarchy || go.GetComponent<u_animation>() == null) continue;
+                Vector3 p = go.transform.position;
+                units.Add(go.name + string.Format(CultureInfo.InvariantCulture, " ({0:0.0}, {1:0.0})", p.x, p.z));
+            }
+            if (units.Count > 0) sb.Append("[units] ").Append(string.Join(" ", units)).Append('\n');
             List<string> buttons = VisibleButtons();
             if (buttons.Count > 0) sb.Append("[buttons] ").Append(string.Join(" ", buttons)).Append('\n');
             string gui = Engine.GuiText;

@@ -1,6 +1,7 @@
 // The host does Unity's part: this console program boots scene 0 with the settings, then reads
 // typed commands from standard input, one a line, until "quit" or the end of input.
 using System;
+using UnityEngine;
 
 namespace Player
 {
@@ -21,6 +22,9 @@ namespace Player
             {
                 if (!Host.Command(line)) break;
             }
+            // The game quits as Unity ends it: OnApplicationQuit (connect closes its socket, so its
+            // reader thread ends and the process with it).
+            Engine.Reset();
             return 0;
         }
     }

@@ -2022,8 +2022,8 @@ public class astar
     }
 
     /// <summary>
-    /// Nodes already marked PATH, open or closed, are kept for the current path; the others are
-    /// released.
+    /// Nodes already marked PATH are kept for the current path; releasePathnode and
+    /// decountPathnode free them.
     /// </summary>
     void releaseList()
     {
@@ -2040,9 +2040,7 @@ public class astar
         for (i = 0; i < closedlist.Count; i++)
         {
             if (closedlist[i].node_state != NODE_STATE.PATH)
-            {
-                closedlist[i].releaseNode();
-            }
+            closedlist[i].releaseNode();
         }
         closedlist.Clear();
     }

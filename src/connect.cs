@@ -282,6 +282,7 @@ public class connect : MonoBehaviour {
 		while( keep ) {
 			try {
 				RECEIVE_SIZE = m_Socket.Receive(revbuf, 0, revbuf1.Length - lastpoint, SocketFlags.None);
+				if(RECEIVE_SIZE == 0) throw new SocketException((int)SocketError.ConnectionReset);
 
 				lock( waitLoginNotice ) {
 					System.Buffer.BlockCopy (revbuf,0,revbuf1,lastpoint, RECEIVE_SIZE);

@@ -88,7 +88,7 @@ public class RoyalTests : GameTest
     }
 
     [Fact]
-    public void WithoutTheServerTheReconnectPanelShowsAndReconnectTriesAgain()
+    public void TheReconnectPanelShowsWhenTheServerIsMissingOrGoneAndReconnectTriesAgain()
     {
         Host.Boot(new string[0]);
         Host.Tap("royal");
@@ -103,15 +103,18 @@ public class RoyalTests : GameTest
             Host.Wait(2f);
             Assert.Contains("usercount: 1 users", Host.Show());
             Assert.Equal(new[] { "name", "find", "exit" }, Host.VisibleButtons());
-            Host.Tap("exit");
-            Assert.Equal(DISPLAYMODE.READY, Host.GM.displayMode);
-            Assert.Equal(new[] { "coc", "royal" }, Host.VisibleButtons());
         }
         finally
         {
             RoyalServer.Stop();
             RoyalServer.Log = Console.Out;
         }
+        Host.Wait(1f);
+        Assert.Contains("Server Too Busy", Host.Messages);
+        Assert.Equal(new[] { "reconnect", "quit" }, Host.VisibleButtons());
+        Host.Tap("quit");
+        Assert.Equal(DISPLAYMODE.READY, Host.GM.displayMode);
+        Assert.Equal(new[] { "coc", "royal" }, Host.VisibleButtons());
         NoExceptions();
     }
 

@@ -69,7 +69,13 @@ public static class RoyalServer
         {
             if (listener != null) listener.Stop();
             listener = null;
-            foreach (Player p in players) p.socket.Close();
+            foreach (Player p in players)
+            {
+                // Shut down first, so each player reads the end of the stream (not a reset).
+                try { p.socket.Shutdown(SocketShutdown.Both); }
+                catch (SocketException) { }
+                p.socket.Close();
+            }
             players.Clear();
             waiting = null;
         }

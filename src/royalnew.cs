@@ -71,7 +71,8 @@ public class royalnew : MonoBehaviour
 
     void Start()
     {
-        // The scene's gm only holds the world data the units read; in a match they fight.
+        // Scene 1's gm only holds the world data the units read. They and the towers deal damage
+        // only while it is in ATTACK, and take the royal branches while royalmode is set.
         gm GM = s_data.GD.GM;
         GM.royalmode = true;
         GM.displayMode = DISPLAYMODE.ATTACK;

@@ -91,17 +91,15 @@ public class RoyalTests : GameTest
     public void TheReconnectPanelShowsWhenTheServerIsMissingOrGoneAndReconnectTriesAgain()
     {
         Host.Boot(new string[0]);
-        Host.Tap("royal");
-        Host.Wait(1f);
-        Assert.Contains("Failed to connect to server", Host.Messages);
+        Assert.True(Host.Tap("royal"));
+        Assert.True(Until(() => Host.Messages.Contains("Failed to connect to server")), output + Host.Show());
         Assert.Equal(new[] { "reconnect", "quit" }, Host.VisibleButtons());
         RoyalServer.Log = null;
         RoyalServer.Start();
         try
         {
             Host.Tap("reconnect");
-            Host.Wait(2f);
-            Assert.Contains("usercount: 1 users", Host.Show());
+            Assert.True(Until(() => Host.Show().Contains("usercount: 1 users")), output + Host.Show());
             Assert.Equal(new[] { "name", "find", "exit" }, Host.VisibleButtons());
         }
         finally
@@ -109,8 +107,7 @@ public class RoyalTests : GameTest
             RoyalServer.Stop();
             RoyalServer.Log = Console.Out;
         }
-        Host.Wait(1f);
-        Assert.Contains("Server Too Busy", Host.Messages);
+        Assert.True(Until(() => Host.Messages.Contains("Server Too Busy")), output + Host.Show());
         Assert.Equal(new[] { "reconnect", "quit" }, Host.VisibleButtons());
         Host.Tap("quit");
         Assert.Equal(DISPLAYMODE.READY, Host.GM.displayMode);
@@ -168,6 +165,13 @@ public class RoyalTests : GameTest
             RoyalServer.Stop();
             RoyalServer.Log = Console.Out;
         }
+    }
+
+    // Runs the in-process game, half a second at a time, until done (at most 5 s).
+    static bool Until(Func<bool> done)
+    {
+        for (int i = 0; i < 10 && !done(); i++) Host.Wait(0.5f);
+        return done();
     }
 
     static byte[] Concat(byte[] a, string s, byte[] b) => a.Concat(Encoding.UTF8.GetBytes(s)).Concat(b).ToArray();

@@ -60,6 +60,7 @@ namespace Player
         // wired before Awake.
         public static void BuildScene(int index)
         {
+            scene = index;
             switch (index)
             {
                 case 0: Scene0.Build(); break;
@@ -89,14 +90,24 @@ namespace Player
 
         // ---- frames ----
 
-        // One frame, then the game messages that appeared in it are printed. The frames run faster
-        // than real time, except while an HTTP request is on its way: then a frame takes its real
-        // time, so that waiting in game time gives the reply the time it takes.
+        // The scene built last.
+        static int scene;
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static double nextFrame;
+
+        // One frame, then the game messages that appeared in it are printed. Scene 1 plays against
+        // another copy of the game over the network, and an HTTP request takes the time it takes,
+        // so there, and while a request is on its way, the frames keep to real time.
         public static void Frame()
         {
+            if (scene == 1 || Engine.RequestsPending)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                if (nextFrame > now) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(nextFrame - now));
+                nextFrame = Math.Max(nextFrame, now) + FrameTime;
+            }
             Engine.Step(FrameTime);
             CheckMessages();
-            if (Engine.RequestsPending) System.Threading.Thread.Sleep((int)(FrameTime * 1000));
         }
 
         public static void Frames(int n)
@@ -350,6 +361,15 @@ namespace Player
                 if (!IsMessage(go) && !cameras.Any(c => InView(c, go.transform.position))) continue;
                 sb.Append(go.name).Append(": ").Append(tm.text.Replace("\r", "").Replace("\n", " | ")).Append('\n');
             }
+            // The units on the field, by the name of their object.
+            List<string> units = new List<string>();
+            foreach (GameObject go in Engine.Objects)
+            {
+                if (!go.activeInHierarchy || go.GetComponent<u_animation>() == null) continue;
+                Vector3 p = go.transform.position;
+                units.Add(go.name + string.Format(CultureInfo.InvariantCulture, " ({0:0.0}, {1:0.0})", p.x, p.z));
+            }
+            if (units.Count > 0) sb.Append("[units] ").Append(string.Join(" ", units)).Append('\n');
             List<string> buttons = VisibleButtons();
             if (buttons.Count > 0) sb.Append("[buttons] ").Append(string.Join(" ", buttons)).Append('\n');
             string gui = Engine.GuiText;

@@ -33,8 +33,8 @@ public class OnlineTests : GameTest, IDisposable
         return Host.GM;
     }
 
-    // Replies come over real HTTP while the frames run as fast as they can: runs frames until the
-    // condition holds (at most 20 s).
+    // Replies come over real HTTP, the first ones slowly while the server warms up: runs frames
+    // until the condition holds (at most 20 s).
     static void Until(Func<bool> done)
     {
         Stopwatch sw = Stopwatch.StartNew();

@@ -11,25 +11,6 @@ public class AttackTests : GameTest
     static gm G => Host.GM;
     static gmdata GD => Host.GM.gd;
 
-    // A base pack as the game stores it: the placed objects (index, level, corner x, y), then the
-    // clan castle's one kind of troops.
-    static byte[] Pack(IEnumerable<(int index, int lev, int x, int y)> objs, dbar_subjects castle)
-    {
-        int n = gmdata.allobjectNumber;
-        byte[] pack = new byte[n * 4 + 9];
-        for (int a = 0; a < n; a++) pack[a * 4] = 1;
-        foreach (var o in objs)
-        {
-            pack[o.index * 4] = (byte)o.lev;
-            pack[o.index * 4 + 1] = (byte)o.x;
-            pack[o.index * 4 + 2] = (byte)o.y;
-            pack[o.index * 4 + 3] = 1;
-        }
-        pack[n * 4 + 4] = 1;
-        BitConverter.GetBytes(castle.GETDB()).CopyTo(pack, n * 4 + 5);
-        return pack;
-    }
-
     // War base 1 through the game's own load path: a town hall in a ring of walls, two cannons, an
     // archer tower, a mortar, and a clan castle holding two archers (or the ringed town hall alone).
     static void SaveBase(bool defences = true)
@@ -40,9 +21,7 @@ public class AttackTests : GameTest
         for (int x = 17; x <= 23; x++)
             for (int y = 17; y <= 23; y++)
                 if (x == 17 || x == 23 || y == 17 || y == 23) objs.Add((w++, 3, x, y));
-        GD.maps[0] = new Info_update[gmdata.allobjectNumber];
-        GD.maps_addtion[0] = new addtion_Info();
-        G.setpack_map(0, Pack(objs, new dbar_subjects { inx = 1, Level = 5, Number = 2 }));
+        LoadBase(Pack(0, new[] { new dbar_subjects { inx = 1, Level = 5, Number = 2 } }, objs.ToArray()));
     }
 
     static void Home(bool defences = true)
@@ -466,7 +445,7 @@ public class AttackTests : GameTest
         Home();
         // A shared map as the board hands it over: a town hall and a castle holding three giants;
         // the challenge allows barbarians up to level 3.
-        G.ms.lists[0].maps = Pack(new[] { (0, 7, 30, 30), (90, 3, 12, 30) }, new dbar_subjects { inx = 2, Level = 2, Number = 3 });
+        G.ms.lists[0].maps = Pack(0, new[] { new dbar_subjects { inx = 2, Level = 2, Number = 3 } }, (0, 7, 30, 30), (90, 3, 12, 30));
         G.ms.lists[0].condition = new byte[] { 0, 240, 11, 7, 1, 0, 3 };
         G.ms.current_using_list_index = 0;
         G.mission_challenge();

@@ -48,31 +48,14 @@ public class OnlineTests : GameTest, IDisposable
 
     static bool Shows(string text) => Engine.GuiText.Contains(text);
 
-    // A base pack (gm.getpack_map's layout): the town hall at level hall at (20,20), then the
-    // objects given as (MasterArray index, level, x, y); the rest unplaced. addtion as in addtion_Info.
-    static byte[] Pack(int hall, int addtion, params (int inx, int lev, int x, int y)[] objs)
-    {
-        byte[] p = new byte[gmdata.allobjectNumber * 4 + 5];
-        for (int a = 0; a < gmdata.allobjectNumber; a++) p[a * 4] = 1;
-        foreach (var o in objs.Prepend((inx: 0, lev: hall, x: 20, y: 20)))
-        {
-            p[o.inx * 4] = (byte)o.lev; p[o.inx * 4 + 1] = (byte)o.x; p[o.inx * 4 + 2] = (byte)o.y; p[o.inx * 4 + 3] = 1;
-        }
-        BitConverter.GetBytes(addtion).CopyTo(p, gmdata.allobjectNumber * 4);
-        return p;
-    }
+    // The town hall at level hall at (20,20), then the objects given.
+    static byte[] Pack(int hall, int addtion, params (int inx, int lev, int x, int y)[] objs) =>
+        Pack(addtion, new dbar_subjects[0], objs.Prepend((0, hall, 20, 20)).ToArray());
 
     // The town hall and `mines` gold mines (indices 93..99, which no condition tile's name shares).
     static byte[] Mines(int hall, int mines) =>
         Pack(hall, 0, Enumerable.Range(0, mines).Select(i => (93 + i, 3, 2 + i * 4, 5)).ToArray());
 
-    // Lays the pack in war base 1 through the game's own load path.
-    static void LoadBase(gm g, byte[] pack)
-    {
-        g.gd.maps[0] = new Info_update[gmdata.allobjectNumber];
-        g.gd.maps_addtion[0] = new addtion_Info();
-        g.setpack_map(0, pack);
-    }
 
     // War bases, then "upload" (the war-base screen's own button).
     static void OpenUpload()
@@ -95,7 +78,7 @@ public class OnlineTests : GameTest, IDisposable
     public void UploadSendsTheSavedBaseWithItsLimits()
     {
         gm g = Boot();
-        LoadBase(g, Mines(8, 9));
+        LoadBase(Mines(8, 9));
         OpenUpload();
         Assert.True(Shows("Offense Conditions"));
         Host.Type("My base");
@@ -132,7 +115,7 @@ public class OnlineTests : GameTest, IDisposable
     public void UploadIsRefusedForABaseThatCanNotBeShared(int hall, int mines, string refusal)
     {
         gm g = Boot();
-        if (hall > 0) LoadBase(g, Mines(hall, mines));
+        if (hall > 0) LoadBase(Mines(hall, mines));
         OpenUpload();
         Host.Click("Upload");
         Assert.Equal(new[] { refusal }, Host.Messages);
@@ -151,7 +134,7 @@ public class OnlineTests : GameTest, IDisposable
         Host.Tap("coc");
         Host.Tap("view");
         gm g = Host.GM;
-        LoadBase(g, Mines(8, 9));
+        LoadBase(Mines(8, 9));
         OpenUpload();
         Host.Click("Upload");
         Host.Frame();

@@ -11,29 +11,9 @@ public class ReplayTests : GameTest
     static gm G => Host.GM;
     static gmdata GD => Host.GM.gd;
 
-    // A base pack as the game stores it: the placed objects (index, level, corner x, y), the first
-    // skeleton trap on the ground, then the clan castle's two archers.
-    static byte[] Pack(params (int index, int lev, int x, int y)[] objs)
-    {
-        int n = gmdata.allobjectNumber;
-        byte[] pack = new byte[n * 4 + 9];
-        for (int a = 0; a < n; a++) pack[a * 4] = 1;
-        foreach (var o in objs)
-        {
-            pack[o.index * 4] = (byte)o.lev;
-            pack[o.index * 4 + 1] = (byte)o.x;
-            pack[o.index * 4 + 2] = (byte)o.y;
-            pack[o.index * 4 + 3] = 1;
-        }
-        pack[n * 4] = 0x10;
-        pack[n * 4 + 4] = 1;
-        BitConverter.GetBytes(new dbar_subjects { inx = 1, Level = 5, Number = 2 }.GETDB()).CopyTo(pack, n * 4 + 5);
-        return pack;
-    }
-
     // A town hall, two cannons, an archer tower, a bomb, a skeleton trap (on the ground) and the
     // clan castle.
-    static readonly byte[] Base = Pack((0, 5, 20, 20), (10, 3, 14, 21), (11, 3, 27, 20), (17, 3, 21, 15),
+    static readonly byte[] Base = Pack(0x10, new[] { new dbar_subjects { inx = 1, Level = 5, Number = 2 } }, (0, 5, 20, 20), (10, 3, 14, 21), (11, 3, 27, 20), (17, 3, 21, 15),
         (38, 2, 21, 27), (82, 1, 19, 30), (90, 3, 15, 14));
 
     // War base 1 holds Base; the army screen gets 20 barbarians, 20 archers, a lightning and the
@@ -41,9 +21,7 @@ public class ReplayTests : GameTest
     static void Attack()
     {
         Host.Boot(new string[0]);
-        GD.maps[0] = new Info_update[gmdata.allobjectNumber];
-        GD.maps_addtion[0] = new addtion_Info();
-        G.setpack_map(0, Base);
+        LoadBase(Base);
         Host.Tap("coc");
         Host.Tap("view");
         Host.Tap("offense");

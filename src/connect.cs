@@ -163,7 +163,7 @@ public class connect : MonoBehaviour {
 		  {
 		 case 0:
 			waitingIcon(true);
-			action_ani = 10;
+			System.Threading.Interlocked.CompareExchange(ref action_ani, 10, 0);
 			dtime = 0;
 			break;
 		 case 10:

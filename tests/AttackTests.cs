@@ -8,8 +8,6 @@ using Xunit;
 // J8 choosing an army (OFFENSE), J10 the battle (ATTACK).
 public class AttackTests : GameTest
 {
-    static gm G => Host.GM;
-    static gmdata GD => Host.GM.gd;
 
     // War base 1 through the game's own load path: a town hall in a ring of walls, two cannons, an
     // archer tower, a mortar, and a clan castle holding two archers (or the ringed town hall alone).

@@ -9,7 +9,6 @@ public class DefenseTests : GameTest
 {
     const int Mortar = 1, Cannon = 3, Castle = 26, Wall = 35;
 
-    static gm G => Host.GM;
 
     static BUILDING_OBJ Obj(int inx) => (BUILDING_OBJ)G.gd.MasterArray[inx];
 

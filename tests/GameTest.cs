@@ -23,6 +23,9 @@ public abstract class GameTest : IDisposable
         Host.Out = Console.Out;
     }
 
+    protected static gm G => Host.GM;
+    protected static gmdata GD => Host.GM.gd;
+
     protected void NoExceptions() => Assert.DoesNotContain("[exception]", errors.ToString());
 
     // A base pack in gm.getpack_map's layout: the objects given as (MasterArray index, level,
@@ -48,9 +51,8 @@ public abstract class GameTest : IDisposable
     // Lays a pack in war base 1 through the game's own load path.
     protected static void LoadBase(byte[] pack)
     {
-        gm g = Host.GM;
-        g.gd.maps[0] = new Info_update[gmdata.allobjectNumber];
-        g.gd.maps_addtion[0] = new addtion_Info();
-        g.setpack_map(0, pack);
+        GD.maps[0] = new Info_update[gmdata.allobjectNumber];
+        GD.maps_addtion[0] = new addtion_Info();
+        G.setpack_map(0, pack);
     }
 }

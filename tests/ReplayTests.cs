@@ -8,8 +8,6 @@ using Xunit;
 // J11 recording a battle and playing it again (REPLAY).
 public class ReplayTests : GameTest
 {
-    static gm G => Host.GM;
-    static gmdata GD => Host.GM.gd;
 
     // A town hall, two cannons, an archer tower, a bomb, a skeleton trap (on the ground) and the
     // clan castle.

@@ -297,16 +297,7 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     bool ckmenuTouch()
     {
-        if (Input.GetTouch(0).phase != TouchPhase.Began)
-        {
-            return false;
-        }
-        ray = menuCam.ScreenPointToRay(tochedV2);
-        if (!Physics.Raycast(ray, out hit, 50))
-        {
-            return false;
-        }
-        switch (hit.transform.name)
+        switch (touched_button(menuCam))
         {
             case "defense":
                 audioMNG.Set_sound(SOUNDINX.CLICK);
@@ -322,6 +313,23 @@ public partial class gm : MonoBehaviour, iscrollview
                 return true;
         }
         return false;
+    }
+
+    /// <summary>
+    /// The name of the button under a touch that began this frame, seen through cam, or null.
+    /// </summary>
+    string touched_button(Camera cam)
+    {
+        if (Input.GetTouch(0).phase != TouchPhase.Began)
+        {
+            return null;
+        }
+        ray = cam.ScreenPointToRay(tochedV2);
+        if (!Physics.Raycast(ray, out hit, 50f))
+        {
+            return null;
+        }
+        return hit.transform.name;
     }
 
     /// <summary>

@@ -67,16 +67,7 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     bool ck_de2_Touch()
     {
-        if (Input.GetTouch(0).phase != TouchPhase.Began)
-        {
-            return false;
-        }
-        ray = defensemode_cam.ScreenPointToRay(tochedV2);
-        if (!Physics.Raycast(ray, out hit, 50.0f))
-        {
-            return false;
-        }
-        switch (hit.transform.name)
+        switch (touched_button(defensemode_cam))
         {
             case "up":
                 level_button(1);

@@ -505,7 +505,7 @@ public class earth : unit {
 						case WALLDIRECT.UPRIGHT:
 							if(!crashbuliding(checkx+1,checky+1) &&  mystar.IsWallCrash(WALLDIRECT.UPRIGHT,checkx,checky,false)<=0)
 							{//연속적으로 메쉬가 없을때
-								if(crashbuliding(checkx+2,checky+2) || mystar.IsWallCrash(WALLDIRECT.UPRIGHT,checkx,checky,false)>0)
+								if(crashbuliding(checkx+2,checky+2) || mystar.IsWallCrash(WALLDIRECT.UPRIGHT,checkx+1,checky+1,false)>0)
 								{
 									p.x=checkx+1f;
 									p.z=checky+1f;
@@ -520,7 +520,7 @@ public class earth : unit {
 						case WALLDIRECT.DOWNRIGHT:
 							if(!crashbuliding(checkx+1,checky-1) && mystar.IsWallCrash(WALLDIRECT.DOWNRIGHT,checkx,checky,false)<=0)
 							{//연속적으로 메쉬가 없을때
-								if(crashbuliding(checkx+2,checky-2) || mystar.IsWallCrash(WALLDIRECT.DOWNRIGHT,checkx,checky,false)>0)
+								if(crashbuliding(checkx+2,checky-2) || mystar.IsWallCrash(WALLDIRECT.DOWNRIGHT,checkx+1,checky-1,false)>0)
 								{
 									p.x=checkx+1;
 									p.z=checky-1;
@@ -535,7 +535,7 @@ public class earth : unit {
 						case WALLDIRECT.DOWNLEFT:
 							if(!crashbuliding(checkx-1,checky-1) &&  mystar.IsWallCrash(WALLDIRECT.DOWNLEFT,checkx,checky,false)<=0)
 							{//연속적으로 메쉬가 없을때
-								if(crashbuliding(checkx-2,checky-2) || mystar.IsWallCrash(WALLDIRECT.DOWNLEFT,checkx,checky,false)>0)
+								if(crashbuliding(checkx-2,checky-2) || mystar.IsWallCrash(WALLDIRECT.DOWNLEFT,checkx-1,checky-1,false)>0)
 								{
 									p.x=checkx-1;
 									p.z=checky-1;
@@ -551,7 +551,7 @@ public class earth : unit {
 						case WALLDIRECT.UPLEFT:
 							if(!crashbuliding(checkx-1,checky+1) && mystar.IsWallCrash(WALLDIRECT.UPLEFT,checkx,checky,false)<=0)
 							{//연속적으로 메쉬가 없을때
-								if(crashbuliding(checkx-2,checky+2) || mystar.IsWallCrash(WALLDIRECT.UPLEFT,checkx,checky,false)>0)
+								if(crashbuliding(checkx-2,checky+2) || mystar.IsWallCrash(WALLDIRECT.UPLEFT,checkx-1,checky+1,false)>0)
 								{
 									p.x=checkx-1;
 									p.z=checky+1;

@@ -48,7 +48,7 @@ public class babarian : earth
 
         // The start is recorded so that the replay can apply the same boost through
         // ON_event_partially.
-        if(GM.displayMode==DISPLAYMODE.ATTACK)recording_events(REPLAYMODE.EVENT_SPELL_RAGE_START);
+        if(GM.displayMode==DISPLAYMODE.ATTACK)recording_events(REPLAYMODE.EVENT_ABILITY_KING_START);
     }
 
     public override void ON_event_partially(REPLAYMODE rpm){

@@ -162,7 +162,7 @@ public class archerqueen : earth {
     }
 
     public override void action_detect() {
-        if (umode == UNIT_MODE.OFFENSE) {
+        if (umode == UNIT_MODE.DEFENSE) {
             switch (action_ani) {
                 case 1:
                     mystar.releasePathnode();

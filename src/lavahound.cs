@@ -107,7 +107,7 @@ public class lavahound : sky {
                 float angle = 360f / this.summonNumber;
                 // A single helper object serves as a probe: it is parented to each pup's anchor at
                 // a random 3 to 5 units ahead, and its world position becomes that pup's fly-out
-                // point. It is never destroyed afterwards.
+                // point. It is destroyed once every pup is placed.
                 GameObject body = new GameObject();
                 Transform BodyTR = body.transform;
 
@@ -134,6 +134,7 @@ public class lavahound : sky {
 
                     lp_array[i] = BodyTR.position;
                 }
+                Object.Destroy(body);
                 royalnew.royalgm.conn.pk_summon_lavapup(this.tr.position, (byte)this.summonNumber, lp_array, tempp1val, tempuid);
             }
             // Online battles return here on every hit, so the local recording and HP-line code
@@ -189,6 +190,7 @@ public class lavahound : sky {
                     r_gen.lev = this.lev;
                     r_gen.gentime = GM.getGentime_record();
                 }
+                Object.Destroy(body);
             }
             this.disappear();
         }
@@ -807,12 +809,12 @@ public class healer:sky {
         this.targeteffectOn = false;
         this.y_coordinate = 0.6f;
         startPosition.y = this.y_coordinate;
-        // For offense units myArmy is GD.defense_army and the other way round; the healer relies
-        // on whatever army list this assigns.
+        // myArmy is the healer's own side: GD.offense_army for offense units, GD.defense_army
+        // for defense units.
         if (this.umode == UNIT_MODE.OFFENSE)
-            myArmy = GD.defense_army;
+            myArmy = GD.offense_army;
         else
-			myArmy = GD.offense_army;
+			myArmy = GD.defense_army;
         this.tr.position = startPosition;
         this.attackspeed = 0.7f;
         this.ChangeMode(UNIT_ACT_STATE.DETECT);
@@ -871,7 +873,7 @@ public class healer:sky {
             int min_Index = -1;
             int temp_Index;
             for (int i = 0; i < this.myArmy.Count; i++) {
-				if (this.myArmy [i].skyunit)
+				if (this.myArmy [i].skyunit || (!this.myArmy [i].alive && (this.myArmy [i].master_Index != 34 || !GD.ACRoyalCloak)))
 					continue;
                 // The first pass only looks at allies within 20 units; if none scores, action_ani
                 // 2 searches the whole army.
@@ -896,7 +898,7 @@ public class healer:sky {
 			min_Index = -1;
             for (int i = 0; i < this.myArmy.Count; i++)
             {
-                if (this.myArmy[i].skyunit)
+                if (this.myArmy[i].skyunit || (!this.myArmy[i].alive && (this.myArmy[i].master_Index != 34 || !GD.ACRoyalCloak)))
                     continue;
 				temp_Index = this.GetHnumber(this.myArmy[i]);
 				if (min_Index < temp_Index)
@@ -931,7 +933,7 @@ public class healer:sky {
 			int temp_Index;
             for (int i = 0; i < this.myArmy.Count; i++)
             {
-                if (this.myArmy[i].skyunit)
+                if (this.myArmy[i].skyunit || (!this.myArmy[i].alive && (this.myArmy[i].master_Index != 34 || !GD.ACRoyalCloak)))
                     continue;
                 temp_Index = this.GetHnumber(this.myArmy[i]);
 				if (min_Index < temp_Index) {
@@ -968,10 +970,10 @@ public class healer:sky {
 	/// </summary>
 	private int GetHnumber(unit target){
 		int houseNumber = 0;
-		// Dead entries are not skipped, so their housing space still adds to the score.
+		// Dead entries are skipped, as action_move drops them (a cloaked queen aside).
 		bool _50sixty = false;
 		for (int i = 0; i < this.myArmy.Count; i++) {
-			if (this.myArmy [i].skyunit)
+			if (this.myArmy [i].skyunit || (!this.myArmy [i].alive && (this.myArmy [i].master_Index != 34 || !GD.ACRoyalCloak)))
 				continue;
             if (this.myArmy [i].GetDistance(target.tr.position) <= 2.0f) {
 				if(!_50sixty && this.myArmy[i].hp < this.myArmy[i].maxhp)

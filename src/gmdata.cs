@@ -409,11 +409,11 @@ public class gmdata
 			if(list_fireball_witch[i].usethis==false)
 			{
 				list_fireball_witch[i].gameObject.SetActive (true);
-				list_fireball_witch [i].Fireball (spos, targetpos);
+				list_fireball_witch [i].Fire (spos, targetpos, target, power);
 				return;
 			}
 		}
-		// A new witch fireball is fired with Fire and a target, while a reused one uses Fireball.
+		// A new witch fireball is fired with Fire and a target, like a reused one.
 		GameObject go = Object.Instantiate(Resources.Load ("fireball_witch", typeof(GameObject))) as GameObject;
 		arrowsc fireball = go.GetComponent<arrowsc>();
 		list_fireball_witch.Add (fireball);

@@ -139,6 +139,7 @@ public class miner : earth
                 // sent to the other players here.
                 royalnew.royalgm.conn.pk_move_earth(this);
             }
+            return;
         }else if(aggro){
             
 

@@ -229,10 +229,9 @@ public class golem : earth
 					for (; i < 2; i++)
 					{
 						
-						// Both offsets use +right, so the two networked golemites spawn on the
-						// same spot, 0.2 to the right. The local path below puts them on opposite
-						// sides.
-						temppos[i] = (tr.right.normalized) * 0.2f;
+						// The first networked golemite goes 0.2 to the right, the second 0.2 to
+						// the left, as on the local path below.
+						temppos[i] = (tr.right.normalized) * 0.2f * (i == 0 ? 1f : -1f);
 						temppos[i].y = 0f;
 						temppos[i] = tr.position + temppos[i];
 						golemite gl = (golemite)royalnew.royalgm.RPC_GenUnit(GEN_INX.GOLEMITE, temppos[i], who, (short)(lastid + i));

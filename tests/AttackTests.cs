@@ -470,4 +470,38 @@ public class AttackTests : GameTest
         Assert.Equal(new[] { 1 }, castle.ce.Select(d => d.inx));
         NoExceptions();
     }
+
+    [Fact]
+    public void TheAttackingQueenAndHealerKeepToTheirOwnSide()
+    {
+        Attack((0, "u1", 3), (0, "u8", 1), (4, "u2", 1));
+        for (int i = 0; i < 3; i++) Deploy(GEN_INX.BABARIAN, 8 + i, 30);
+        Deploy(GEN_INX.HEALER, 9, 31);
+        Deploy(GEN_INX.ARCHERQUEEN, 6, 32);
+        Host.Wait(5f);
+        // The queen goes for the base, the healer follows its own troops.
+        Assert.IsAssignableFrom<building>(GD.offense_archerqueen.target);
+        healer h = GD.offense_army.OfType<healer>().Single();
+        Assert.Equal(UNIT_MODE.OFFENSE, Assert.IsAssignableFrom<unit>(h.target).umode);
+        NoExceptions();
+    }
+
+    // A unit swept diagonally toward the ring of walls moves one cell, not 1.5 into the wall.
+    [Theory]
+    [InlineData(16, 16, 1, 1)]
+    [InlineData(16, 25, 1, -1)]
+    [InlineData(25, 25, -1, -1)]
+    [InlineData(25, 16, -1, 1)]
+    public void AUnitSweptDiagonallyStopsAtAWall(int x, int z, int dx, int dz)
+    {
+        Attack(false, (0, "u1", 1));
+        Deploy(GEN_INX.BABARIAN, x, z);
+        earth u = (earth)GD.offense_army.Single();
+        Vector3 from = new Vector3(Mathf.RoundToInt(u.tr.position.x), 0f, Mathf.RoundToInt(u.tr.position.z));
+        u.wave(from + new Vector3(dx, 0f, dz));
+        Host.Wait(0.9f);
+        Assert.InRange((u.tr.position.x - from.x) * dx, 0.5f, 1f);
+        Assert.InRange((u.tr.position.z - from.z) * dz, 0.5f, 1f);
+        NoExceptions();
+    }
 }

@@ -257,4 +257,35 @@ public class ReplayTests : GameTest
         Assert.Equal("[android] admobshow()", Engine.AndroidCalls.Last());
         NoExceptions();
     }
+
+    [Fact]
+    public void TroopsRagedByTheKingsIronfistPlayAgainWithDoubledPower()
+    {
+        Host.Boot(new string[0]);
+        LoadBase(Base);
+        Host.Tap("coc");
+        Host.Tap("view");
+        Host.Tap("offense");
+        for (int i = 0; i < 3; i++) Host.Tap("u1");
+        while (G.unit_screen_index != 4) Host.Tap("right");
+        Host.Tap("u1");
+        Assert.True(Host.Tap("challenge"));
+        Deploy(0, 3, 15, 34);
+        Deploy(1, 1, 16, 35);
+        TapSlot(1);
+        Host.Wait(1f);
+        Assert.Contains(GD.offense_army, u => u.master_Index == 0 && u.ironfist_ragestate);
+        Host.Wait(2f);
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        Host.Click("replay");
+        bool doubled = false;
+        for (int f = 0; f < 90; f++)
+        {
+            Host.Frame();
+            doubled |= GD.offense_army.Any(u => u.master_Index == 0 && u.power == u.base_power * 2f);
+        }
+        Assert.True(doubled);
+        NoExceptions();
+    }
 }

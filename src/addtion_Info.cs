@@ -156,7 +156,7 @@ public class addtion_Info {
 		if(z>0)st2_ground = true;
 		else st2_ground=false;
 		
-		z &= 0x000001;
+		z = (uint)(0x00000001 & pack);
 		if(z>0)st3_ground = true;
 		else st3_ground=false;
 		

@@ -8,9 +8,9 @@ public partial class gm : MonoBehaviour, iscrollview
 {
     void autoMakeWALL()
     {
-        // Index 35 is the wall type here; with none left in stock there is nothing to drag out, so
-        // the row is not touched.
-        if (buildingNumber[35] < 1)
+        // Index 35 is the wall type here; with none left in stock and none laid by this drag there
+        // is nothing to drag out or pull back, so the row is not touched.
+        if (buildingNumber[35] < 1 && list_automaking.Count < 1)
         {
             return;
         }
@@ -211,9 +211,9 @@ public partial class gm : MonoBehaviour, iscrollview
 
 
 
-        // With stock left only the count on the building bar is updated; at zero the whole bar is
-        // rebuilt with SetDbar.
-        if (buildingNumber[35] > 0)
+        // With stock left only the count on the building bar is updated; at zero, or when walls
+        // come back to a bar that had dropped them, the whole bar is rebuilt with SetDbar.
+        if (buildingNumber[35] > 0 && get_dbarindex_by_b32index(35) >= 0)
         {
             dbarmanager.SetNumber(get_dbarindex_by_b32index(35), buildingNumber[35]);
         }

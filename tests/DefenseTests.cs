@@ -281,4 +281,34 @@ public class DefenseTests : GameTest
         Assert.Contains("texts: Clan Castle Troops : 30/35", Host.Show());
         NoExceptions();
     }
+
+    // A row that used the last wall in stock still shrinks when the finger comes back, and the
+    // walls it gives back return to the bar.
+    [Fact]
+    public void ARowThatTookTheLastWallShrinksBackIntoTheBar()
+    {
+        Edit();
+        for (int i = 0; i < 10; i++) Host.Tap("down");
+        Assert.Equal(1, Obj(0).lev);
+        FromBar(Wall, 10.5f, 30.5f);
+        Assert.Equal(26, G.buildingNumber[Wall]);
+        Gesture(OnMap(10.5f, 30.5f), OnMap(12, 30.5f), OnMap(38.5f, 30.5f), OnMap(15.4f, 30.5f));
+        Assert.Equal(6, Placed(Wall));
+        Assert.Equal(21, G.buildingNumber[Wall]);
+        Assert.Contains(G.gd.list_dedit_subject_buildings, d => d.inx == Wall && d.Number == 21);
+        NoExceptions();
+    }
+
+    // Each skeleton trap keeps its own mode in a saved base: here the third alone (bit 0).
+    [Fact]
+    public void ASavedBaseKeepsEachSkeletonTrapsMode()
+    {
+        Host.Boot(new string[0]);
+        LoadBase(Pack(1, new dbar_subjects[0], (0, 11, 20, 20), (82, 2, 5, 5), (83, 2, 8, 5), (84, 2, 11, 5)));
+        Host.Tap("coc");
+        Host.Tap("view");
+        Host.Tap("defense");
+        Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(new[] { 82, 83, 84 }, i => ((skeletontrap)Obj(i)).earthMode));
+        NoExceptions();
+    }
 }

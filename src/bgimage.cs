@@ -104,6 +104,8 @@ public class bgimage : MonoBehaviour {
 
 			if(Input.GetTouch(0).phase == TouchPhase.Began) {
 
+				touched = null;
+
 				ray = mainCam.ScreenPointToRay(Input.GetTouch(0).position);
 
 				if (Physics.Raycast(ray, out hit, 50f)) {
@@ -150,6 +152,8 @@ public class bgimage : MonoBehaviour {
 
 					if(touched == hit.transform.name) {
 
+						lasttime = Time.time + 0.2f;
+
 						check_touch_event(touched);
 
 						return true;
@@ -158,8 +162,8 @@ public class bgimage : MonoBehaviour {
 
 				}
 
-				// Reached only when the raycast misses or the name differs; a repeat that fires
-				// returns before this line, so the 0.2 s gap is not set after it.
+				// Reached only when the raycast misses or the name differs; a repeat that fires sets
+				// the same 0.2 s gap before it returns.
 				lasttime = Time.time + 0.2f;
 
 			}
@@ -221,7 +225,15 @@ public class bgimage : MonoBehaviour {
 
 		yield return www;
 
+		if(www.error != null) {
 
+			s_data.GD.GM.MSG.SetMSG(www.error, 5);
+
+			www.Dispose();
+
+			yield break;
+
+		}
 
 		Texture2D thumbnail = new Texture2D(2, 2);
 

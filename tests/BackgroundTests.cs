@@ -109,16 +109,21 @@ public class BackgroundTests : GameTest
         Assert.Equal(1f, B.BG_child_renderer.material.color.a, 3);
     }
 
-    // Held, a "continue_touch" button repeats; any other fires once, when the finger lifts.
+    // Held, a "continue_touch" button repeats every 0.2 s (and once more as the finger lifts);
+    // any other fires once, when the finger lifts. A touch that begins off the buttons is no press.
     [Fact]
     public void HoldingRepeatsOnlyContinueTouchButtons()
     {
         OpenBG();
         float z = B.BGtr.position.z;
         Host.Hold("m_11", 1f);
-        Assert.True(B.BGtr.position.z - z > 1f);
+        Assert.Equal(0.6f, B.BGtr.position.z - z, 3);
         Host.Hold("inverse_horizontal", 1f);
         Assert.Equal(-1f, B.BG_child_tr.localScale.x);
+        Host.Tap("m_1");
+        float x = B.BGtr.position.x;
+        Host.Drag(640, 400, 270, 430);
+        Assert.Equal(x, B.BGtr.position.x);
     }
 
     [Fact]

@@ -281,6 +281,7 @@ public class scrollview : MonoBehaviour
 				}
 
 
+				touched = false;
 				ray = scCamera.ScreenPointToRay (Input.GetTouch (0).position);
 				if (Physics.Raycast (ray, out hit, 10f)) {
 					if (hit.transform.tag == objTAG) {
@@ -314,7 +315,7 @@ public class scrollview : MonoBehaviour
 				isc.OnMoved ();
 				if(touchedstate == t_state.MOVABLE) {
 					deltaCheck = Input.GetTouch (0).deltaPosition;
-					if (Mathf.Abs (deltaCheck.x) > 1f) {
+					if (Mathf.Abs (Horizontal ? deltaCheck.x : deltaCheck.y) > 1f) {
 						// A drag cancels the pending tap.
 						touched = false;
 						if (Horizontal) {
@@ -371,6 +372,13 @@ public class scrollview : MonoBehaviour
 					switch(tslip_inx)
 					{
 					case t_state.ckeck_toslip_horizontal:
+						// A vertical list settles without a fling through slip_vertical's own checks.
+						if(!Horizontal)
+						{
+							sdistance = 0;
+							tslip_inx = t_state.slip_vertical;
+							break;
+						}
 						// The rest range for horizontal lists is Anti0 to 0.
 						if(parentTr.localPosition.x > 0)
 						{

@@ -470,4 +470,21 @@ public class AttackTests : GameTest
         Assert.Equal(new[] { 1 }, castle.ce.Select(d => d.inx));
         NoExceptions();
     }
+
+    // A touch on the troop list that begins past its last item and ends on an item, the one
+    // tapped before, selects nothing.
+    [Fact]
+    public void ATouchFromTheListsEmptyEndSelectsNoItem()
+    {
+        ArmyScreen();
+        Add("u1");
+        Add("u2");
+        TapSlot(0);
+        Add("u3");
+        Assert.Equal(2, G.inx_dbar);
+        Vector2 first = OnScreen(G.sv.scCamera, G.dbarmanager.dbarObjs[0].transform.position);
+        Host.Drag(1000, 65, first.x, first.y);
+        Assert.Equal(2, G.inx_dbar);
+        NoExceptions();
+    }
 }

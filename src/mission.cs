@@ -1015,6 +1015,8 @@ public class mission : MonoBehaviour
         else
         {
             ready_done++;
+
+            mb.SetCondition(lists[inx].condition);
         }
 
         //map_infomation
@@ -1026,6 +1028,7 @@ public class mission : MonoBehaviour
         else
         {
             ready_done++;
+            pack_preview(lists[inx].maps);
         }
 
 

@@ -353,4 +353,25 @@ public class OnlineTests : GameTest, IDisposable
         Assert.Equal(DISPLAYMODE.MISSION, g.displayMode);
         NoExceptions();
     }
+
+    // A challenge on a row whose map came for its preview lays that map, though another row was
+    // previewed after it.
+    [Fact]
+    public void AChallengeOnAPreviewedRowLaysItsOwnMap()
+    {
+        Share(Defences, Pack(8, 0, (10, 5, 5, 5)));
+        gm g = Boot();
+        OpenBoard("2 | Map 2 |");
+        foreach (string hall in new[] { "9", "8" })
+        {
+            Host.Click(hall);
+            Until(() => Shows("[Ground]"));
+            Host.Click("back ");
+            Host.Frame();
+        }
+        Host.Click("Challenge", 1);
+        Until(() => g.displayMode == DISPLAYMODE.CHALLENGE_OFFENSE);
+        Assert.Equal(("No.1", 9), (g.number_text.text, g.gd.MasterArray[0].lev));
+        NoExceptions();
+    }
 }

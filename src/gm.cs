@@ -9,7 +9,7 @@ public partial class gm : MonoBehaviour, iscrollview
     public void GenerateObj(Vector3 start_pos)
     {
         // The first deployment during the scouting countdown starts the battle clock at once.
-        if (this.running_state == 0)
+        if (this.running_state == 0 && gd.Exist_ForGeneration())
         {
             this.battlestartin();
         }

@@ -16,14 +16,16 @@ public class msg : MonoBehaviour {
 
 	// element 얻어옴.
 	msg1 GetElements() {
+		msg1 free = null;
 		for(int inx=0;inx<textlist.Count;inx++)
 		{
 			if(textlist[inx].usethis) {
 				textlist[inx].countPosition(); 
-			}else {
-				return textlist[inx];
+			}else if(free == null) {
+				free = textlist[inx];
 			}
 		}
+		if(free != null) return free;
 		GameObject tempobj;
 		msg1 tmsg;
 		tempobj = (GameObject) Instantiate ( Resources.Load("msg1",typeof(GameObject)) ) ;

@@ -133,7 +133,7 @@ public class mission_board : MonoBehaviour {
 				if(lev ==0)
 				{
 					board_objs[inx].setLevel (1);
-					board_objs[inx].SetBgColor (condition_State_Color.SELECTED_NORMAL_LEVEL);
+					board_objs[inx].SetBgColor (max[inx] == 1 ? condition_State_Color.SELECTED_MAX_LEVEL : condition_State_Color.SELECTED_NORMAL_LEVEL);
 				}else {
 					board_objs[inx].setLevel (lev+1);
 					if(max[inx] == board_objs[inx].current_Level)
@@ -152,7 +152,7 @@ public class mission_board : MonoBehaviour {
 				if(max[inx]==lev)
 				{
 					board_objs[inx].setLevel(lev-1);
-					board_objs[inx].SetBgColor (condition_State_Color.SELECTED_NORMAL_LEVEL);
+					board_objs[inx].SetBgColor (lev == 1 ? condition_State_Color.SELECTED_NOT_USEING : condition_State_Color.SELECTED_NORMAL_LEVEL);
 				}else {
 					board_objs[inx].setLevel(lev-1);
 					if(board_objs[inx].current_Level == 0) {

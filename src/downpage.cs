@@ -330,6 +330,7 @@ public class downpage : MonoBehaviour {
 		{
 			if(Input.GetTouch(0).phase == TouchPhase.Began)
 			{
+				touched = null;
 				ray = downpageCamera.ScreenPointToRay(Input.GetTouch(0).position);
 				if(Physics.Raycast(ray ,out hit, 50))
 				{

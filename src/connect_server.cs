@@ -19,8 +19,8 @@ public class connect_server : MonoBehaviour {
 		lock(lockObj)
 		{
 			UID++;
+			return UID;
 		}
-		return UID;
 	}
 	
 	public short getuid(byte number)

@@ -167,6 +167,27 @@ public class RoyalTests : GameTest
         }
     }
 
+    [Fact]
+    public void UnitIdsTakenFromTwoThreadsAtOnceAreAllDifferent()
+    {
+        // The room master's ids (connect_server.getuid), taken by two threads at the same time.
+        connect_server server = new UnityEngine.GameObject("master_server").AddComponent<connect_server>();
+        for (int round = 0; round < 10; round++)
+        {
+            server.init_master_servesr();
+            List<short>[] ids = { new List<short>(), new List<short>() };
+            Barrier together = new Barrier(2);
+            Thread[] threads = ids.Select(l => new Thread(() =>
+            {
+                together.SignalAndWait();
+                for (int i = 0; i < 15000; i++) { l.Add(server.getuid()); Thread.SpinWait(20); }
+            })).ToArray();
+            foreach (Thread t in threads) t.Start();
+            foreach (Thread t in threads) t.Join();
+            Assert.Equal(30000, ids[0].Concat(ids[1]).Distinct().Count());
+        }
+    }
+
     // Runs the in-process game, half a second at a time, until done (at most 5 s).
     static bool Until(Func<bool> done)
     {

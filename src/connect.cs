@@ -250,6 +250,8 @@ public class connect : MonoBehaviour {
         }
         catch (SocketException)
         {
+            m_Socket.Close();
+            connect_part();
             action_ani = 11;
             return;
         }
@@ -907,6 +909,8 @@ public class connect : MonoBehaviour {
 			case 10:
 				short archeruid = System.BitConverter.ToInt16(data,4);
 				archertower tower = (archertower)mainroyal.getOBJbyID(archeruid);
+				if(tower ==null)
+					return;
 				tower.royal_at_attack_ok();
 				break;
 			case 20:
@@ -944,6 +948,8 @@ public class connect : MonoBehaviour {
 				Vector3 position = new Vector3(System.BitConverter.ToSingle(data,8),0,System.BitConverter.ToSingle(data,12));
 				OBJs targetobj = mainroyal.getOBJbyID(target);
 				unit sky3 = (unit)mainroyal.getOBJbyID(uid3);
+				if(sky3 ==null)
+					return;
 				position.y = sky3.tr.position.y;
 				sky3.destination_node = position;
 				sky3.target = targetobj;
@@ -1012,6 +1018,8 @@ public class connect : MonoBehaviour {
 			case 9:
 				short uid9 = System.BitConverter.ToInt16(data,4);
 				witch target9 = (witch)mainroyal.getOBJbyID(uid9);
+				if(target9 ==null)
+					return;
 				position.x = System.BitConverter.ToSingle(data,6);
 				position.z = System.BitConverter.ToSingle(data,10);
 				target9.RPC_summon(position.x,position.z,data[14],System.BitConverter.ToInt16(data,15));
@@ -1024,6 +1032,8 @@ public class connect : MonoBehaviour {
 				sub_pk_simple_withuid((byte)byte_main_type.GAME,(byte)byte_type.ATTACK_ARCHERTOWER_START,uid10);
 				
 				archertower archertarget10 = (archertower)mainroyal.getOBJbyID(uid10);
+				if(archertarget10 ==null)
+					return;
 
 				short target10 = System.BitConverter.ToInt16(data,6);
 				unit target10unit = (unit)mainroyal.getOBJbyID(target10);

@@ -144,15 +144,15 @@ public class astar
     public astar_node Get_GenPosition(UnityEngine.Vector3 startPos)
     {
       
-        // The lists must be cleared first, because this search never calls extractNode, which is
-        // what normally clears them.
+        // The lists must be cleared first and on every return, because this search never calls
+        // extractNode, which is what normally clears them.
         releaseList();
 
         start_pos_x = (int)UnityEngine.Mathf.RoundToInt(startPos.x);
         start_pos_y = (int)UnityEngine.Mathf.RoundToInt(startPos.z);
 
         bool bikun = false;
-        if (ck_building[start_pos_x, start_pos_y] != null)
+        if (start_pos_x >= 0 && start_pos_y >= 0 && start_pos_x <= MAX_XY && start_pos_y <= MAX_XY && ck_building[start_pos_x, start_pos_y] != null)
         {
             bikun = true;
             UnityEngine.Debug.Log("1case");
@@ -177,12 +177,18 @@ public class astar
             if(bikun)
             {
                 if(ck_building[current_node.pos_x,current_node.pos_y]==null)
+                {
+                    releaseList();
                     return current_node;
+                }
             }
             else
             {
                 if (!Isblockup(current_node.pos_x, current_node.pos_y))
+                {
+                    releaseList();
                     return current_node;
+                }
             }
 
             
@@ -192,6 +198,7 @@ public class astar
             current_node.node_state = NODE_STATE.CLOSED;
         }
       
+        releaseList();
         return null;
     }
 
@@ -1198,6 +1205,7 @@ public class astar
 	{
         releaseList();
         releasePathnode();
+        cm.resetPM();
 
         astar_node current_node = null;
 
@@ -1223,21 +1231,23 @@ public class astar
             SetNode_ForFindingWall(current_node);
             current_node = FindNode();
 
+            // H reaches 0 only on the goal cell itself.
+            if (current_node.H == 0)
+                break;
+
             closedlist.Add(current_node);
             current_node.node_state = NODE_STATE.CLOSED;
-            // Marks each expanded cell in the scene with a "checked" object loaded from Resources.
-            UnityEngine.GameObject yy = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("checked", typeof(UnityEngine.GameObject)));
-            yy.transform.position = new UnityEngine.Vector3(current_node.pos_x, 1, current_node.pos_y);
+            // Marks each expanded cell in the scene with a "checked" object of cm, which the next
+            // call clears.
+            cm.GetObjectforPM(new UnityEngine.Vector3(current_node.pos_x, 1, current_node.pos_y), "" + current_node.F);
 
         }
 
         if (looplimited <= ut)
         {
-            UnityEngine.GameObject yy;
             for (int i = 0; i < openlist.Count; i++)
             {
-                yy = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("opennode", typeof(UnityEngine.GameObject)));
-                yy.transform.position = new UnityEngine.Vector3(openlist[i].pos_x, 1, openlist[i].pos_y);
+                cm.GetObjectforPM(new UnityEngine.Vector3(openlist[i].pos_x, 1, openlist[i].pos_y), "" + openlist[i].F);
             }
 
 

@@ -470,4 +470,14 @@ public class AttackTests : GameTest
         Assert.Equal(new[] { 1 }, castle.ce.Select(d => d.inx));
         NoExceptions();
     }
+
+    [Fact]
+    public void TheSkeletonSpellCastAtTheMapsEdgeSummonsItsSkeletons()
+    {
+        Attack((3, "u4", 1));
+        Deploy(GEN_INX.SUMMON_S, 45, 20);
+        Host.Wait(3f);
+        Assert.Contains(GD.offense_army, u => u is skeleton);
+        NoExceptions();
+    }
 }

@@ -75,10 +75,8 @@ public class pekka : earth {
                 mrenderer.material.mainTextureOffset = tempv2;
                 break;
             case 2: animation_time += Time.deltaTime; 
-                // These thresholds are fixed seconds while the hit fires at attackspeed; if
-                // attackspeed falls to 2.2 or below, frames 3 and 4 show for one tick each before
-                // the hit.
-                if (animation_time > 2f) {
+                // Frames 3 and 4 show 0.4 s and 0.2 s before the hit, which fires at attackspeed.
+                if (animation_time > attackspeed - 0.4f) {
                     tempv2.x = 0.25f;
                     mrenderer.material.mainTextureOffset = tempv2;
                     animation_inx = 3; 
@@ -86,7 +84,7 @@ public class pekka : earth {
                 break;
             case 3: 
                 animation_time += Time.deltaTime; 
-                if (animation_time > 2.2f) { 
+                if (animation_time > attackspeed - 0.2f) { 
                     tempv2.x = 0.5f;
                     mrenderer.material.mainTextureOffset = tempv2;
                     animation_inx = 4; 
@@ -133,7 +131,7 @@ public class pekka : earth {
                     return;
                 }
 
-                if (animation_time > 2f) {
+                if (animation_time > attackspeed - 0.4f) {
                     tempv2.x = 0.25f;
                     mrenderer.material.mainTextureOffset = tempv2;
                     animation_inx = 3; 
@@ -141,7 +139,7 @@ public class pekka : earth {
                 break;
             case 3: 
                 animation_time += Time.deltaTime; 
-                if (animation_time > 2.2f) { 
+                if (animation_time > attackspeed - 0.2f) { 
                     tempv2.x = 0.5f;
                     mrenderer.material.mainTextureOffset = tempv2;
                     animation_inx = 4; 

@@ -244,8 +244,8 @@ public class witch : earth {
 			if(animation_time>0.5f){
 				animation_inx = 4;
 				if(GM.displayMode !=DISPLAYMODE.REPLAY){
-					// Two tries at frame 3 and one at frame 4 with the one at frame 2 allow at
-					// most four skeletons per cast.
+					// Two tries at frame 3 and two at frame 4 with the one at frame 2 allow at
+					// most five skeletons per cast.
 					if(!summon_done)
 						summon_done = summon ();
 
@@ -262,6 +262,9 @@ public class witch : earth {
 			if(animation_time>0.75f){
 				animation_inx = 10;
 				if(GM.displayMode !=DISPLAYMODE.REPLAY){
+					if(!summon_done)
+						summon_done = summon ();
+
 					if(!summon_done)
 						summon_done = summon ();
 				}

@@ -437,6 +437,7 @@ public class sky : unit {
         {
             float mindistance;
             float temp_dis = 100;
+            target = null;
             for (int i = 0; i < enemies.Count; i++)
             {
                 if (enemies[i].alive == false) continue;
@@ -451,8 +452,6 @@ public class sky : unit {
 
                 }
             }
-            // target is not cleared first, so an earlier target can stay here and still cause a
-            // MOVE when no live enemy is in range.
             if (target != null)
             {
                 ChangeMode(UNIT_ACT_STATE.MOVE);
@@ -585,8 +584,8 @@ public class sky : unit {
                 break;
             case 2:
 
-                // A defender with any enemies present stops fleeing and goes back to hunting, even
-                // while still inside poison.
+                // A defender with a live enemy in detect_sky_defense's reach stops fleeing and goes
+                // back to hunting, even while still inside poison.
                 if (detect_poison())
                 {
                     ChangeMode(UNIT_ACT_STATE.DETECT);
@@ -605,9 +604,9 @@ public class sky : unit {
     }
     public virtual bool detect_poison()
     {
-        if (enemies.Count > 0)
+        for (int i = 0; i < enemies.Count; i++)
         {
-            return true;
+            if (enemies[i].alive && enemies[i].GetDistance(tr.position.x, tr.position.z) < 100) return true;
         }
         return false;
     }

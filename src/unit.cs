@@ -399,13 +399,13 @@ public class unit : OBJs
                         case REPLAYMODE.EVENT_SPELL_FREEZE_START:
                             // A freeze halts action playback through the same flag that marks the
                             // clips as finished; the freeze end event clears the flag so playback
-                            // resumes.
+                            // resumes, unless the clips ran out (current_replay_clip null).
                             ck_replay_active_end = true;
                             Freezing(true);
                             ON_event_attack_stop();
                             break;
                         case REPLAYMODE.EVENT_SPELL_FREEZE_END:
-                            ck_replay_active_end = false;
+                            ck_replay_active_end = current_replay_clip == null;
                             Freezing(false);
                             break;
                         case REPLAYMODE.EVENT_TRAP_SPRING:
@@ -623,8 +623,9 @@ public class unit : OBJs
         p1 = (GD.poison_power / 100f) * 6;
         p2 = (GD.poison_power / 100f) * 12;
         // Movement speed becomes a percentage of its current value, not an increase:
-        // poison_down_mv_speed 40 turns speed 5 into 2. relasePoison restores base_speed and
-        // base_attackspeed rather than undoing the percentage.
+        // poison_down_mv_speed 40 turns speed 5 into 2. relasePoison recomputes the speed from
+        // base_speed and the rage and haste still on (Get_mv_speed) and restores base_attackspeed
+        // rather than undoing the percentage.
         movementspeed = GD.poison_down_mv_speed * movementspeed / 100;
         attackspeed = GD.poison_down_at_speed * attackspeed / 100 + attackspeed;
         stime = 0;
@@ -639,7 +640,7 @@ public class unit : OBJs
         poison_duration_time = 0;
         poison_state = false;
         mrenderer.material.color = preColor;
-        movementspeed = base_speed;
+        Get_mv_speed();
         attackspeed = base_attackspeed;
         if (GM.displayMode == DISPLAYMODE.ATTACK)
         {

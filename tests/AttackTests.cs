@@ -470,4 +470,62 @@ public class AttackTests : GameTest
         Assert.Equal(new[] { 1 }, castle.ce.Select(d => d.inx));
         NoExceptions();
     }
+
+    // War base 1 laid from this pack, then the army screen.
+    static void ArmyScreen(byte[] pack)
+    {
+        Host.Boot(new string[0]);
+        LoadBase(pack);
+        Host.Tap("coc");
+        Host.Tap("view");
+        Assert.True(Host.Tap("offense"));
+    }
+
+    // A town hall alone: a P.E.K.K.A beside it swings every 1.8 s (its attack speed), and a level
+    // 3 witch raises five skeletons with her first summon.
+    [Fact]
+    public void APekkaSwingsAtItsAttackSpeedAndAWitchRaisesHerWholeWave()
+    {
+        ArmyScreen(Pack(0, new dbar_subjects[0], (0, 11, 18, 18)));
+        Add("u10");
+        Page(1);
+        Add("u7");
+        Assert.True(Host.Tap("challenge"));
+        building hall = (building)GD.MasterArray[0];
+        Deploy(GEN_INX.PEKKA, 15, 20);
+        List<float> hits = new List<float>();
+        float hp = hall.currentHP;
+        for (int f = 0; f < 400 && hits.Count < 4; f++, Host.Frame())
+            if (hall.currentHP < hp) { hp = hall.currentHP; hits.Add(Time.time); }
+        Assert.Equal(4, hits.Count);
+        for (int i = 1; i < hits.Count; i++) Assert.InRange(hits[i] - hits[i - 1], 1.75f, 1.9f);
+        Deploy(GEN_INX.WITCH, 6, 36);
+        Host.Wait(2.5f);
+        Assert.Equal(5, GD.offense_army.Count(u => u is skeleton));
+        NoExceptions();
+    }
+
+    // The castle's two minions, poisoned while the only attacker is a miner tunnelling (not
+    // alive), fly out of the cloud.
+    [Fact]
+    public void PoisonedDefendersFlyOutOfTheCloudWhileNoAttackerShows()
+    {
+        ArmyScreen(Pack(0, new[] { new dbar_subjects { inx = 12, Level = 1, Number = 2 } }, (0, 7, 40, 4), (90, 3, 6, 20)));
+        Add("u1");
+        Page(1);
+        Add("u2");
+        Page(3);
+        Add("u1");
+        Assert.True(Host.Tap("challenge"));
+        // A barbarian brings the minions out and falls to them.
+        Deploy(GEN_INX.BABARIAN, 3, 25);
+        for (int f = 0; f < 600 && (GD.defense_army.Count == 0 || GD.offense_army.Count > 0); f++) Host.Frame();
+        Assert.Equal(2, GD.defense_army.Count);
+        Deploy(GEN_INX.MINER, 30, 34);
+        Vector3 cloud = GD.defense_army[0].tr.position;
+        Deploy(GEN_INX.POISON_S, cloud.x, cloud.z);
+        Host.Wait(4f);
+        Assert.All(GD.defense_army, u => Assert.True(u.GetDistance(cloud) > 4.2f));
+        NoExceptions();
+    }
 }

@@ -257,4 +257,36 @@ public class ReplayTests : GameTest
         Assert.Equal("[android] admobshow()", Engine.AndroidCalls.Last());
         NoExceptions();
     }
+
+    // The castle's minions, frozen while they wait, thaw on the record and stand until the time is
+    // over; the replay plays their thaw after their last recorded action.
+    [Fact]
+    public void AFreezeEndingAfterTheLastRecordedActionPlaysAgain()
+    {
+        Host.Boot(new string[0]);
+        LoadBase(Pack(0, new[] { new dbar_subjects { inx = 12, Level = 1, Number = 2 } }, (0, 7, 40, 4), (90, 3, 6, 20)));
+        Host.Tap("coc");
+        Host.Tap("view");
+        Host.Tap("offense");
+        Host.Tap("u1");
+        Host.Tap("u1");
+        while (G.unit_screen_index != 2) Host.Tap("right");
+        Host.Tap("u5");
+        Assert.True(Host.Tap("challenge"));
+        // A barbarian brings the minions out and falls to them; the other stays on the bar.
+        Deploy(0, 1, 3, 25);
+        for (int f = 0; f < 600 && (GD.defense_army.Count == 0 || GD.offense_army.Count > 0); f++) Host.Frame();
+        Vector3 at = GD.defense_army[0].tr.position;
+        Deploy(1, 1, at.x, at.z);
+        Host.Wait(211f);
+        Assert.Equal("Time Over", G.playtime.text);
+        Assert.All(GD.defense_army, u => Assert.Contains(u.rgen.r_event, e => e.replaymode == REPLAYMODE.EVENT_SPELL_FREEZE_END));
+        Assert.True(Host.Tap("back"));
+        Assert.True(Host.Tap("yes"));
+        Host.Click("replay");
+        Host.Frame();
+        Watch(20);
+        Assert.Equal(2, GD.defense_army.Count(u => u.alive));
+        NoExceptions();
+    }
 }

@@ -745,7 +745,7 @@ public class unit : OBJs
         if (GM.displayMode == DISPLAYMODE.ATTACK)
         {
             if (rgen == null) { return; }
-            recording_events(REPLAYMODE.EVENT_SPELL_RAGE_END);
+            recording_events(REPLAYMODE.EVENT_ABILITY_KING_END);
         }
     }
     public void releaseHaste()

@@ -275,17 +275,20 @@ public class ReplayTests : GameTest
         TapSlot(1);
         Host.Wait(1f);
         Assert.Contains(GD.offense_army, u => u.master_Index == 0 && u.ironfist_ragestate);
-        Host.Wait(2f);
+        Host.Wait(12f);
+        Assert.DoesNotContain(GD.offense_army, u => u.ironfist_ragestate);
         Assert.True(Host.Tap("back"));
         Assert.True(Host.Tap("yes"));
         Host.Click("replay");
         bool doubled = false;
-        for (int f = 0; f < 90; f++)
+        for (int f = 0; f < 420; f++)
         {
             Host.Frame();
             doubled |= GD.offense_army.Any(u => u.master_Index == 0 && u.power == u.base_power * 2f);
         }
         Assert.True(doubled);
+        // The rage's end plays again too.
+        Assert.DoesNotContain(GD.offense_army, u => u.ironfist_ragestate);
         NoExceptions();
     }
 

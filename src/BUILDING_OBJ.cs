@@ -147,9 +147,9 @@ public class BUILDING_OBJ : OBJs
             if (edtime >= 0.4f)
             {
                 edtime = 0f;
-                // Guards against over-draining. Because of float rounding, the last quarter may be
-                // skipped if earthpower ends just below quater_earthpower.
-                if (earthpower >= quater_earthpower)
+                // Guards against over-draining. Half a quarter is the bar, so float rounding that
+                // leaves earthpower just below quater_earthpower still lets the last quarter land.
+                if (earthpower > quater_earthpower / 2)
                 {
                     earthpower -= quater_earthpower;
                     damage(quater_earthpower);
@@ -379,7 +379,8 @@ public class building : BUILDING_OBJ
             int count = rdef.r_event.Count;
             if (count > 0)
             {
-                if (rdef.r_event[count - 1].replaymode == REPLAYMODE.EVENT_DEFENSE_ATTACK)
+                if (rdef.r_event[count - 1].replaymode == REPLAYMODE.EVENT_DEFENSE_ATTACK
+                    || rdef.r_event[count - 1].replaymode == REPLAYMODE.EVENT_DEFENSE_ATTACK_KEEP)
                 {
                     record_event_attack_stop();
                 }
@@ -390,7 +391,7 @@ public class building : BUILDING_OBJ
     public override void On_Replay_Freezing(bool On)
     {
         // Repeated freeze-on events keep the first saved animation value instead of overwriting it
-        // with -1.
+        // with -1, and a freeze-off event with no freeze on leaves the value alone.
         if (On)//freeze
         {
             if (replay_action_ani != -1)
@@ -400,7 +401,7 @@ public class building : BUILDING_OBJ
                 
             }
         }
-        else
+        else if (replay_action_ani == -1)
         {
             replay_action_ani = pre_replay_action_ani;
             pre_replay_action_ani = -1;

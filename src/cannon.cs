@@ -146,8 +146,8 @@ public class cannon : node3_2 {
 		if ( twotwo ){
 			attack_speed = two_attack_speed;
 			attack_range = two_attack_range;
-			// The four burst bullets are created once and initialised with the power at that time,
-			// so a later level change in twotwo mode does not update their power.
+			// The four burst bullets are created once; a later level change in twotwo mode
+			// re-initialises them with the new power.
 			if ( twobullet == null ){
 				GameObject obj;
 				bullet_archer bow;
@@ -158,6 +158,8 @@ public class cannon : node3_2 {
 					twobullet.Add ( bow );
 					bow.init ( power ,bullet_mv_speed );
 				}
+			}else{
+				for ( int i = 0 ; i < 4 ; i++ ) twobullet[i].init ( power ,bullet_mv_speed );
 			}
 		}else{
 			attack_speed = normal_attack_speed;
@@ -172,7 +174,7 @@ public class cannon : node3_2 {
 		target = null;
 		for( int i = 0 ; i < offenseunit.Count ; i++ ){
 			if ( offenseunit[i].skyunit )continue;
-			// Dead units are skipped here, unlike in the other towers' target search.
+			// Dead units are skipped here, as in the other towers' target search.
 			if ( !offenseunit[i].alive )continue;
 			tempf = offenseunit[i].GetDistance ( tr.position );
 			if ( tempf <= attack_range && disck > tempf ){
@@ -209,6 +211,8 @@ public class cannon : node3_2 {
 					record_event_attack ( target.ID , false ) ;
 					if ( twotwo ){
 						two_count = 0;
+						// A burst cut short (frozen) left the barrel recoiled.
+						danimation.anchor2.localPosition = attack_ani_position;
 						danimation.dedicated_cannon_twomode ( target.tr.position );
 					}else{
 						danimation.SetFireDirection ( target.tr.position );
@@ -267,6 +271,8 @@ public class cannon : node3_2 {
 			}
 			break;
 		case 2:
+			// A burst cut short by the target's death or leaving range left the barrel recoiled.
+			if ( twotwo ) danimation.anchor2.localPosition = attack_ani_position;
 			GetTarget();
 			if ( target == null ){
 				action_ani = 0;

@@ -186,9 +186,8 @@ public class archertower : cannon
         {
             attack_speed = two_attack_speed;
             attack_range = two_attack_range;
-            // The four second-form bullets are built only once and keep the power of the level at
-            // which they were created. A later SetLev in this form does not re-init them, so an
-            // upgrade leaves them at the old power.
+            // The four second-form bullets are built only once. A later SetLev in this form
+            // re-inits them with the new power.
             if (twobullet == null)
             {
                 twobullet = new List<bullet_archer>();
@@ -202,6 +201,10 @@ public class archertower : cannon
                     twobullet.Add(obj_bullet);
                     obj_bullet.init(power, bullet_mv_speed);
                 }
+            }
+            else
+            {
+                for (int i = 0; i < 4; i++) twobullet[i].init(power, bullet_mv_speed);
             }
         }
         else
@@ -236,7 +239,8 @@ public class archertower : cannon
     }
     /// <summary>
     /// Picks the nearest unit whose distance is within attack_range. The start value 1000 acts as
-    /// "none found yet". Ties keep the earlier unit in the list. Dead units are not filtered here.
+    /// "none found yet". Ties keep the earlier unit in the list. Dead units (a cloaked queen stays
+    /// listed) are skipped.
     /// </summary>
     public override void GetTarget()
     {
@@ -244,6 +248,8 @@ public class archertower : cannon
         target = null;
         for (int i = 0; i < offenseunit.Count; i++)
         {
+            if (offenseunit[i].alive == false)
+                continue;
             tempf = offenseunit[i].GetDistance(tr.position);
             if (tempf <= attack_range && disck > tempf)
             {

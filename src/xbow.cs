@@ -147,9 +147,8 @@ public class xbow : cannon
                 SetHp(3100);power = 14.08f;
                 break;
         }
-        // Only the first bullet in the pool is re-initialised. Extra bullets that GetBullet
-        // already created keep the power they were made with.
-        bullet.init(power, bullet_mv_speed);
+        // Every bullet in the pool, the first and those GetBullet added, takes the new power.
+        for (int i = 0; i < bullets.Count; i++) bullets[i].init(power, bullet_mv_speed);
         action_ani = 0;
     }
     public override void GetTarget()
@@ -159,8 +158,7 @@ public class xbow : cannon
 
         for (int i = 0; i < offenseunit.Count; i++)
         {
-            // In ground-only mode, sky units are skipped. Dead units are always skipped, unlike in
-            // the archer tower.
+            // In ground-only mode, sky units are skipped. Dead units are always skipped.
             if (attack_mode_earth)
                 if (offenseunit[i].skyunit)
                 {

@@ -95,6 +95,8 @@ public class airdefense : cannon
         {
             if (offenseunit[i].skyunit == false)
                 continue;
+            if (offenseunit[i].alive == false)
+                continue;
             tempf = offenseunit[i].GetDistance(tr.position);
             if (tempf <= attack_range && disck > tempf)
             {

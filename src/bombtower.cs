@@ -90,6 +90,8 @@ public class bombtower : node3_2 {
 		for( int i = 0 ; i < offenseunit.Count ; i++ ){
 			// Air units are skipped, so a tower surrounded only by flyers stays idle.
 			if ( offenseunit[i].skyunit )continue;
+			// Dead units (a cloaked queen stays listed) are skipped.
+			if ( !offenseunit[i].alive )continue;
 			tempf = offenseunit[i].GetDistance ( tr.position );
 			if ( tempf <= attack_range && disck > tempf ){
 				disck = tempf;

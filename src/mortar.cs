@@ -114,6 +114,7 @@ public class mortar : node3_2 {
 		target = null;
 		for( int i = 0 ; i < offenseunit.Count ; i++ ){
 			if ( offenseunit[i].skyunit )continue;
+			if ( !offenseunit[i].alive )continue;
 			tempf = offenseunit[i].GetDistance ( tr.position );
 			// Targets nearer than 4 are ignored, so an attacker next to the mortar is safe from
 			// it.

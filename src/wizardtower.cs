@@ -105,6 +105,7 @@ public class wizardtower : node3_2 {
 		disck = 1000;
 		target = null;
 		for( int i = 0 ; i < offenseunit.Count ; i++ ){
+			if ( !offenseunit[i].alive )continue;
 			tempf = offenseunit[i].GetDistance ( tr.position );
 			if ( tempf <= attack_range && disck > tempf ){
 				disck = tempf;

@@ -91,7 +91,7 @@ public class arrowsc : MonoBehaviour {
 			// frame, case 100 clears fly first, so damage is applied once.
 			if (Vector3.Distance (tr.position, target_pos) < 0.1f) {
 				action_ani = 100;
-				target.damage (power);
+				if (target != null) target.damage (power);
 			} else {
 				cktime += Time.deltaTime;
 				// With arrow_time 2.5 the flight lasts 1 / 2.5 = 0.4 s.
@@ -108,6 +108,7 @@ public class arrowsc : MonoBehaviour {
 		target_pos = tpos;
 		start_pos = spos;
 		target = _target;
+		this.power = power;
 	}
 	public void Fireball(Vector3 spos, Vector3 tpos)
 	{
@@ -116,6 +117,8 @@ public class arrowsc : MonoBehaviour {
 		action_ani = 10;
 		target_pos = tpos;
 		start_pos = spos;
+		// A fireball carries no target: it only shows, and deals no damage on arrival.
+		target = null;
 		offsetv2.x = 0;
 		offsetv2.y = 0.75f;
 		renderer.material.mainTextureOffset = offsetv2;

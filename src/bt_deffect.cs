@@ -179,7 +179,7 @@ public class bt_deffect : MonoBehaviour {
 
 		case 5 :
 
-			Destroy(gameObject);
+			if(lasstime < Time.time) Destroy(gameObject);
 
 			break;
 

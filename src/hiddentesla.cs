@@ -57,8 +57,8 @@ public class hiddentesla :node2_1
     }
     public override void Freezing(bool On)
     {
-        // While still hidden (state 10), freezing has no effect and is not recorded.
-        if (action_ani == 10)
+        // While still hidden (state 10 or 11), freezing has no effect and is not recorded.
+        if (action_ani == 10 || action_ani == 11)
             return;
         if (GM.displayMode == DISPLAYMODE.ATTACK)
         {
@@ -68,7 +68,7 @@ public class hiddentesla :node2_1
         if (On)
         {
             // 10000 matches no case in nupdate, so the tesla is idle until it is unfrozen.
-            // Unfreezing restarts at 0 even if it was hidden before.
+            // Unfreezing restarts at 0; a hidden tesla is never frozen.
             action_ani = 10000;
         }
         else

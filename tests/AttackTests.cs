@@ -470,4 +470,104 @@ public class AttackTests : GameTest
         Assert.Equal(new[] { 1 }, castle.ce.Select(d => d.inx));
         NoExceptions();
     }
+
+    // Chooses the army (button, count on its page) and goes home.
+    static void Army(params (int page, string button, int times)[] army)
+    {
+        ArmyScreen(false);
+        foreach (var a in army)
+        {
+            Page(a.page);
+            Add(a.button, a.times);
+        }
+        Assert.True(Host.Tap("exit2"));
+    }
+
+    // Attacks the base laid from these objects (the town hall at level 11, no castle troops).
+    static void AttackBase(params (int index, int lev, int x, int y)[] objs)
+    {
+        LoadBase(Pack(0, new dbar_subjects[0], objs.Prepend((0, 11, 34, 34)).ToArray()));
+        Assert.True(Host.Tap("offense"));
+        Assert.True(Host.Tap("challenge"));
+    }
+
+    static IEnumerable<float> Hits(GEN_INX ginx) => G.rep.clip.list_unit_skill.Where(g => g.ginx == ginx)
+        .SelectMany(g => g.r_event).Where(e => e.replaymode == REPLAYMODE.EVENT_DAMAGE).Select(e => e.addtion_inform);
+
+    [Fact]
+    public void TowersLaidAgainAtAHigherLevelHitWithItsPowerAndTheBurstBarrelComesBack()
+    {
+        // The cannon and the archer tower in their second form and an xbow fight at level 1, then
+        // the base is laid again at higher levels.
+        Army((0, "u1", 30));
+        cannon c = (cannon)GD.MasterArray[10];
+        float recoil = 0f;
+        for (int round = 0; round < 2; round++)
+        {
+            AttackBase((10, round == 0 ? 101 : 110, 12, 18), (17, round == 0 ? 101 : 110, 12, 24), (76, round == 0 ? 1 : 5, 18, 12));
+            Drop(GEN_INX.BABARIAN, 30, 26);
+            for (int f = 0; f < 450; f++)
+            {
+                Host.Frame();
+                recoil = Math.Max(recoil, Vector3.Distance(c.danimation.anchor2.localPosition, c.attack_ani_position));
+            }
+            if (round == 0)
+            {
+                Assert.True(Host.Tap("back"));
+                Assert.True(Host.Tap("yes"));
+                Host.Click("Quit");
+            }
+        }
+        Assert.Equal(new[] { 14.08f, 32.5f, 52f }, Hits(GEN_INX.BABARIAN).Distinct().OrderBy(h => h));
+        // Bursts cut short (a barbarian fell or left the range) put the barrel back; no recoil
+        // piles on another.
+        Assert.InRange(recoil, 0.01f, 0.3f);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TowersPassOverTheCloakedQueen()
+    {
+        Army((0, "u1", 3), (4, "u2", 1));
+        AttackBase((35, 5, 12, 18), (17, 5, 15, 14));
+        Deploy(GEN_INX.ARCHERQUEEN, 16, 23.5f);
+        TapSlot(Slot(GEN_INX.ARCHERQUEEN));
+        for (int i = 0; i < 3; i++) Deploy(GEN_INX.BABARIAN, 11 + i, 25);
+        Host.Wait(3f);
+        // The towers aim at the barbarians: a few attack records, and the barbarians were hit.
+        foreach (building b in new[] { GD.MasterArray[35], GD.MasterArray[17] })
+            Assert.InRange(b.rdef.r_event.Count(e => e.replaymode == REPLAYMODE.EVENT_DEFENSE_ATTACK || e.replaymode == REPLAYMODE.EVENT_DEFENSE_ATTACK_KEEP), 1, 5);
+        Assert.NotEmpty(Hits(GEN_INX.BABARIAN));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AnEarthquakeDealsItsWholeShare()
+    {
+        Army((3, "u2", 1));
+        // The quake at level 4 on a level 1 cannon: 25% of 420 in four ticks.
+        AttackBase((10, 1, 12, 18));
+        building c = (building)GD.MasterArray[10];
+        Deploy(GEN_INX.EARTHQUAKE_S, 13.5f, 19.5f);
+        Host.Wait(4f);
+        Assert.Equal(105f, c.maxHP - c.currentHP, 1);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AFallenBombTowersBombStaysAWhileAfterItsBlast()
+    {
+        Army((0, "u1", 40));
+        AttackBase((35, 1, 12, 18));
+        Drop(GEN_INX.BABARIAN, 40, 23);
+        building bt = (building)GD.MasterArray[35];
+        for (int f = 0; f < 900 && bt.alive; f++) Host.Frame();
+        Assert.False(bt.alive);
+        // 1 s fuse, 0.5 s warning, the blast, 0.5 s circle, then 3 s before it goes.
+        Host.Wait(2.5f);
+        Assert.NotNull(GameObject.Find("effect/bombtower_deffect(Clone)"));
+        Host.Wait(3f);
+        Assert.Null(GameObject.Find("effect/bombtower_deffect(Clone)"));
+        NoExceptions();
+    }
 }

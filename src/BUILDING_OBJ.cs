@@ -551,6 +551,9 @@ public class building : BUILDING_OBJ
         }
         SetLev(info.lev);
         SetMM();
+        // Laid for a new battle: the quakes of an earlier one no longer count.
+        earthquake_count = 0;
+        earthpower = 0f;
     }
     public virtual void SetMM()
     {

@@ -85,6 +85,9 @@ public class wall : BUILDING_OBJ
             alive = false;
         }
         SetLev((int)info.lev);
+        // Laid for a new battle: the quakes of an earlier one no longer count.
+        earthquake_count = 0;
+        earthpower = 0f;
     }
 
     public override void SetLev(int _lev)

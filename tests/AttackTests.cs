@@ -542,15 +542,26 @@ public class AttackTests : GameTest
     }
 
     [Fact]
-    public void AnEarthquakeDealsItsWholeShare()
+    public void AnEarthquakeDealsItsWholeShareInEachBattle()
     {
-        Army((3, "u2", 1));
-        // The quake at level 4 on a level 1 cannon: 25% of 420 in four ticks.
-        AttackBase((10, 1, 12, 18));
+        Army((3, "u2", 4));
+        // A level 1 cannon and a wall; the quakes are at level 4 (25%).
+        AttackBase((10, 1, 12, 18), (GD.start_wall_index, 1, 24, 19));
         building c = (building)GD.MasterArray[10];
-        Deploy(GEN_INX.EARTHQUAKE_S, 13.5f, 19.5f);
-        Host.Wait(4f);
-        Assert.Equal(105f, c.maxHP - c.currentHP, 1);
+        wall w = (wall)GD.MasterArray[GD.start_wall_index];
+        for (int round = 0; round < 2; round++)
+        {
+            // Three quakes on the wall in the first battle, one in the next; one on the cannon.
+            for (int i = 0; i < 3 - 2 * round; i++) Deploy(GEN_INX.EARTHQUAKE_S, 24, 19);
+            Deploy(GEN_INX.EARTHQUAKE_S, 13.5f, 19.5f);
+            Host.Wait(4f);
+            Assert.Equal(105f, c.maxHP - c.currentHP, 1);
+            Assert.True(w.alive);
+            Assert.True(Host.Tap("back"));
+            Assert.True(Host.Tap("yes"));
+            Host.Click("retry");
+            Host.Frames(3);
+        }
         NoExceptions();
     }
 

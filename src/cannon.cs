@@ -305,6 +305,8 @@ public class cannon : node3_2 {
 		replay_action_ani = 1;
 		if ( twotwo ){
 			two_count = 0;
+			// A burst cut short (frozen) left the barrel recoiled.
+			danimation.anchor2.localPosition = attack_ani_position;
 		}
 		if ( !keep ){
 			lasttime = Time.time + attack_speed;

@@ -615,7 +615,7 @@ class spell_lightning : spell
                     if (dis <= 1f)
                         gd.list_building[i].damage(power);
                     else
-                        gd.list_building[i].damage(power * (dis - 1));
+                        gd.list_building[i].damage(power * (2 - dis));
                 }
             }
         }
@@ -629,7 +629,7 @@ class spell_lightning : spell
                 if (dis <= 1f)
                     gd.walls[i].damage(power);
                 else
-                    gd.walls[i].damage(power * (dis - 1));
+                    gd.walls[i].damage(power * (2 - dis));
             }
 
         }

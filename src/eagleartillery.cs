@@ -38,18 +38,16 @@ public class eagleartillery : node4_3
         gd = s_data.GD;
 
         // Three bullets are pooled so one volley of three shots never waits for a bullet to come
-        // back; each pass also creates a target mark, and only the last one created stays in the
-        // field.
+        // back; one target mark serves them all.
         for( int i = 0; i < 3; i++ )
         {
             instance = (GameObject)Object.Instantiate( Resources.Load("bullet_eg", typeof( GameObject )));
             bullets[i] = instance.GetComponent<bullet_eagle>();
             bullets[i].auiomng = audioMNG;
-
-            instance = (GameObject)Object.Instantiate( Resources.Load("targetmark_eagle", typeof( GameObject )));
-            targetmark = instance.transform;
-            targetmark.gameObject.SetActive(false);
         }
+        instance = (GameObject)Object.Instantiate( Resources.Load("targetmark_eagle", typeof( GameObject )));
+        targetmark = instance.transform;
+        targetmark.gameObject.SetActive(false);
     }
     public override void dcount()
     {
@@ -72,7 +70,8 @@ public class eagleartillery : node4_3
     }
     /// <summary>
     /// 10000 matches no state in nupdate, so the tower sits idle while frozen; thawing resumes at
-    /// state 1, the opening slide, not at the state it was frozen in.
+    /// state 1, the opening slide, not at the state it was frozen in, or at state 0 while too few
+    /// troops are deployed to open it.
     /// </summary>
     public override void Freezing(bool On)
     {
@@ -85,7 +84,7 @@ public class eagleartillery : node4_3
         {
             action_ani = 10000;
         }else{
-            action_ani = 1;
+            action_ani = gd.amount_troop_deployed >= 180 ? 1 : 0;
         }
     }
     /// <summary>

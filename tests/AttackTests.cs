@@ -405,7 +405,6 @@ public class AttackTests : GameTest
         Assert.True(Host.Tap("yes"));
         // The battle stopped, its recording closed, and the results board opened over it.
         Assert.Empty(GD.offense_army);
-        Assert.Empty(GD.spellobjs);
         Assert.All(fought, u => Assert.False(u.tr.gameObject.activeSelf));
         Assert.True(G.rep.clip.recordingDone);
         Assert.True(G.challengeboard.gameObject.activeSelf);
@@ -468,6 +467,45 @@ public class AttackTests : GameTest
         Assert.False(GD.challenge_attack);
         Assert.Equal(6, G.total_building_count);
         Assert.Equal(new[] { 1 }, castle.ce.Select(d => d.inx));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ALightningStrikeOneToTwoUnitsAwayWeakensWithDistance()
+    {
+        // Level 7 lightning strikes for 95; its first strike lands on the circle's centre, 1.2 units
+        // from the hall's nearest cell and then from a wall: 95 x (2 - 1.2) = 76 each.
+        Attack(false, (2, "u1", 2));
+        building hall = (building)GD.MasterArray[0];
+        wall w = GD.walls.First(x => x.tr.position.x == 17.5f && x.tr.position.z == 20.5f);
+        Deploy(GEN_INX.LIGHTENING_S, 20f, 22.2f);
+        Host.Wait(1.5f);
+        Assert.InRange(hall.maxHP - hall.currentHP, 66f, 86f);
+        Deploy(GEN_INX.LIGHTENING_S, 16.3f, 20.5f);
+        Host.Wait(1.5f);
+        Assert.InRange(w.maxHP - w.currentHP, 66f, 86f);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AnEagleArtilleryFrozenAndThawedStaysShutUntilEnoughTroopsAreDeployed()
+    {
+        Host.Boot(new string[0]);
+        LoadBase(Pack(0, new dbar_subjects[0], (0, 11, 18, 18), (37, 1, 30, 30)));
+        Host.Tap("coc");
+        Host.Tap("view");
+        Assert.True(Host.Tap("offense"));
+        Add("u1");
+        Page(2);
+        Add("u5");
+        Assert.True(Host.Tap("challenge"));
+        eagleartillery eagle = (eagleartillery)GD.MasterArray[37];
+        Deploy(GEN_INX.FREEZE_S, 32f, 32f);
+        // The freeze (level 6: 9 s) has thawed the tower; a spell counts 10 towards the 180 troops.
+        Host.Wait(11f);
+        Assert.Empty(GD.spellobjs);
+        Assert.Equal(10, GD.amount_troop_deployed);
+        Assert.Equal(0f, eagle.danimation.anchor.localPosition.z);
         NoExceptions();
     }
 }

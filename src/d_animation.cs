@@ -31,6 +31,7 @@ public class d_animation : MonoBehaviour
     public bool noncircle;
     
     public Color prColor;
+    private Color bodyColor, anchorColor;
     public bool iswall;
 	public bool istrap;
     private float earthquake_time;
@@ -55,8 +56,11 @@ public class d_animation : MonoBehaviour
         {
             tv2 = new Vector3(3, 0.25f, 0);
         }
-        // The ground's original colour is kept so SetColor(0) and unfreezing can restore it.
+        // The ground's original colour is kept so SetColor(0) can restore it, and the body's and
+        // anchor's so unfreezing can.
         prColor = this.grassrenderer.GetComponent<Renderer>().material.color;
+        if (buildingbody != null) bodyColor = buildingbody.GetComponent<Renderer>().material.color;
+        if (anchor != null) anchorColor = anchor.GetComponent<Renderer>().material.color;
     }
 
     /// <summary>
@@ -112,12 +116,12 @@ public class d_animation : MonoBehaviour
         {
             if (buildingbody != null)
             {
-                buildingbody.GetComponent<Renderer>().material.color = prColor;
+                buildingbody.GetComponent<Renderer>().material.color = bodyColor;
             }
 
             if (anchor != null)
             {
-                anchor.GetComponent<Renderer>().material.color = prColor;
+                anchor.GetComponent<Renderer>().material.color = anchorColor;
             }
         }
     }
@@ -263,7 +267,7 @@ public class d_animation : MonoBehaviour
 
             if (earthquake)
             {
-                tv2 = buildingbody.localPosition;
+                Vector3 tv2 = buildingbody.localPosition;
                 if (earthquake_time < Time.time)
                 {
                     relaseEarthQuake();
@@ -291,6 +295,7 @@ public class d_animation : MonoBehaviour
             {
                 linerenderer.enabled = false;
                 linerendererbg.enabled = false;
+                hp_usethis = false;
             }
         }
     }

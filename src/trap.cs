@@ -40,12 +40,11 @@ public class trap : BUILDING_OBJ {
         return temp;
     }
     /// <summary>
-    /// The half-cell offset is taken off and never added back, so the trap ends on whole
-    /// coordinates. DB_Out, by contrast, places it at cell centres.
+    /// Snaps the trap to the centre of its cell at trap height, as DB_Out places it.
     /// </summary>
     public override void SetPosition(Vector3 pos)
     {
-        tr.position = new Vector3(Mathf.RoundToInt(tr.position.x - 0.5f), 0, Mathf.RoundToInt(tr.position.z - 0.5f));
+        tr.position = new Vector3(Mathf.RoundToInt(tr.position.x - 0.5f) + 0.5f, 0.1f, Mathf.RoundToInt(tr.position.z - 0.5f) + 0.5f);
     }
     public override void SetInfo(Info_update info)
     {

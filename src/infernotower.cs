@@ -133,6 +133,7 @@ public class infernotower : node2_1
         lrf.tmtext.text = string.Empty;
         for (int i = 0; i < targets.Length; i++)
         {
+            if (targets[i] != null) OnInfe(i, false);
             targets_d_time[i] = 0f;
             targets[i] = null;
         }
@@ -390,6 +391,7 @@ public class infernotower : node2_1
 				case 1:
 					if (offenseunit.Count > 0)
                     {
+						targets[0] = null;
 						GetTarget();
 						if (targets[0] != null)
                         {

@@ -150,9 +150,9 @@ public class grandwardenalter : node3_2
                 }
                 break;
             case 1:
-                // A newly found target is hit at once if the cooldown has run out, before range
-                // and alive are checked again.
-                if( lasttime <= Time.time )
+                // A newly found target is hit at once if the cooldown has run out, while it is
+                // still alive and in range.
+                if( lasttime <= Time.time && target.alive && target.GetDistance(tr.position) <= attack_range )
                 {
                     attack();
                     lasttime = Time.time + attack_speed;

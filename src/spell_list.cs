@@ -1004,7 +1004,8 @@ class spell_freeze : spell
         return false;
     }
     /// <summary>
-    /// Unfreezes only the objects that no other freeze spell in the shared spell list has captured.
+    /// Unfreezes only the objects that no other freeze spell still in use in the shared spell list
+    /// has captured.
     /// </summary>
     void releaseFreezing()
     {
@@ -1018,7 +1019,8 @@ class spell_freeze : spell
                 // Checked before the cast, so the cast is only reached for freeze spells.
                 if (spells[j].ginx != GEN_INX.FREEZE_S)
                     continue;
-                if (spells[j] == this)
+                // A freeze that ended in this frame, before this one, holds nothing any more.
+                if (spells[j] == this || !spells[j].usethis)
                     continue;
                 if (sub_isexist((spell_freeze)spells[j], freezingObj[i]))
                 {

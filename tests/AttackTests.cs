@@ -727,14 +727,18 @@ public class AttackTests : GameTest
         Assert.True(Host.Tap("offense"));
         Add("u1");
         Page(2);
-        Add("u5");
+        Add("u5", 2);
         Assert.True(Host.Tap("challenge"));
         eagleartillery eagle = (eagleartillery)GD.MasterArray[37];
-        Deploy(GEN_INX.FREEZE_S, 32f, 32f);
-        // The freeze (level 6: 9 s) has thawed the tower; a spell counts 10 towards the 180 troops.
+        // Two freezes cast together (level 6: 9 s) end in one frame and have thawed the tower; a
+        // spell counts 10 towards the 180 troops.
+        TapSlot(Slot(GEN_INX.FREEZE_S));
+        Fingers(TouchPhase.Began, Map(32f, 32f), Map(31f, 31f));
+        Fingers(TouchPhase.Ended, Map(32f, 32f), Map(31f, 31f));
         Host.Wait(11f);
         Assert.Empty(GD.spellobjs);
-        Assert.Equal(10, GD.amount_troop_deployed);
+        Assert.Equal(20, GD.amount_troop_deployed);
+        Assert.NotEqual(Color.blue, eagle.danimation.anchor.GetComponent<Renderer>().material.color);
         Assert.Equal(0f, eagle.danimation.anchor.localPosition.z);
         NoExceptions();
     }

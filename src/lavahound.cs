@@ -873,7 +873,7 @@ public class healer:sky {
             int min_Index = -1;
             int temp_Index;
             for (int i = 0; i < this.myArmy.Count; i++) {
-				if (this.myArmy [i].skyunit || (!this.myArmy [i].alive && (this.myArmy [i].master_Index != 34 || !GD.ACRoyalCloak)))
+				if (this.myArmy [i].skyunit || dropped(this.myArmy [i]))
 					continue;
                 // The first pass only looks at allies within 20 units; if none scores, action_ani
                 // 2 searches the whole army.
@@ -898,7 +898,7 @@ public class healer:sky {
 			min_Index = -1;
             for (int i = 0; i < this.myArmy.Count; i++)
             {
-                if (this.myArmy[i].skyunit || (!this.myArmy[i].alive && (this.myArmy[i].master_Index != 34 || !GD.ACRoyalCloak)))
+                if (this.myArmy[i].skyunit || dropped(this.myArmy[i]))
                     continue;
 				temp_Index = this.GetHnumber(this.myArmy[i]);
 				if (min_Index < temp_Index)
@@ -933,7 +933,7 @@ public class healer:sky {
 			int temp_Index;
             for (int i = 0; i < this.myArmy.Count; i++)
             {
-                if (this.myArmy[i].skyunit || (!this.myArmy[i].alive && (this.myArmy[i].master_Index != 34 || !GD.ACRoyalCloak)))
+                if (this.myArmy[i].skyunit || dropped(this.myArmy[i]))
                     continue;
                 temp_Index = this.GetHnumber(this.myArmy[i]);
 				if (min_Index < temp_Index) {
@@ -973,7 +973,7 @@ public class healer:sky {
 		// Dead entries are skipped, as action_move drops them (a cloaked queen aside).
 		bool _50sixty = false;
 		for (int i = 0; i < this.myArmy.Count; i++) {
-			if (this.myArmy [i].skyunit || (!this.myArmy [i].alive && (this.myArmy [i].master_Index != 34 || !GD.ACRoyalCloak)))
+			if (this.myArmy [i].skyunit || dropped(this.myArmy [i]))
 				continue;
             if (this.myArmy [i].GetDistance(target.tr.position) <= 2.0f) {
 				if(!_50sixty && this.myArmy[i].hp < this.myArmy[i].maxhp)
@@ -993,6 +993,12 @@ public class healer:sky {
 	public override void action_attack()
     {
     }
+	/// <summary>
+	/// A dead ally that action_move and myattack_check drop: any but a cloaked queen.
+	/// </summary>
+	private bool dropped(unit u){
+		return !u.alive && (u.master_Index != 34 || !GD.ACRoyalCloak);
+	}
 	private void myattack_check(){
         if (!this.target.alive)
         {

@@ -53,12 +53,17 @@ public class AttackTests : GameTest
     static void Attack(bool defences, params (int page, string button, int times)[] army)
     {
         ArmyScreen(defences);
+        Choose(army);
+        Assert.True(Host.Tap("challenge"));
+    }
+
+    static void Choose((int page, string button, int times)[] army)
+    {
         foreach (var a in army)
         {
             Page(a.page);
             Add(a.button, a.times);
         }
-        Assert.True(Host.Tap("challenge"));
     }
 
     static Vector2 OnScreen(Camera cam, Vector3 p)
@@ -610,11 +615,7 @@ public class AttackTests : GameTest
     static void Army(params (int page, string button, int times)[] army)
     {
         ArmyScreen(false);
-        foreach (var a in army)
-        {
-            Page(a.page);
-            Add(a.button, a.times);
-        }
+        Choose(army);
         Assert.True(Host.Tap("exit2"));
     }
 
@@ -720,11 +721,7 @@ public class AttackTests : GameTest
     [Fact]
     public void AnEagleArtilleryFrozenAndThawedStaysShutUntilEnoughTroopsAreDeployed()
     {
-        Host.Boot(new string[0]);
-        LoadBase(Pack(0, new dbar_subjects[0], (0, 11, 18, 18), (37, 1, 30, 30)));
-        Host.Tap("coc");
-        Host.Tap("view");
-        Assert.True(Host.Tap("offense"));
+        ArmyScreen(Pack(0, new dbar_subjects[0], (0, 11, 18, 18), (37, 1, 30, 30)));
         Add("u1");
         Page(2);
         Add("u5", 2);

@@ -5,7 +5,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// J8 choosing an army (OFFENSE), J10 the battle (ATTACK).
+// Choosing an army (OFFENSE) and the battle (ATTACK).
 public class AttackTests : GameTest
 {
 

@@ -3,7 +3,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// J15 the background picture laid under a base while it is edited.
+// The background picture laid under a base while it is edited.
 public class BackgroundTests : GameTest
 {
     static bgimage B => Host.GM.bgimg;

@@ -3,8 +3,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// J4 browsing the war bases, J5 editing one, J6 the auto wall row, J7 the castle troops (and J9,
-// saving a base).
+// Browsing the war bases, editing one, the auto wall row, the castle troops and saving a base.
 public class DefenseTests : GameTest
 {
     const int Mortar = 1, Cannon = 3, Castle = 26, Wall = 35;

@@ -4,7 +4,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// J1 start and mode choice, J2 the home base, J3 quitting.
+// The start and the mode choice, the home base, quitting.
 public class HomeTests : GameTest
 {
     static void Home()

@@ -8,7 +8,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// Issue 7, shared maps online: the upload board (J13), the mission board and its preview (J14).
+// Shared maps online: the upload board, the mission board and its preview, the results board.
 // The map server stand-in runs in-process on a free port.
 public class OnlineTests : GameTest, IDisposable
 {

@@ -5,7 +5,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-// J11 recording a battle and playing it again (REPLAY).
+// Recording a battle and playing it again (REPLAY).
 public class ReplayTests : GameTest
 {
 

@@ -12,7 +12,7 @@ using System.Threading;
 using Player;
 using Xunit;
 
-// J16 the royal match: two copies of the game (two host processes) against the match server
+// The royal match: two copies of the game (two host processes) against the match server
 // stand-in, started in-process on port 19090 (the game's connect.kPort).
 public class RoyalTests : GameTest
 {

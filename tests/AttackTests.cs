@@ -8,7 +8,6 @@ using Xunit;
 // Choosing an army (OFFENSE) and the battle (ATTACK).
 public class AttackTests : GameTest
 {
-
     // War base 1 through the game's own load path: a town hall in a ring of walls, two cannons, an
     // archer tower, a mortar, and a clan castle holding two archers (or the ringed town hall alone).
     static void SaveBase(bool defences = true)

@@ -8,7 +8,6 @@ public class DefenseTests : GameTest
 {
     const int Mortar = 1, Cannon = 3, Castle = 26, Wall = 35;
 
-
     static BUILDING_OBJ Obj(int inx) => (BUILDING_OBJ)G.gd.MasterArray[inx];
 
     static void Defense()

@@ -56,7 +56,6 @@ public class OnlineTests : GameTest, IDisposable
     static byte[] Mines(int hall, int mines) =>
         Pack(hall, 0, Enumerable.Range(0, mines).Select(i => (93 + i, 3, 2 + i * 4, 5)).ToArray());
 
-
     // War bases, then "upload" (the war-base screen's own button).
     static void OpenUpload()
     {

@@ -8,7 +8,6 @@ using Xunit;
 // Recording a battle and playing it again (REPLAY).
 public class ReplayTests : GameTest
 {
-
     // A town hall, two cannons, an archer tower, a bomb, a skeleton trap (on the ground) and the
     // clan castle.
     static readonly byte[] Base = Pack(0x10, new[] { new dbar_subjects { inx = 1, Level = 5, Number = 2 } }, (0, 5, 20, 20), (10, 3, 14, 21), (11, 3, 27, 20), (17, 3, 21, 15),

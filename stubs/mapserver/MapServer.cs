@@ -1,7 +1,6 @@
 // The stand-in for the game's map server (s_data.host1): players share their bases, download
-// them to challenge, and post their best result with a replay clip. Written plainly from what
-// the client code sends and reads (mission.cs, confirm_challenge.cs, WWWHelper.cs); it is not a
-// copy of any real server.
+// them to challenge, and post their best result with a replay clip, through the requests that the
+// client code sends and reads (mission.cs, confirm_challenge.cs, WWWHelper.cs).
 //   dotnet run --project stubs/mapserver -- [--port 8480] [--data DIR]
 using System;
 using System.Globalization;

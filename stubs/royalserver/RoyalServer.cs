@@ -1,8 +1,7 @@
 // The stand-in for the game's match server (s_data.host1ip, port 19090), the server of the royal
 // mode: it answers a login, pairs two players who ask for a match, relays their GAME and SYN
 // packets to each other, judges the match when the room master reports its end and tells a player
-// when the other leaves. Written plainly from what the client (connect.cs) sends and expects; it is
-// not a copy of any real server.
+// when the other leaves, in the packets that the client (connect.cs) sends and expects.
 //   dotnet run --project stubs/royalserver -- [--port 19090]
 using System;
 using System.Collections.Generic;

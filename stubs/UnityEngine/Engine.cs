@@ -79,8 +79,7 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray())
                 if (go.inScene && go.transform.parent == null && !go.dontDestroyOnLoad) DestroyNow(go);
             Compact();
-            Action<int> builder = SceneBuilder;
-            BuildScene(() => builder(i));
+            BuildScene(() => SceneBuilder(i));
         }
 
         // Runs build with Awake deferred; then awakes, in creation order, what is active.

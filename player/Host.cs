@@ -118,8 +118,7 @@ namespace Player
         // Game time, in frames of 1/30 s.
         public static void Wait(float seconds)
         {
-            int n = Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-4));
-            Frames(n);
+            Frames(Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-4)));
         }
 
         static void Settle() => Frames(3);
@@ -497,8 +496,7 @@ namespace Player
                      System.Text.RegularExpressions.Regex.Matches(Engine.GuiText ?? "", @"\[([^\[\]]*)\]"))
                 drawn.Add(m.Groups[1].Value);
             if (drawn.Contains(typed)) return typed;
-            string match = drawn.FirstOrDefault(d => d.Trim() == typed.Trim());
-            return match ?? typed;
+            return drawn.FirstOrDefault(d => d.Trim() == typed.Trim()) ?? typed;
         }
 
         static bool Num(string s, out float v) =>

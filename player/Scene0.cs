@@ -21,7 +21,7 @@ namespace Player
             DefenseX = 5000f, OffenseX = 6000f, MissionX = 7000f, BoardX = 8000f, BackgroundX = 9000f,
             BarX = 10000f, CastleBarX = 11000f, MessageX = 12000f;
 
-        // The scroll-bar items (dbar_obj_units) and the gaps between them, in world units.
+        // The side of a scroll-bar item (dbar_obj_units), in world units.
         public const float BarItemSize = 1.6f;
 
         // gm's inspector fields, set by WireGm once gm exists (gm is made last, so that the other

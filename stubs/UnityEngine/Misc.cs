@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        // The prefab the host registered under that path (Engine.RegisterPrefab), if it is a t.
+        // The prefab the host registered under that path (Engine.RegisterPrefab), if it is of that type.
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null || !Engine.prefabs.TryGetValue(path, out GameObject prefab)) return null;

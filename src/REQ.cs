@@ -1,5 +1,5 @@
 /// <summary>
-/// Request ids of WWWHelper; the results board posts its clip with the literal 2.
+/// Request ids of WWWHelper.
 /// </summary>
 public enum REQ
 {

@@ -178,9 +178,8 @@ public class confirm_challenge : MonoBehaviour {
                     form.AddField("cname", cname);
                     form.AddField("percent", GM.percent);
                     form.AddField("nameindex", ms.lists[ms.current_using_list_index].nameindex);
-                    // Request id 2 is used here; OnHttpRequest handles the reply by matching
-                    // against REQ. The panel closes right away without waiting for the response.
-                    webhelper.post(2, s_data.host1+"ncoc_result.php", form);
+                    // The panel closes right away without waiting for the response.
+                    webhelper.post((int)REQ.CLIP_UP, s_data.host1+"ncoc_result.php", form);
                     On(false);
                 }
 

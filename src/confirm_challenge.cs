@@ -66,7 +66,7 @@ public class confirm_challenge : MonoBehaviour {
         switch ((REQ)(requestid))
         {
             case REQ.CLIP_UP: GM.MSG.SetMSG(www.text); break;
-            case REQ.CLIP_DOWN: byte[] s = www.bytes; GM.rep.Setpack(s); break;
+            case REQ.CLIP_DOWN: GM.rep.Setpack(www.bytes); break;
         }
     }
 

@@ -960,8 +960,7 @@ public class mission : MonoBehaviour
             {
                 // int.Parse throws on text that is not a number and on values outside the int
                 // range. Each case gets its own message.
-                int iii = int.Parse(nameinx);
-                webhelper.get((int)REQ.MAPLIST, s_data.host1 + "ncoc_maplist.php?&nameindex=" + iii +"&key="+s_data.key);
+                webhelper.get((int)REQ.MAPLIST, s_data.host1 + "ncoc_maplist.php?&nameindex=" + int.Parse(nameinx) +"&key="+s_data.key);
             }
             catch (FormatException)
             {

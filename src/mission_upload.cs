@@ -178,8 +178,7 @@ public class mission_upload : MonoBehaviour {
 	/// An upload reply clears the uploading flag and shows the server text as a popup.
 	/// </summary>
 	public void OnHttpRequest(int requestid, WWW www )  {
-		REQ reqid = (REQ) requestid;
-		switch(reqid)
+		switch((REQ) requestid)
 		{
 		case REQ.UPLOAD : {
 			s_data.GD.uploading=false;

@@ -73,7 +73,7 @@ public class mission_upload : MonoBehaviour {
 	{
 		int length=5;
 
-		int mode;
+		int offset;
 
 		int usingcount=0;
 
@@ -103,7 +103,7 @@ public class mission_upload : MonoBehaviour {
 		// unit count
 		bcon[4] = (byte)usingcount;
 
-		mode =5;
+		offset =5;
 
 		for(int i=0;i<re.Count;i++){ 
 			if(re[i].current_Level>0){
@@ -111,16 +111,16 @@ public class mission_upload : MonoBehaviour {
 				// as get_ginx_by_list_index.
 				if(i<=18)
 				{
-					bcon[mode]= (byte) i;
+					bcon[offset]= (byte) i;
 				}else {
-					bcon[mode]= (byte) (i+4);
+					bcon[offset]= (byte) (i+4);
 				}
-				mode+=1;
-				bcon[mode]= (byte) re[i].current_Level;
-				mode+=1;
+				offset+=1;
+				bcon[offset]= (byte) re[i].current_Level;
+				offset+=1;
 			}
 		}
-		Debug.Log("offset="+mode+"total="+length);
+		Debug.Log("offset="+offset+"total="+length);
 
 		// 리턴 ..
 		return bcon;

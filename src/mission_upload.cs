@@ -77,11 +77,11 @@ public class mission_upload : MonoBehaviour {
 
 		int usingcount=0;
 
-		List<condition_unit_ctls> re = mb.board_objs;
+		List<condition_unit_ctls> tiles = mb.board_objs;
 		
-		for(int i=0;i<re.Count;i++)
+		for(int i=0;i<tiles.Count;i++)
 		{
-			if(re[i].current_Level!=0)
+			if(tiles[i].current_Level!=0)
 			{
 				length+=2;
 				usingcount+=1;
@@ -105,8 +105,8 @@ public class mission_upload : MonoBehaviour {
 
 		offset =5;
 
-		for(int i=0;i<re.Count;i++){ 
-			if(re[i].current_Level>0){
+		for(int i=0;i<tiles.Count;i++){ 
+			if(tiles[i].current_Level>0){
 				// Board indexes above 18 are shifted by 4 to produce global indexes, the same rule
 				// as get_ginx_by_list_index.
 				if(i<=18)
@@ -116,7 +116,7 @@ public class mission_upload : MonoBehaviour {
 					bcon[offset]= (byte) (i+4);
 				}
 				offset+=1;
-				bcon[offset]= (byte) re[i].current_Level;
+				bcon[offset]= (byte) tiles[i].current_Level;
 				offset+=1;
 			}
 		}

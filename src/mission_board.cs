@@ -68,10 +68,9 @@ public class mission_board : MonoBehaviour {
 			board_objs[i].setLevel(0);
 		}
 		// 나머지 보드들에도 색깔 알아서 설정
-		int loop =  ucount;
 		int offset;
 		int mod;
-		for(int i=0;i<loop;i++)
+		for(int i=0;i<ucount;i++)
 		{
 			offset=(i*2)+5;
 			// The pack stores global indexes, so they are converted back to board positions. An

@@ -69,21 +69,21 @@ public class mission_board : MonoBehaviour {
 		}
 		// 나머지 보드들에도 색깔 알아서 설정
 		int offset;
-		int mod;
+		int inx;
 		for(int i=0;i<ucount;i++)
 		{
 			offset=(i*2)+5;
 			// The pack stores global indexes, so they are converted back to board positions. An
 			// index above 35 gives -1 and would throw here.
-			mod = get_list_indexbyGINX(conditions[offset]);
+			inx = get_list_indexbyGINX(conditions[offset]);
 
-			if(GM.unitmamager.unit_max_level[mod] <= conditions[offset+1])
+			if(GM.unitmamager.unit_max_level[inx] <= conditions[offset+1])
 			{
-				board_objs[mod].SetBgColor(condition_State_Color.MAX_LEVEL);
+				board_objs[inx].SetBgColor(condition_State_Color.MAX_LEVEL);
 			}else {
-				board_objs[mod].SetBgColor(condition_State_Color.NORMAL_LEVEL);
+				board_objs[inx].SetBgColor(condition_State_Color.NORMAL_LEVEL);
 			}
-			board_objs[mod].setLevel(conditions[offset+1]);
+			board_objs[inx].setLevel(conditions[offset+1]);
 		}
 	}
 

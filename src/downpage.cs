@@ -444,14 +444,14 @@ public class downpage : MonoBehaviour {
 		GM.sub_SetDefenseObj(ius, current_info);
 
 
-		int num = pack[j];
+		int unitcount = pack[j];
 		j++;
 		// With a count of 0, list_db_sub keeps the previous preview's troops and the unit board is
 		// not refreshed.
-		if(num>0)
+		if(unitcount>0)
 		{
 			list_db_sub.Clear();
-			for(int i = 0 ; i < num; i ++)
+			for(int i = 0 ; i < unitcount; i ++)
 			{
 				dbar_subjects ms = new dbar_subjects();
 				ms.SetDataFromDB(System.BitConverter.ToInt32(pack,j));

@@ -214,12 +214,12 @@ public class downpage : MonoBehaviour {
 
 		if(target.Lmaps.Count >0)
 		{
-			List<dp_element> test = target.Lmaps;
+			List<dp_element> maps = target.Lmaps;
 
 			// The "more" request continues after the last number shown; -1 is sent when the list
 			// is empty.
-			lastnum = test[test.Count-1].pack_nameinx;
-			for(int i = 0; i < test.Count; i ++)
+			lastnum = maps[maps.Count-1].pack_nameinx;
+			for(int i = 0; i < maps.Count; i ++)
 			{
 				GUILayout.BeginHorizontal();
 				GUILayout.FlexibleSpace();
@@ -228,7 +228,7 @@ public class downpage : MonoBehaviour {
 				GUILayout.EndHorizontal();
 
 				GUILayout.BeginHorizontal();
-				GUILayout.Label("No."+test[i].pack_nameinx);
+				GUILayout.Label("No."+maps[i].pack_nameinx);
 				GUILayout.FlexibleSpace();
 				GUILayout.EndHorizontal();
 
@@ -240,10 +240,10 @@ public class downpage : MonoBehaviour {
 
 				// drow(dp) runs on every OnGUI pass for the selected row; drow_done limits the
 				// preview to once per selection and is cleared when another row is picked.
-				if(selectednumber == test[i].pack_nameinx)
+				if(selectednumber == maps[i].pack_nameinx)
 				{
 					GUILayout.Label("selected");
-					drow (test[i]);
+					drow (maps[i]);
 				}					
 				else
 				{
@@ -251,7 +251,7 @@ public class downpage : MonoBehaviour {
 					if(GUILayout.Button (">", GUILayout.Width(Screen.width*0.1f)))
 					{
 						GM.audioMNG.Set_sound(SOUNDINX.CLICK);
-						selectednumber = test[i].pack_nameinx;
+						selectednumber = maps[i].pack_nameinx;
 						drow_done = false;
 					}
 				}

@@ -96,19 +96,19 @@ public class dbarDisplayManager
 
 		int i;
 
-		System.Collections.Generic.List<GameObject> t;
-		System.Collections.Generic.List<dbar_display_objs> p;
+		System.Collections.Generic.List<GameObject> shown;
+		System.Collections.Generic.List<dbar_display_objs> pool;
 		if (castle)
 		{
 			DOBJ_CASTLE.Clear();
-			t = DOBJ_CASTLE;
-			p = dbarObjs_castle;			
+			shown = DOBJ_CASTLE;
+			pool = dbarObjs_castle;			
 		}
 		else
 		{
 			DOBJ.Clear();
-			t = DOBJ;
-			p = dbarObjs;
+			shown = DOBJ;
+			pool = dbarObjs;
 		}
 		
 
@@ -132,14 +132,14 @@ public class dbarDisplayManager
 			
 			d.IMG_center.material.mainTextureOffset = GetIconoffset_units(list[i].inx);
 			
-			t.Add(d.gameObject);
+			shown.Add(d.gameObject);
 		}
 		
 		
 		// Hides pooled icons beyond the list length; they stay in the pool for later reuse.
-		for(;i<p.Count;++i)
+		for(;i<pool.Count;++i)
 		{
-			p[i].gameObject.SetActive(false);
+			pool[i].gameObject.SetActive(false);
 		}
 	}
 	

@@ -170,10 +170,10 @@ public class confirm_challenge : MonoBehaviour {
                 else
                 {
                     WWWForm form = new WWWForm();
-                    byte[] bb = GM.rep.clip.getPack();
+                    byte[] clippack = GM.rep.clip.getPack();
                     
                     form.AddField("key", s_data.key);
-                    form.AddBinaryData("fileUpload", bb);
+                    form.AddBinaryData("fileUpload", clippack);
                     form.AddField("action", "Upload clip");
                     form.AddField("cname", cname);
                     form.AddField("percent", GM.percent);

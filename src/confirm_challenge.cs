@@ -66,7 +66,7 @@ public class confirm_challenge : MonoBehaviour {
         switch ((REQ)(requestid))
         {
             case REQ.CLIP_UP: GM.MSG.SetMSG(www.text); break;
-            case REQ.CLIP_DOWN: byte[] s = www.bytes; GM.rep.Setpack(s); break;
+            case REQ.CLIP_DOWN: GM.rep.Setpack(www.bytes); break;
         }
     }
 
@@ -170,17 +170,16 @@ public class confirm_challenge : MonoBehaviour {
                 else
                 {
                     WWWForm form = new WWWForm();
-                    byte[] bb = GM.rep.clip.getPack();
+                    byte[] clippack = GM.rep.clip.getPack();
                     
                     form.AddField("key", s_data.key);
-                    form.AddBinaryData("fileUpload", bb);
+                    form.AddBinaryData("fileUpload", clippack);
                     form.AddField("action", "Upload clip");
                     form.AddField("cname", cname);
                     form.AddField("percent", GM.percent);
                     form.AddField("nameindex", ms.lists[ms.current_using_list_index].nameindex);
-                    // Request id 2 is used here; OnHttpRequest handles the reply by matching
-                    // against REQ. The panel closes right away without waiting for the response.
-                    webhelper.post(2, s_data.host1+"ncoc_result.php", form);
+                    // The panel closes right away without waiting for the response.
+                    webhelper.post((int)REQ.CLIP_UP, s_data.host1+"ncoc_result.php", form);
                     On(false);
                 }
 

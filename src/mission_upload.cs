@@ -73,15 +73,15 @@ public class mission_upload : MonoBehaviour {
 	{
 		int length=5;
 
-		int mode;
+		int offset;
 
 		int usingcount=0;
 
-		List<condition_unit_ctls> re = mb.board_objs;
+		List<condition_unit_ctls> tiles = mb.board_objs;
 		
-		for(int i=0;i<re.Count;i++)
+		for(int i=0;i<tiles.Count;i++)
 		{
-			if(re[i].current_Level!=0)
+			if(tiles[i].current_Level!=0)
 			{
 				length+=2;
 				usingcount+=1;
@@ -103,24 +103,24 @@ public class mission_upload : MonoBehaviour {
 		// unit count
 		bcon[4] = (byte)usingcount;
 
-		mode =5;
+		offset =5;
 
-		for(int i=0;i<re.Count;i++){ 
-			if(re[i].current_Level>0){
+		for(int i=0;i<tiles.Count;i++){ 
+			if(tiles[i].current_Level>0){
 				// Board indexes above 18 are shifted by 4 to produce global indexes, the same rule
 				// as get_ginx_by_list_index.
 				if(i<=18)
 				{
-					bcon[mode]= (byte) i;
+					bcon[offset]= (byte) i;
 				}else {
-					bcon[mode]= (byte) (i+4);
+					bcon[offset]= (byte) (i+4);
 				}
-				mode+=1;
-				bcon[mode]= (byte) re[i].current_Level;
-				mode+=1;
+				offset+=1;
+				bcon[offset]= (byte) tiles[i].current_Level;
+				offset+=1;
 			}
 		}
-		Debug.Log("offset="+mode+"total="+length);
+		Debug.Log("offset="+offset+"total="+length);
 
 		// 리턴 ..
 		return bcon;
@@ -178,8 +178,7 @@ public class mission_upload : MonoBehaviour {
 	/// An upload reply clears the uploading flag and shows the server text as a popup.
 	/// </summary>
 	public void OnHttpRequest(int requestid, WWW www )  {
-		REQ reqid = (REQ) requestid;
-		switch(reqid)
+		switch((REQ) requestid)
 		{
 		case REQ.UPLOAD : {
 			s_data.GD.uploading=false;

@@ -43,21 +43,21 @@ public class clancastle : node3_2
     /// </summary>
     public void SetUnits()
     {
-        List<dbar_subjects> array;
+        List<dbar_subjects> units;
         if( gd.challenge_attack == true )
         {
-            array = gd.challengemode_clancastle_unit;
+            units = gd.challengemode_clancastle_unit;
         }else{
-            array = gd.maps_clancastle_unit[gd.current_map_namenumber];
+            units = gd.maps_clancastle_unit[gd.current_map_namenumber];
         }
-        if( array.Count > 0 )
+        if( units.Count > 0 )
         {
             exist = true;
 
-            ce = new dbar_subjects[array.Count];
+            ce = new dbar_subjects[units.Count];
             for( int i = 0; i < ce.Length; i++)
             {
-                ce[i] = array[i];
+                ce[i] = units[i];
             }
         }else{
             exist = false;

@@ -54,22 +54,22 @@ public class infernotower : node2_1
 	}
 
     /// <summary>
-    /// Start events use codes 40..44 and stop events 45..49, so num must be 0..4 or it runs into
+    /// Start events use codes 40..44 and stop events 45..49, so slot must be 0..4 or it runs into
     /// the next code range. Only the start event carries the target ID.
     /// </summary>
-    public void recording_attack_inferno(int num, ushort id, bool start)
+    public void recording_attack_inferno(int slot, ushort id, bool start)
     {
         var r = GM.rep.get_eve_element();
         r.occur = GM.getGentime_record();
 
         if (start)
         {
-            r.replaymode = (REPLAYMODE)(40 + num);
+            r.replaymode = (REPLAYMODE)(40 + slot);
             r.addtion_inform = id;
         }
         else
         {
-            r.replaymode = (REPLAYMODE)(45 + num);
+            r.replaymode = (REPLAYMODE)(45 + slot);
         }
         rdef.r_event.Add(r);
     }

@@ -226,17 +226,17 @@ public class BUILDING_OBJ : OBJs
                         // A target that cannot be resolved skips the inferno start. The other
                         // unit-targeted cases pass null through.
                         if (u_compare2 == null) break;
-                        // Turns the enum value into a slot index by subtracting 40. This assumes
-                        // the five START values sit consecutively from 40. The STOP cases below
-                        // assume they sit from 45 in the same way.
-                        On_Replay_inferno_attack_trigger(u_compare2, (int)replay_event[replay_event_Count].replaymode - 40);
+                        // Turns the enum value into a slot index by subtracting the first START
+                        // value. This assumes the five START values sit consecutively. The STOP
+                        // cases below assume the same of the STOP values.
+                        On_Replay_inferno_attack_trigger(u_compare2, replay_event[replay_event_Count].replaymode - REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_START_1);
                         break;
                     case REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_STOP_1:
                     case REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_STOP_2:
                     case REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_STOP_3:
                     case REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_STOP_4:
                     case REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_STOP_5:
-                        On_Replay_inferno_attack_stop((int)replay_event[replay_event_Count].replaymode - 45);
+                        On_Replay_inferno_attack_stop(replay_event[replay_event_Count].replaymode - REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_STOP_1);
                         break;
                     case REPLAYMODE.EVENT_EAGLE_OPEN:
                         On_Replay_eagle_open(false);

@@ -64,12 +64,12 @@ public class infernotower : node2_1
 
         if (start)
         {
-            r.replaymode = (REPLAYMODE)(40 + slot);
+            r.replaymode = REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_START_1 + slot;
             r.addtion_inform = id;
         }
         else
         {
-            r.replaymode = (REPLAYMODE)(45 + slot);
+            r.replaymode = REPLAYMODE.EVENT_INFERNOTOWER_ATTACK_STOP_1 + slot;
         }
         rdef.r_event.Add(r);
     }

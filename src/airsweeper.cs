@@ -50,7 +50,7 @@ public class airsweeper : node2_1
     {
 
         master_Index = info.index;
-        DB_Out((int)(info.x), (int)(info.y));
+        DB_Out(info.x, info.y);
 
         useInMap = info.onInMap;
 
@@ -62,7 +62,7 @@ public class airsweeper : node2_1
         {
             alive = false;
         }
-        SetLev((int)(info.lev));
+        SetLev(info.lev);
         SetMM();
         // sweeper_direction is not read from info. It reapplies whatever the field already holds.
         SetAngle(sweeper_direction);

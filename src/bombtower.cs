@@ -29,7 +29,7 @@ public class bombtower : node3_2 {
 		buildinginit ( "bombtower" );
 		detect_mode = DETECT_MODE.DEFENSE;
 		GameObject obj = ( GameObject )( Object.Instantiate ( Resources.Load("bullet_bomb" , typeof ( GameObject )) ) );
-		bullet = (bullet_wizard)obj.GetComponent<bullet_wizard>();
+		bullet = obj.GetComponent<bullet_wizard>();
 		bullet_mv_speed = 10f;
 		offenseunit = s_data.GD.offense_army;
 		aniRenderer = danimation.anchor.GetComponent<Renderer>() ;

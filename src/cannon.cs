@@ -65,7 +65,7 @@ public class cannon : node3_2 {
 		buildinginit ( "cannon" );
 		detect_mode = DETECT_MODE.DEFENSE;
 		GameObject obj = ( GameObject )( Object.Instantiate ( Resources.Load("bullet_cannon" , typeof ( GameObject )) ) );
-		bullet = (bullet_archer)obj.GetComponent<bullet_archer>();
+		bullet = obj.GetComponent<bullet_archer>();
 		bullet_mv_speed = 11.3f;
 		offenseunit = s_data.GD.offense_army;
 		attack_ani_position = danimation.anchor.localPosition;
@@ -154,7 +154,7 @@ public class cannon : node3_2 {
 				twobullet = new List <bullet_archer>();
 				for ( int i = 0 ; i < 4 ; i++ ){
 					obj = ( GameObject )( Object.Instantiate ( Resources.Load("bullet_cannon" , typeof ( GameObject )) ) );
-					bow = (bullet_archer)obj.GetComponent<bullet_archer>();
+					bow = obj.GetComponent<bullet_archer>();
 					twobullet.Add ( bow );
 					bow.init ( power ,bullet_mv_speed );
 				}

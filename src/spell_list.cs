@@ -706,7 +706,7 @@ class spell_jump : spell
     public override float replay_get_endtime()
     {
         // pulsetime stays at 0 until init receives a level from 1 to 3.
-        return (float)pulsetime;
+        return pulsetime;
     }
     public override void replayOnSpell(Vector3 pos)
     {

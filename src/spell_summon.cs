@@ -94,7 +94,7 @@ class spell_summon : spell {
 	private void summon()
 	{
 		Debug.Log("summon");
-		tv3=mystar.Get_Summon_Position(Mathf.RoundToInt((float)genPoint.pos_x),Mathf.RoundToInt((float)genPoint.pos_y));
+		tv3=mystar.Get_Summon_Position(Mathf.RoundToInt(genPoint.pos_x),Mathf.RoundToInt(genPoint.pos_y));
 
 		tv3.z=tv3.y;
 

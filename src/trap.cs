@@ -51,7 +51,7 @@ public class trap : BUILDING_OBJ {
         master_Index = info.index;
             
         // Subclasses must implement SetLev. It runs last, after position and alive state are set.
-        DB_Out((int)info.x,(int) info.y);
+        DB_Out(info.x,info.y);
         useInMap = info.onInMap;
             
         if (useInMap > 0)

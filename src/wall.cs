@@ -84,7 +84,7 @@ public class wall : BUILDING_OBJ
         {
             alive = false;
         }
-        SetLev((int)info.lev);
+        SetLev(info.lev);
         // Laid for a new battle: the quakes of an earlier one no longer count.
         earthquake_count = 0;
         earthpower = 0f;

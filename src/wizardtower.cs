@@ -27,7 +27,7 @@ public class wizardtower : node3_2 {
 		buildinginit ( "wizardtower" );
 		detect_mode = DETECT_MODE.DEFENSE;
 		GameObject obj = ( GameObject )( Object.Instantiate ( Resources.Load("bullet_wizard" , typeof ( GameObject )) ) );
-		bullet = (bullet_wizard)obj.GetComponent<bullet_wizard>();
+		bullet = obj.GetComponent<bullet_wizard>();
 		bullet_mv_speed = 10f;
 		offenseunit = s_data.GD.offense_army;
 		aniRenderer = danimation.anchor.GetComponent<Renderer>() ;

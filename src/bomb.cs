@@ -65,7 +65,7 @@ public class bomb : trap{
                 {
                     if (!offenseunits[i].alive) continue;
                     if (offenseunits[i].skyunit) continue;
-                    if (offenseunits[i].master_Index == 21) continue;
+                    if (offenseunits[i].master_Index == (int)GEN_INX.SKELETON) continue;
                     if(offenseunits[i].GetDistance(tr.position)<=triggerradius)
                     {
                         action_ani = 3;

@@ -105,8 +105,8 @@ public class giantbomb : trap
                 {
                     if (!offenseunits[i].alive) continue;
                     if (offenseunits[i].skyunit) continue;
-                    // Units with master_Index 21 never set the mine off.
-                    if (offenseunits[i].master_Index == 21) continue;
+                    // Skeletons never set the mine off.
+                    if (offenseunits[i].master_Index == (int)GEN_INX.SKELETON) continue;
                     if(offenseunits[i].GetDistance(tr.position)<=triggerradius)
                     {
                         action_ani = 3;

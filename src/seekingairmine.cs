@@ -1,7 +1,7 @@
 using UnityEngine;
 /// <summary>
-/// Homing air mine that triggers only for air units whose master_Index is 5, 7, 8, 10 or 17, and
-/// hits just its one target.
+/// Homing air mine that triggers only for balloons, healers, dragons, baby dragons and lava hounds,
+/// and hits just its one target.
 /// </summary>
 public class seekingairmine:trap
 {
@@ -61,7 +61,7 @@ public class seekingairmine:trap
                 {
                     if (!offenseunits[i].alive) continue;
                     if (!offenseunits[i].skyunit) continue;
-                    if (offenseunits[i].master_Index != 10 && offenseunits[i].master_Index != 8 && offenseunits[i].master_Index != 5 && offenseunits[i].master_Index != 17 && offenseunits[i].master_Index != 7) continue;
+                    if (offenseunits[i].master_Index != (int)GEN_INX.BABYDRAGON && offenseunits[i].master_Index != (int)GEN_INX.DRAGON && offenseunits[i].master_Index != (int)GEN_INX.BALLON && offenseunits[i].master_Index != (int)GEN_INX.LAVAHOUND && offenseunits[i].master_Index != (int)GEN_INX.HEALER) continue;
                     if (offenseunits[i].GetDistance(tr.position) <= triggerradius)
                     {
                         action_ani = 3;

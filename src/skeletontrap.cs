@@ -76,8 +76,8 @@ public class skeletontrap:trap
                 for (int i = 0; i < offenseunits.Count; i++)
                 {
                     if (!offenseunits[i].alive) continue;
-                    // Units with master_Index 21 never trigger this trap.
-                    if (offenseunits[i].master_Index == 21) continue;
+                    // Skeletons never trigger this trap.
+                    if (offenseunits[i].master_Index == (int)GEN_INX.SKELETON) continue;
                     if(earthMode)
                     {
                         if (offenseunits[i].skyunit) continue;

@@ -509,8 +509,8 @@ public class bullet_eagle : MonoBehaviour {
 
 
 
-							// Units with master_Index 15 or 19 take three times the damage.
-							if(offenseunit[a].master_Index == 15 || offenseunit[a].master_Index == 19) offenseunit[a].damage(inside_power * 3);
+							// Golems and golemites take three times the damage.
+							if(offenseunit[a].master_Index == (int)GEN_INX.GOLEM || offenseunit[a].master_Index == (int)GEN_INX.GOLEMITE) offenseunit[a].damage(inside_power * 3);
 
 
 
@@ -522,7 +522,7 @@ public class bullet_eagle : MonoBehaviour {
 
 						else if(dis <= splash_range_outside) {
 
-							if(offenseunit[a].master_Index == 15 || offenseunit[a].master_Index == 19) offenseunit[a].damage(outside_power * 3);
+							if(offenseunit[a].master_Index == (int)GEN_INX.GOLEM || offenseunit[a].master_Index == (int)GEN_INX.GOLEMITE) offenseunit[a].damage(outside_power * 3);
 
 							else offenseunit[a].damage(outside_power);
 

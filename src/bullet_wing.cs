@@ -267,7 +267,7 @@ public class bullet_wing : MonoBehaviour {
 
 
 
-				// Only live flying units that are not already being swept; master_Index 35 uses
+				// Only live flying units that are not already being swept; the grand warden uses
 				// the grandwarden type, all others the sky type.
 				if(!offenseunits[a].skyunit) continue;
 
@@ -277,7 +277,7 @@ public class bullet_wing : MonoBehaviour {
 
 
 
-				if(offenseunits[a].master_Index == 35) {
+				if(offenseunits[a].master_Index == (int)GEN_INX.GRANDWARDEN) {
 
 
 
@@ -407,7 +407,7 @@ public class bullet_wing : MonoBehaviour {
 
 
 
-						if(offenseunits[a].master_Index == 35) {
+						if(offenseunits[a].master_Index == (int)GEN_INX.GRANDWARDEN) {
 
 
 

@@ -156,8 +156,8 @@ public class clancastle : node3_2
             {
                 // With onlysky set, only these unit indices may spawn, so that sky-only waves
                 // release units that can reach air attackers.
-                if( ce[i].inx != 1 && ce[i].inx != 8 && ce[i].inx != 16
-                && ce[i].inx != 6 && ce[i].inx != 12 && ce[i].inx != 10)
+                if( ce[i].inx != (int)GEN_INX.ARCHER && ce[i].inx != (int)GEN_INX.DRAGON && ce[i].inx != (int)GEN_INX.WITCH
+                && ce[i].inx != (int)GEN_INX.WIZARD && ce[i].inx != (int)GEN_INX.MINION && ce[i].inx != (int)GEN_INX.BABYDRAGON)
                 {
                     continue;
                 }

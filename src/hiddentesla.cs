@@ -37,14 +37,14 @@ public class hiddentesla :node2_1
         s_data.GD.destroyed_building_count++;
     }
     /// <summary>
-    /// A target with master_Index 9 takes double damage. Damage applies only while attacking. The
+    /// A P.E.K.K.A target takes double damage. Damage applies only while attacking. The
     /// beam is drawn in every mode, including replay.
     /// </summary>
     void telsa_attack()
     {
         if (GM.displayMode == DISPLAYMODE.ATTACK)
         {
-            if (target.master_Index == 9)
+            if (target.master_Index == (int)GEN_INX.PEKKA)
             {
                 target.damage(power * 2);
             }

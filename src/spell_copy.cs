@@ -84,7 +84,7 @@ class spell_copy : spell {
 
 		lastCount=clone_capacity;
 		mystar.SetEnvironment(null,0f);
-		// LIGHTENING_S works as a "no target" marker: its index is not below 23, so action
+		// LIGHTENING_S works as a "no target" marker: it is the first spell, not a troop, so action
 		// searches for a troop instead of spawning.
 		clone_gi=GEN_INX.LIGHTENING_S;
 	}
@@ -106,9 +106,9 @@ class spell_copy : spell {
 		{
 			
 			summon_dtime+=Time.deltaTime;
-			// Indices below 23 are treated as troop types to clone; any other value means no
-			// target is chosen yet.
-			if((int)clone_gi<23)
+			// Indices below the first spell are treated as troop types to clone; any other value
+			// means no target is chosen yet.
+			if(clone_gi<GEN_INX.LIGHTENING_S)
 			{
 				if(summon_dtime>0.15f)
 				{
@@ -147,7 +147,7 @@ class spell_copy : spell {
 			// Skipped only when a unit is neither alive nor hiding, so hidden units are still
 			// candidates.
 			if(!offenseunits[i].alive&&!offenseunits[i].hiding)continue;
-			if(offenseunits[i].master_Index>=33)continue;
+			if(offenseunits[i].master_Index>=(int)GEN_INX.BABARIANKING)continue;
 			
 			if(offenseunits[i].GetDistance(tr.position)>radius)continue;
 

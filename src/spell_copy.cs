@@ -186,8 +186,7 @@ class spell_copy : spell {
 		ut.setclonemode();
 		if(clone_gi==GEN_INX.LAVAPUP)
 		{
-			lavapup tlp=(lavapup)ut;
-			tlp.ChangeMode(UNIT_ACT_STATE.DETECT);
+			((lavapup)ut).ChangeMode(UNIT_ACT_STATE.DETECT);
 		}
 		replay_gen_element tr_offense=ut.rgen;
 		tr_offense.ginx=clone_gi;

@@ -30,10 +30,10 @@ public class giantbomb : trap
     }
     public override INTVector2 DB_In()
     {
-        INTVector2 tr2;
-        tr2.x = Mathf.RoundToInt(tr.position.x - 1);
-        tr2.y = Mathf.RoundToInt(tr.position.z - 1);
-        return tr2;
+        INTVector2 corner;
+        corner.x = Mathf.RoundToInt(tr.position.x - 1);
+        corner.y = Mathf.RoundToInt(tr.position.z - 1);
+        return corner;
     }
     public override void SetPosition(Vector3 pos)
     {

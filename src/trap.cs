@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 /// <summary>
-/// One-cell trap. It is placed just above ground at y = 0.1, and the shown code gives it no HP
+/// One-cell trap. It is placed just above ground at y = 0.1, and it has no HP
 /// handling.
 /// </summary>
 public class trap : BUILDING_OBJ {

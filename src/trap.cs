@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 /// <summary>
-/// One-cell trap. It is placed just above ground at y = 0.1, and the shown code gives it no HP
+/// One-cell trap. It is placed just above ground at y = 0.1, and it has no HP
 /// handling.
 /// </summary>
 public class trap : BUILDING_OBJ {
@@ -51,7 +51,7 @@ public class trap : BUILDING_OBJ {
         master_Index = info.index;
             
         // Subclasses must implement SetLev. It runs last, after position and alive state are set.
-        DB_Out((int)info.x,(int) info.y);
+        DB_Out(info.x,info.y);
         useInMap = info.onInMap;
             
         if (useInMap > 0)

@@ -148,8 +148,8 @@ public class astar
         // extractNode, which is what normally clears them.
         releaseList();
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(startPos.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(startPos.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(startPos.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(startPos.z);
 
         bool bikun = false;
         if (start_pos_x >= 0 && start_pos_y >= 0 && start_pos_x <= MAX_XY && start_pos_y <= MAX_XY && ck_building[start_pos_x, start_pos_y] != null)
@@ -215,8 +215,8 @@ public class astar
 
         astar_node current_node = null;
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(startPos.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(startPos.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(startPos.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(startPos.z);
         
 
         
@@ -401,10 +401,10 @@ public class astar
 
         astar_node current_node = null;
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(startPos.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(startPos.z);
-        end_pos_x = (int)UnityEngine.Mathf.RoundToInt(targetPos.x);
-        end_pos_y = (int)UnityEngine.Mathf.RoundToInt(targetPos.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(startPos.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(startPos.z);
+        end_pos_x = UnityEngine.Mathf.RoundToInt(targetPos.x);
+        end_pos_y = UnityEngine.Mathf.RoundToInt(targetPos.z);
 
         // Must be set before the search starts, so that the royal passability check can let the
         // goal cell through.
@@ -1209,8 +1209,8 @@ public class astar
 
         astar_node current_node = null;
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(own.tr.position.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(own.tr.position.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(own.tr.position.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(own.tr.position.z);
         
         // own.target must be set before this call.
         INTVector2 nextp = own.target.getNearNode_int(start_pos_x, start_pos_y);
@@ -1740,7 +1740,7 @@ public class astar
 
         // The float overload of Random.Range includes both ends. When l equals r, it returns cx.
         loc.x = UnityEngine.Random.Range(l, r);
-        cx = (int)UnityEngine.Mathf.RoundToInt(loc.x);
+        cx = UnityEngine.Mathf.RoundToInt(loc.x);
 
         maxflag = false;
         minflag = false;
@@ -1825,7 +1825,7 @@ public class astar
         UnityEngine.Vector2 loc = new UnityEngine.Vector2();
 
         loc.x = UnityEngine.Random.Range(l, r);
-        cx = (int)UnityEngine.Mathf.RoundToInt(loc.x);
+        cx = UnityEngine.Mathf.RoundToInt(loc.x);
 
         if (crashbuliding(cx, cy + 1) || IsWallCrash(WALLDIRECT.UP, cx, cy, true) > 0 )
         {

@@ -151,10 +151,10 @@ public class astar
         start_pos_x = UnityEngine.Mathf.RoundToInt(startPos.x);
         start_pos_y = UnityEngine.Mathf.RoundToInt(startPos.z);
 
-        bool bikun = false;
+        bool onbuilding = false;
         if (start_pos_x >= 0 && start_pos_y >= 0 && start_pos_x <= MAX_XY && start_pos_y <= MAX_XY && ck_building[start_pos_x, start_pos_y] != null)
         {
-            bikun = true;
+            onbuilding = true;
             UnityEngine.Debug.Log("1case");
 
         }
@@ -174,7 +174,7 @@ public class astar
             // then dereference it.
             current_node = FindNode_poison();
             
-            if(bikun)
+            if(onbuilding)
             {
                 if(ck_building[current_node.pos_x,current_node.pos_y]==null)
                 {

@@ -238,7 +238,7 @@ public class astar
                 SetNode_poison(current_node);
                 current_node = FindNode_poison();
 
-                bool flag = false;
+                bool inpoison = false;
                 for (int i = 0; i < spells.Count; i++)
                 {
                     if (spells[i].ginx == GEN_INX.POISON_S)
@@ -253,13 +253,13 @@ public class astar
                         // height is copied into csp.
                         if(UnityEngine.Vector3.Distance(sp, csp)< 4.0f)
                         {
-                            flag = true;
+                            inpoison = true;
                             break;
                         }
                     }
                 }
 
-                if(!flag)
+                if(!inpoison)
                     break;
 
                 closedlist.Add(current_node);

@@ -272,18 +272,18 @@ public class astar
         if(looplimited<= ut)
         {
             int max_l = 0;
-            int boolval = 0;
+            int best_index = 0;
             for (int i=0;i< openlist.Count; i++)
             {
                 int zt = openlist[i].F;
                 if (zt > max_l)
                 {
-                    boolval = i;
+                    best_index = i;
                     max_l = zt;
                 }
             }
 
-            extractNode( openlist[boolval] );
+            extractNode( openlist[best_index] );
             return true;
         }
 
@@ -465,19 +465,19 @@ public class astar
         if (looplimited <= ut)
         {
             int max_l = 5000;
-            int boolval = 0;
+            int best_index = 0;
             int zt;
             for (int i = 0; i < openlist.Count; i++)
             {
                 zt = openlist[i].H;
                 if (zt < max_l)
                 {
-                    boolval = i;
+                    best_index = i;
                     max_l = zt;
                 }
             }
 
-            extractNode(openlist[boolval]);
+            extractNode(openlist[best_index]);
             return true;
         }
         

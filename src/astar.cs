@@ -977,32 +977,32 @@ public class astar
     /// </summary>
     astar_node Update_width(astar_node node, int go_x, int go_y, int gvalue)
     {
-        astar_node open_list = null;
-        open_list = IsInOpenlist(go_x, go_y);
+        astar_node go_node = null;
+        go_node = IsInOpenlist(go_x, go_y);
 
-        if (open_list == null)
+        if (go_node == null)
         {
-            open_list = nodeMNG.GetNode(go_x, go_y);
+            go_node = nodeMNG.GetNode(go_x, go_y);
 
-            open_list.node_parent = node;
-            open_list.G = node.G+gvalue;
-            open_list.F = open_list.G;
-            open_list.node_state = NODE_STATE.OPEN;
-            openlist.Add(open_list);
+            go_node.node_parent = node;
+            go_node.G = node.G+gvalue;
+            go_node.F = go_node.G;
+            go_node.node_state = NODE_STATE.OPEN;
+            openlist.Add(go_node);
         }
         else
         {
-            if (node.G + gvalue < open_list.G)
+            if (node.G + gvalue < go_node.G)
             {
-                open_list.G = node.G + gvalue;
-                open_list.F = open_list.G;
-                open_list.node_parent = node;
+                go_node.G = node.G + gvalue;
+                go_node.F = go_node.G;
+                go_node.node_parent = node;
             }
             else
                 return null;
         }
 
-        return open_list;
+        return go_node;
     }
 
     /// <summary>
@@ -1011,34 +1011,34 @@ public class astar
     /// </summary>
     astar_node UpdateNode(astar_node node, int go_x, int go_y, int gvalue)
     {
-        astar_node open_list = null;
-        open_list = IsInOpenlist(go_x, go_y);
+        astar_node go_node = null;
+        go_node = IsInOpenlist(go_x, go_y);
 
-        if (open_list == null)
+        if (go_node == null)
         {
-            open_list = nodeMNG.GetNode(go_x, go_y);
+            go_node = nodeMNG.GetNode(go_x, go_y);
 
-            open_list.node_parent = node;
-            open_list.G = node.G + gvalue;
-            open_list.H = GetGHvlues(go_x, go_y, end_pos_x, end_pos_y);
-            open_list.F = open_list.G + open_list.H;
-            open_list.node_state = NODE_STATE.OPEN;
-            openlist.Add(open_list);
+            go_node.node_parent = node;
+            go_node.G = node.G + gvalue;
+            go_node.H = GetGHvlues(go_x, go_y, end_pos_x, end_pos_y);
+            go_node.F = go_node.G + go_node.H;
+            go_node.node_state = NODE_STATE.OPEN;
+            openlist.Add(go_node);
 
         }
         else
         {
-            if (node.G + gvalue < open_list.G)
+            if (node.G + gvalue < go_node.G)
             {
-                open_list.G = node.G + gvalue;
-                open_list.F = open_list.G + open_list.H;
-                open_list.node_parent = node;
+                go_node.G = node.G + gvalue;
+                go_node.F = go_node.G + go_node.H;
+                go_node.node_parent = node;
             }
             else
                 return null;
         }
 
-        return open_list;
+        return go_node;
     }
 
     /// <summary>

@@ -2360,21 +2360,19 @@ public class astar
         else
             y = sy - ey;
 
-        int small, big;
+        int straight, diagonal;
 
         if (x >= y)
         {
-            // The name "small" holds the straight-step count |dx-dy|, and "big" holds the diagonal
-            // count min(dx,dy).
-            small = x - y;
-            big = y;
+            straight = x - y;
+            diagonal = y;
         }
         else
         {
-            small = y - x;
-            big = x;
+            straight = y - x;
+            diagonal = x;
         }
 
-        return (small * 10) + (big * 14);
+        return (straight * 10) + (diagonal * 14);
     }
 }

@@ -84,8 +84,7 @@ public class astar
         {
             // Same as k = 2 * j, the first byte of pair j.
             int k = j * 1 + j;
-            astar_node add = nodeMNG.GetNode(nodes[k], nodes[k + 1]);
-            pathNode.Add(add);
+            pathNode.Add(nodeMNG.GetNode(nodes[k], nodes[k + 1]));
         }
     }
 
@@ -1947,8 +1946,7 @@ public class astar
             if (pathNode.Count > 0)
             {
 
-                astar_node z = pathNode[pathNode.Count - 1];
-                temp = sub_Isblocked(z);
+                temp = sub_Isblocked(pathNode[pathNode.Count - 1]);
 
             }
             return temp;

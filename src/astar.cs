@@ -82,8 +82,7 @@ public class astar
 
         for(int j=0;j<i;j++)
         {
-            // Same as k = 2 * j, the first byte of pair j.
-            int k = j * 1 + j;
+            int k = j * 2;
             pathNode.Add(nodeMNG.GetNode(nodes[k], nodes[k + 1]));
         }
     }

@@ -78,9 +78,9 @@ public class astar
     {
         pathNode.Clear();
 
-        int i = nodes.Length / 2;
+        int count = nodes.Length / 2;
 
-        for(int j=0;j<i;j++)
+        for(int j=0;j<count;j++)
         {
             int k = j * 2;
             pathNode.Add(nodeMNG.GetNode(nodes[k], nodes[k + 1]));

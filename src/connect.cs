@@ -882,54 +882,54 @@ public class connect : MonoBehaviour {
 				break;
 			}
 		}
-		else if(data[2]==20)
+		else if(data[2]==(byte)byte_main_type.GAME)
 		{
 			switch(data[3])
 			{
-			case 1://init
+			case (byte)byte_type.UNIT_GEN://init
 				short ginx = System.BitConverter.ToInt16(data,4);
 				float posx = System.BitConverter.ToSingle(data,6);
 				float posz = System.BitConverter.ToSingle(data,10);
 				master_server.cmd_gen(ginx,posx,posz,0);
 				break;
-			case 2://earth move start
+			case (byte)byte_type.EATH_MOVE://earth move start
 				short uid2 = System.BitConverter.ToInt16(data,4);
 				unit earth1 = (unit)mainroyal.getOBJbyID(uid2);
 				if(earth1 ==null)
 					return;
 				earth1.ChangeMode(UNIT_ACT_STATE.MOVE);
 				break;
-			case 3:
+			case (byte)byte_type.ATTACK_START:
 				short uid3 = System.BitConverter.ToInt16(data,4);
 				unit sky1 = (unit)mainroyal.getOBJbyID(uid3);
 				if(sky1 ==null)
 					return;
 				sky1.ChangeMode(UNIT_ACT_STATE.ATTACK);
 				break;
-			case 10:
+			case (byte)byte_type.ATTACK_ARCHERTOWER_START:
 				short archeruid = System.BitConverter.ToInt16(data,4);
 				archertower tower = (archertower)mainroyal.getOBJbyID(archeruid);
 				if(tower ==null)
 					return;
 				tower.royal_at_attack_ok();
 				break;
-			case 20:
+			case (byte)byte_type.SYNC2:
 				pk_sync_send();
 				break;
 			}
 		}
-		else if(data[2]==30)
+		else if(data[2]==(byte)byte_main_type.SYN)
 		{
 			switch(data[3])
 			{
-			case 1://init
+			case (byte)byte_type.UNIT_GEN://init
 				short ginx = System.BitConverter.ToInt16(data,4);
 				float posx = System.BitConverter.ToSingle(data,6);
 				float posz = System.BitConverter.ToSingle(data,10);
 				short uid = System.BitConverter.ToInt16(data,14);
 				mainroyal.RPC_GenUnit((GEN_INX)ginx,new Vector3(posx,0,posz),data[16],uid);
 				break;
-			case 2://earth move start
+			case (byte)byte_type.EATH_MOVE://earth move start
 				short uid2 = System.BitConverter.ToInt16(data,4);
 				sub_pk_simple_withuid((byte)byte_main_type.GAME,(byte)byte_type.EATH_MOVE,uid2);
 				byte [] nodedata = new byte[data[6]*2];
@@ -940,7 +940,7 @@ public class connect : MonoBehaviour {
 				earth3.mystar.setPathnode(nodedata);
 				earth3.ChangeMode(UNIT_ACT_STATE.MOVE);
 				break;
-			case 3:
+			case (byte)byte_type.ATTACK_START:
 				short uid3 = System.BitConverter.ToInt16(data,4);
 				sub_pk_simple_withuid((byte)byte_main_type.GAME,(byte)byte_type.ATTACK_START,uid3);
 				short target = System.BitConverter.ToInt16(data,6);
@@ -955,17 +955,17 @@ public class connect : MonoBehaviour {
 				sky3.target = targetobj;
 				sky3.ChangeMode(UNIT_ACT_STATE.ATTACK);
 				break;
-			case 4:
+			case (byte)byte_type.DEAD:
 				short uid4 = System.BitConverter.ToInt16(data,4);
 				OBJs obj4 = mainroyal.getOBJbyID(uid4);
 				if(obj4 !=null)
 					obj4.rpc_destroy();
 				break;
-			case 5:
+			case (byte)byte_type.ATTACK_ARCHERTOWER_STOP:
 
 				
 				break;
-			case 6:
+			case (byte)byte_type.SKY_MOVE:
 				short uid6 = System.BitConverter.ToInt16(data,4);
 				short target6 = System.BitConverter.ToInt16(data,6);
 				sub_pk_simple_withuid((byte)byte_main_type.GAME,(byte)byte_type.EATH_MOVE,uid6);
@@ -976,7 +976,7 @@ public class connect : MonoBehaviour {
 				target6unit.target = mainroyal.getOBJbyID(target6);
 				target6unit.ChangeMode(UNIT_ACT_STATE.MOVE);
 				break;
-			case 7:
+			case (byte)byte_type.SUMMON_LAVAPUPS:
 				float x = System.BitConverter.ToSingle(data,4);
 				float z = System.BitConverter.ToSingle(data,8);
 				int num = data[12];
@@ -1000,7 +1000,7 @@ public class connect : MonoBehaviour {
 					lvp.SetappearPosition2(position);
 				}
 				break;
-			case 8:
+			case (byte)byte_type.SUMMON_GOLEMITE:
 				short uid8 = System.BitConverter.ToInt16(data,4);
 				byte master_has8 = data[6];
 				position.y = 0;
@@ -1015,7 +1015,7 @@ public class connect : MonoBehaviour {
 					royalnew.royalgm.RPC_GenUnit(GEN_INX.GOLEMITE,position,master_has8,(short)(uid8+i));
 				}
 				break;
-			case 9:
+			case (byte)byte_type.SUMMON_WITCH:
 				short uid9 = System.BitConverter.ToInt16(data,4);
 				witch target9 = (witch)mainroyal.getOBJbyID(uid9);
 				if(target9 ==null)
@@ -1024,7 +1024,7 @@ public class connect : MonoBehaviour {
 				position.z = System.BitConverter.ToSingle(data,10);
 				target9.RPC_summon(position.x,position.z,data[14],System.BitConverter.ToInt16(data,15));
 				break;
-			case 10:
+			case (byte)byte_type.ATTACK_ARCHERTOWER_START:
 				short uid10 = System.BitConverter.ToInt16(data,4);
 
 
@@ -1040,7 +1040,7 @@ public class connect : MonoBehaviour {
 				archertarget10.royal_set_target(target10unit);
 				archertarget10.Chagmemode(UNIT_ACT_STATE.ATTACK);
 				break;
-			case 11:
+			case (byte)byte_type.SUMMON_SKELETONS:
 				//SUMMON_SKELETONS
 				short uid11 = System.BitConverter.ToInt16(data,100);
 

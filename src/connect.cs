@@ -431,7 +431,7 @@ public class connect : MonoBehaviour {
 		rtbyte[1] = (byte)(packetLength>>8);
 		rtbyte[2] = (byte)byte_main_type.REQ;
 		rtbyte[3] = (byte)byte_type.GAMEOVER;
-		rtbyte[4] = (byte)c2state;
+		rtbyte[4] = c2state;
 		rtbyte[5] = 255;
 		wsend(rtbyte,packetLength);
 	}

@@ -770,8 +770,8 @@ public class connect : MonoBehaviour {
 			switch(data[3])
 			{
 			case 0:
-				short c2size = System.BitConverter.ToInt16(data,4);
-				mainroyal.set_user_count(c2size);
+				short usercount = System.BitConverter.ToInt16(data,4);
+				mainroyal.set_user_count(usercount);
 				action_ani=5;
 				break;
 			case 1:

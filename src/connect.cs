@@ -979,8 +979,8 @@ public class connect : MonoBehaviour {
 			case (byte)byte_type.SUMMON_LAVAPUPS:
 				float x = System.BitConverter.ToSingle(data,4);
 				float z = System.BitConverter.ToSingle(data,8);
-				int num = data[12];
-				int point = 13 + num * 8;
+				int number = data[12];
+				int point = 13 + number * 8;
 				byte master_has = data[point];
 				point ++;
 				short uid7 = System.BitConverter.ToInt16(data,point);
@@ -989,7 +989,7 @@ public class connect : MonoBehaviour {
 				position.y = 0;
 				int index = 13;
 
-				for(int i=0;i<num;i++)
+				for(int i=0;i<number;i++)
 				{
 					position.x = System.BitConverter.ToSingle(data,index);
 

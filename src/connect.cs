@@ -957,9 +957,9 @@ public class connect : MonoBehaviour {
 				break;
 			case (byte)byte_type.DEAD:
 				short uid4 = System.BitConverter.ToInt16(data,4);
-				OBJs obj4 = mainroyal.getOBJbyID(uid4);
-				if(obj4 !=null)
-					obj4.rpc_destroy();
+				OBJs deadobj = mainroyal.getOBJbyID(uid4);
+				if(deadobj !=null)
+					deadobj.rpc_destroy();
 				break;
 			case (byte)byte_type.ATTACK_ARCHERTOWER_STOP:
 

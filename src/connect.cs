@@ -795,8 +795,7 @@ public class connect : MonoBehaviour {
 			    break;
 			case 4:
                 action_ani = 52;
-                string a = Encoding.UTF8.GetString(data, 5, data[4]);
-                    anounce = a;
+                anounce = Encoding.UTF8.GetString(data, 5, data[4]);
 			    break;
 			}
 		}
@@ -806,8 +805,7 @@ public class connect : MonoBehaviour {
 			{
 			case 0:// ready complete
 				string username1 = System.Text.Encoding.UTF8.GetString(data,5,data[4]);
-				int count = data[4];
-				int next_command = 5 + count;
+				int next_command = 5 + data[4];
 				mainroyal.p2name.text = username1;
 				mainroyal.changemode(2);
 				mainroyal.setuid(data[next_command]);

@@ -271,30 +271,30 @@ public class connect : MonoBehaviour {
 		
 		bool keep = true;
 		int RECEIVE_SIZE;
-		byte [] revbuf1 = new byte[2048];
+		byte [] packetbuf = new byte[2048];
 		byte [] revbuf = new byte[2048];
 		int lastpoint=0;
 		int packet_size=0;
 		byte [] leng = new byte[2];
-		revbuf1[0]=0;
-		revbuf1[1]=0;
+		packetbuf[0]=0;
+		packetbuf[1]=0;
 		object waitLoginNotice = new object();
 
 		action_ani = 1;
 		while( keep ) {
 			try {
-				RECEIVE_SIZE = m_Socket.Receive(revbuf, 0, revbuf1.Length - lastpoint, SocketFlags.None);
+				RECEIVE_SIZE = m_Socket.Receive(revbuf, 0, packetbuf.Length - lastpoint, SocketFlags.None);
 				if(RECEIVE_SIZE == 0) throw new SocketException((int)SocketError.ConnectionReset);
 
 				lock( waitLoginNotice ) {
-					System.Buffer.BlockCopy (revbuf,0,revbuf1,lastpoint, RECEIVE_SIZE);
+					System.Buffer.BlockCopy (revbuf,0,packetbuf,lastpoint, RECEIVE_SIZE);
 					lastpoint += RECEIVE_SIZE;
 					while(lastpoint>=4)
 					{
-						System.Buffer.BlockCopy (revbuf1,0,leng,0,2);
+						System.Buffer.BlockCopy (packetbuf,0,leng,0,2);
 						packet_size = System.BitConverter.ToInt16(leng,0);
 
-						if(packet_size < 4 || packet_size > revbuf1.Length)
+						if(packet_size < 4 || packet_size > packetbuf.Length)
 						{
 							keep = false;
 							Debug.Log("error : invalid packet size " + packet_size);
@@ -307,9 +307,9 @@ public class connect : MonoBehaviour {
 						if(lastpoint<packet_size)
 							break;
 
-						queue.Enqueue(revbuf1,packet_size);
+						queue.Enqueue(packetbuf,packet_size);
 						lastpoint -= packet_size;
-						System.Buffer.BlockCopy (revbuf1,packet_size,revbuf1,0, lastpoint);
+						System.Buffer.BlockCopy (packetbuf,packet_size,packetbuf,0, lastpoint);
 					}
 				}
 			} catch (SocketException err) {

@@ -751,12 +751,12 @@ public class connect : MonoBehaviour {
 	{
 		if(mainroyal.sync_waiting)
 			mainroyal.On_Wait_for_delay(false);
-		StartCoroutine(WaitAndPrint());
+		StartCoroutine(WaitAndSendSync());
 		sync = 0;
 
 	}
 
-	IEnumerator WaitAndPrint()
+	IEnumerator WaitAndSendSync()
 	{
 		yield return new WaitForSeconds(0.5f);
 		sub_pk_simple((byte)byte_main_type.GAME,(byte)byte_type.SYNC2);

@@ -278,7 +278,7 @@ public class connect : MonoBehaviour {
 		byte [] leng = new byte[2];
 		packetbuf[0]=0;
 		packetbuf[1]=0;
-		object waitLoginNotice = new object();
+		object packetbufLock = new object();
 
 		action_ani = 1;
 		while( keep ) {
@@ -286,7 +286,7 @@ public class connect : MonoBehaviour {
 				RECEIVE_SIZE = m_Socket.Receive(revbuf, 0, packetbuf.Length - lastpoint, SocketFlags.None);
 				if(RECEIVE_SIZE == 0) throw new SocketException((int)SocketError.ConnectionReset);
 
-				lock( waitLoginNotice ) {
+				lock( packetbufLock ) {
 					System.Buffer.BlockCopy (revbuf,0,packetbuf,lastpoint, RECEIVE_SIZE);
 					lastpoint += RECEIVE_SIZE;
 					while(lastpoint>=4)

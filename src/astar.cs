@@ -78,14 +78,12 @@ public class astar
     {
         pathNode.Clear();
 
-        int i = nodes.Length / 2;
+        int count = nodes.Length / 2;
 
-        for(int j=0;j<i;j++)
+        for(int j=0;j<count;j++)
         {
-            // Same as k = 2 * j, the first byte of pair j.
-            int k = j * 1 + j;
-            astar_node add = nodeMNG.GetNode(nodes[k], nodes[k + 1]);
-            pathNode.Add(add);
+            int k = j * 2;
+            pathNode.Add(nodeMNG.GetNode(nodes[k], nodes[k + 1]));
         }
     }
 
@@ -148,13 +146,13 @@ public class astar
         // extractNode, which is what normally clears them.
         releaseList();
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(startPos.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(startPos.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(startPos.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(startPos.z);
 
-        bool bikun = false;
+        bool onbuilding = false;
         if (start_pos_x >= 0 && start_pos_y >= 0 && start_pos_x <= MAX_XY && start_pos_y <= MAX_XY && ck_building[start_pos_x, start_pos_y] != null)
         {
-            bikun = true;
+            onbuilding = true;
             UnityEngine.Debug.Log("1case");
 
         }
@@ -174,7 +172,7 @@ public class astar
             // then dereference it.
             current_node = FindNode_poison();
             
-            if(bikun)
+            if(onbuilding)
             {
                 if(ck_building[current_node.pos_x,current_node.pos_y]==null)
                 {
@@ -215,8 +213,8 @@ public class astar
 
         astar_node current_node = null;
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(startPos.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(startPos.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(startPos.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(startPos.z);
         
 
         
@@ -238,7 +236,7 @@ public class astar
                 SetNode_poison(current_node);
                 current_node = FindNode_poison();
 
-                bool flag = false;
+                bool inpoison = false;
                 for (int i = 0; i < spells.Count; i++)
                 {
                     if (spells[i].ginx == GEN_INX.POISON_S)
@@ -253,13 +251,13 @@ public class astar
                         // height is copied into csp.
                         if(UnityEngine.Vector3.Distance(sp, csp)< 4.0f)
                         {
-                            flag = true;
+                            inpoison = true;
                             break;
                         }
                     }
                 }
 
-                if(!flag)
+                if(!inpoison)
                     break;
 
                 closedlist.Add(current_node);
@@ -272,18 +270,18 @@ public class astar
         if(looplimited<= ut)
         {
             int max_l = 0;
-            int boolval = 0;
+            int best_index = 0;
             for (int i=0;i< openlist.Count; i++)
             {
                 int zt = openlist[i].F;
                 if (zt > max_l)
                 {
-                    boolval = i;
+                    best_index = i;
                     max_l = zt;
                 }
             }
 
-            extractNode( openlist[boolval] );
+            extractNode( openlist[best_index] );
             return true;
         }
 
@@ -401,10 +399,10 @@ public class astar
 
         astar_node current_node = null;
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(startPos.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(startPos.z);
-        end_pos_x = (int)UnityEngine.Mathf.RoundToInt(targetPos.x);
-        end_pos_y = (int)UnityEngine.Mathf.RoundToInt(targetPos.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(startPos.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(startPos.z);
+        end_pos_x = UnityEngine.Mathf.RoundToInt(targetPos.x);
+        end_pos_y = UnityEngine.Mathf.RoundToInt(targetPos.z);
 
         // Must be set before the search starts, so that the royal passability check can let the
         // goal cell through.
@@ -465,19 +463,19 @@ public class astar
         if (looplimited <= ut)
         {
             int max_l = 5000;
-            int boolval = 0;
+            int best_index = 0;
             int zt;
             for (int i = 0; i < openlist.Count; i++)
             {
                 zt = openlist[i].H;
                 if (zt < max_l)
                 {
-                    boolval = i;
+                    best_index = i;
                     max_l = zt;
                 }
             }
 
-            extractNode(openlist[boolval]);
+            extractNode(openlist[best_index]);
             return true;
         }
         
@@ -977,32 +975,32 @@ public class astar
     /// </summary>
     astar_node Update_width(astar_node node, int go_x, int go_y, int gvalue)
     {
-        astar_node open_list = null;
-        open_list = IsInOpenlist(go_x, go_y);
+        astar_node go_node = null;
+        go_node = IsInOpenlist(go_x, go_y);
 
-        if (open_list == null)
+        if (go_node == null)
         {
-            open_list = nodeMNG.GetNode(go_x, go_y);
+            go_node = nodeMNG.GetNode(go_x, go_y);
 
-            open_list.node_parent = node;
-            open_list.G = node.G+gvalue;
-            open_list.F = open_list.G;
-            open_list.node_state = NODE_STATE.OPEN;
-            openlist.Add(open_list);
+            go_node.node_parent = node;
+            go_node.G = node.G+gvalue;
+            go_node.F = go_node.G;
+            go_node.node_state = NODE_STATE.OPEN;
+            openlist.Add(go_node);
         }
         else
         {
-            if (node.G + gvalue < open_list.G)
+            if (node.G + gvalue < go_node.G)
             {
-                open_list.G = node.G + gvalue;
-                open_list.F = open_list.G;
-                open_list.node_parent = node;
+                go_node.G = node.G + gvalue;
+                go_node.F = go_node.G;
+                go_node.node_parent = node;
             }
             else
                 return null;
         }
 
-        return open_list;
+        return go_node;
     }
 
     /// <summary>
@@ -1011,34 +1009,34 @@ public class astar
     /// </summary>
     astar_node UpdateNode(astar_node node, int go_x, int go_y, int gvalue)
     {
-        astar_node open_list = null;
-        open_list = IsInOpenlist(go_x, go_y);
+        astar_node go_node = null;
+        go_node = IsInOpenlist(go_x, go_y);
 
-        if (open_list == null)
+        if (go_node == null)
         {
-            open_list = nodeMNG.GetNode(go_x, go_y);
+            go_node = nodeMNG.GetNode(go_x, go_y);
 
-            open_list.node_parent = node;
-            open_list.G = node.G + gvalue;
-            open_list.H = GetGHvlues(go_x, go_y, end_pos_x, end_pos_y);
-            open_list.F = open_list.G + open_list.H;
-            open_list.node_state = NODE_STATE.OPEN;
-            openlist.Add(open_list);
+            go_node.node_parent = node;
+            go_node.G = node.G + gvalue;
+            go_node.H = GetGHvlues(go_x, go_y, end_pos_x, end_pos_y);
+            go_node.F = go_node.G + go_node.H;
+            go_node.node_state = NODE_STATE.OPEN;
+            openlist.Add(go_node);
 
         }
         else
         {
-            if (node.G + gvalue < open_list.G)
+            if (node.G + gvalue < go_node.G)
             {
-                open_list.G = node.G + gvalue;
-                open_list.F = open_list.G + open_list.H;
-                open_list.node_parent = node;
+                go_node.G = node.G + gvalue;
+                go_node.F = go_node.G + go_node.H;
+                go_node.node_parent = node;
             }
             else
                 return null;
         }
 
-        return open_list;
+        return go_node;
     }
 
     /// <summary>
@@ -1209,8 +1207,8 @@ public class astar
 
         astar_node current_node = null;
 
-        start_pos_x = (int)UnityEngine.Mathf.RoundToInt(own.tr.position.x);
-        start_pos_y = (int)UnityEngine.Mathf.RoundToInt(own.tr.position.z);
+        start_pos_x = UnityEngine.Mathf.RoundToInt(own.tr.position.x);
+        start_pos_y = UnityEngine.Mathf.RoundToInt(own.tr.position.z);
         
         // own.target must be set before this call.
         INTVector2 nextp = own.target.getNearNode_int(start_pos_x, start_pos_y);
@@ -1740,7 +1738,7 @@ public class astar
 
         // The float overload of Random.Range includes both ends. When l equals r, it returns cx.
         loc.x = UnityEngine.Random.Range(l, r);
-        cx = (int)UnityEngine.Mathf.RoundToInt(loc.x);
+        cx = UnityEngine.Mathf.RoundToInt(loc.x);
 
         maxflag = false;
         minflag = false;
@@ -1825,7 +1823,7 @@ public class astar
         UnityEngine.Vector2 loc = new UnityEngine.Vector2();
 
         loc.x = UnityEngine.Random.Range(l, r);
-        cx = (int)UnityEngine.Mathf.RoundToInt(loc.x);
+        cx = UnityEngine.Mathf.RoundToInt(loc.x);
 
         if (crashbuliding(cx, cy + 1) || IsWallCrash(WALLDIRECT.UP, cx, cy, true) > 0 )
         {
@@ -1947,8 +1945,7 @@ public class astar
             if (pathNode.Count > 0)
             {
 
-                astar_node z = pathNode[pathNode.Count - 1];
-                temp = sub_Isblocked(z);
+                temp = sub_Isblocked(pathNode[pathNode.Count - 1]);
 
             }
             return temp;
@@ -2360,21 +2357,19 @@ public class astar
         else
             y = sy - ey;
 
-        int small, big;
+        int straight, diagonal;
 
         if (x >= y)
         {
-            // The name "small" holds the straight-step count |dx-dy|, and "big" holds the diagonal
-            // count min(dx,dy).
-            small = x - y;
-            big = y;
+            straight = x - y;
+            diagonal = y;
         }
         else
         {
-            small = y - x;
-            big = x;
+            straight = y - x;
+            diagonal = x;
         }
 
-        return (small * 10) + (big * 14);
+        return (straight * 10) + (diagonal * 14);
     }
 }

@@ -271,30 +271,30 @@ public class connect : MonoBehaviour {
 		
 		bool keep = true;
 		int RECEIVE_SIZE;
-		byte [] revbuf1 = new byte[2048];
+		byte [] packetbuf = new byte[2048];
 		byte [] revbuf = new byte[2048];
 		int lastpoint=0;
 		int packet_size=0;
 		byte [] leng = new byte[2];
-		revbuf1[0]=0;
-		revbuf1[1]=0;
-		object waitLoginNotice = new object();
+		packetbuf[0]=0;
+		packetbuf[1]=0;
+		object packetbufLock = new object();
 
 		action_ani = 1;
 		while( keep ) {
 			try {
-				RECEIVE_SIZE = m_Socket.Receive(revbuf, 0, revbuf1.Length - lastpoint, SocketFlags.None);
+				RECEIVE_SIZE = m_Socket.Receive(revbuf, 0, packetbuf.Length - lastpoint, SocketFlags.None);
 				if(RECEIVE_SIZE == 0) throw new SocketException((int)SocketError.ConnectionReset);
 
-				lock( waitLoginNotice ) {
-					System.Buffer.BlockCopy (revbuf,0,revbuf1,lastpoint, RECEIVE_SIZE);
+				lock( packetbufLock ) {
+					System.Buffer.BlockCopy (revbuf,0,packetbuf,lastpoint, RECEIVE_SIZE);
 					lastpoint += RECEIVE_SIZE;
 					while(lastpoint>=4)
 					{
-						System.Buffer.BlockCopy (revbuf1,0,leng,0,2);
+						System.Buffer.BlockCopy (packetbuf,0,leng,0,2);
 						packet_size = System.BitConverter.ToInt16(leng,0);
 
-						if(packet_size < 4 || packet_size > revbuf1.Length)
+						if(packet_size < 4 || packet_size > packetbuf.Length)
 						{
 							keep = false;
 							Debug.Log("error : invalid packet size " + packet_size);
@@ -307,9 +307,9 @@ public class connect : MonoBehaviour {
 						if(lastpoint<packet_size)
 							break;
 
-						queue.Enqueue(revbuf1,packet_size);
+						queue.Enqueue(packetbuf,packet_size);
 						lastpoint -= packet_size;
-						System.Buffer.BlockCopy (revbuf1,packet_size,revbuf1,0, lastpoint);
+						System.Buffer.BlockCopy (packetbuf,packet_size,packetbuf,0, lastpoint);
 					}
 				}
 			} catch (SocketException err) {
@@ -431,7 +431,7 @@ public class connect : MonoBehaviour {
 		rtbyte[1] = (byte)(packetLength>>8);
 		rtbyte[2] = (byte)byte_main_type.REQ;
 		rtbyte[3] = (byte)byte_type.GAMEOVER;
-		rtbyte[4] = (byte)c2state;
+		rtbyte[4] = c2state;
 		rtbyte[5] = 255;
 		wsend(rtbyte,packetLength);
 	}
@@ -751,12 +751,12 @@ public class connect : MonoBehaviour {
 	{
 		if(mainroyal.sync_waiting)
 			mainroyal.On_Wait_for_delay(false);
-		StartCoroutine(WaitAndPrint());
+		StartCoroutine(WaitAndSendSync());
 		sync = 0;
 
 	}
 
-	IEnumerator WaitAndPrint()
+	IEnumerator WaitAndSendSync()
 	{
 		yield return new WaitForSeconds(0.5f);
 		sub_pk_simple((byte)byte_main_type.GAME,(byte)byte_type.SYNC2);
@@ -770,8 +770,8 @@ public class connect : MonoBehaviour {
 			switch(data[3])
 			{
 			case 0:
-				short c2size = System.BitConverter.ToInt16(data,4);
-				mainroyal.set_user_count(c2size);
+				short usercount = System.BitConverter.ToInt16(data,4);
+				mainroyal.set_user_count(usercount);
 				action_ani=5;
 				break;
 			case 1:
@@ -795,8 +795,7 @@ public class connect : MonoBehaviour {
 			    break;
 			case 4:
                 action_ani = 52;
-                string a = Encoding.UTF8.GetString(data, 5, data[4]);
-                    anounce = a;
+                anounce = Encoding.UTF8.GetString(data, 5, data[4]);
 			    break;
 			}
 		}
@@ -806,8 +805,7 @@ public class connect : MonoBehaviour {
 			{
 			case 0:// ready complete
 				string username1 = System.Text.Encoding.UTF8.GetString(data,5,data[4]);
-				int count = data[4];
-				int next_command = 5 + count;
+				int next_command = 5 + data[4];
 				mainroyal.p2name.text = username1;
 				mainroyal.changemode(2);
 				mainroyal.setuid(data[next_command]);
@@ -882,54 +880,54 @@ public class connect : MonoBehaviour {
 				break;
 			}
 		}
-		else if(data[2]==20)
+		else if(data[2]==(byte)byte_main_type.GAME)
 		{
 			switch(data[3])
 			{
-			case 1://init
+			case (byte)byte_type.UNIT_GEN://init
 				short ginx = System.BitConverter.ToInt16(data,4);
 				float posx = System.BitConverter.ToSingle(data,6);
 				float posz = System.BitConverter.ToSingle(data,10);
 				master_server.cmd_gen(ginx,posx,posz,0);
 				break;
-			case 2://earth move start
+			case (byte)byte_type.EATH_MOVE://earth move start
 				short uid2 = System.BitConverter.ToInt16(data,4);
 				unit earth1 = (unit)mainroyal.getOBJbyID(uid2);
 				if(earth1 ==null)
 					return;
 				earth1.ChangeMode(UNIT_ACT_STATE.MOVE);
 				break;
-			case 3:
+			case (byte)byte_type.ATTACK_START:
 				short uid3 = System.BitConverter.ToInt16(data,4);
 				unit sky1 = (unit)mainroyal.getOBJbyID(uid3);
 				if(sky1 ==null)
 					return;
 				sky1.ChangeMode(UNIT_ACT_STATE.ATTACK);
 				break;
-			case 10:
+			case (byte)byte_type.ATTACK_ARCHERTOWER_START:
 				short archeruid = System.BitConverter.ToInt16(data,4);
 				archertower tower = (archertower)mainroyal.getOBJbyID(archeruid);
 				if(tower ==null)
 					return;
 				tower.royal_at_attack_ok();
 				break;
-			case 20:
+			case (byte)byte_type.SYNC2:
 				pk_sync_send();
 				break;
 			}
 		}
-		else if(data[2]==30)
+		else if(data[2]==(byte)byte_main_type.SYN)
 		{
 			switch(data[3])
 			{
-			case 1://init
+			case (byte)byte_type.UNIT_GEN://init
 				short ginx = System.BitConverter.ToInt16(data,4);
 				float posx = System.BitConverter.ToSingle(data,6);
 				float posz = System.BitConverter.ToSingle(data,10);
 				short uid = System.BitConverter.ToInt16(data,14);
 				mainroyal.RPC_GenUnit((GEN_INX)ginx,new Vector3(posx,0,posz),data[16],uid);
 				break;
-			case 2://earth move start
+			case (byte)byte_type.EATH_MOVE://earth move start
 				short uid2 = System.BitConverter.ToInt16(data,4);
 				sub_pk_simple_withuid((byte)byte_main_type.GAME,(byte)byte_type.EATH_MOVE,uid2);
 				byte [] nodedata = new byte[data[6]*2];
@@ -940,7 +938,7 @@ public class connect : MonoBehaviour {
 				earth3.mystar.setPathnode(nodedata);
 				earth3.ChangeMode(UNIT_ACT_STATE.MOVE);
 				break;
-			case 3:
+			case (byte)byte_type.ATTACK_START:
 				short uid3 = System.BitConverter.ToInt16(data,4);
 				sub_pk_simple_withuid((byte)byte_main_type.GAME,(byte)byte_type.ATTACK_START,uid3);
 				short target = System.BitConverter.ToInt16(data,6);
@@ -955,17 +953,17 @@ public class connect : MonoBehaviour {
 				sky3.target = targetobj;
 				sky3.ChangeMode(UNIT_ACT_STATE.ATTACK);
 				break;
-			case 4:
+			case (byte)byte_type.DEAD:
 				short uid4 = System.BitConverter.ToInt16(data,4);
-				OBJs obj4 = mainroyal.getOBJbyID(uid4);
-				if(obj4 !=null)
-					obj4.rpc_destroy();
+				OBJs deadobj = mainroyal.getOBJbyID(uid4);
+				if(deadobj !=null)
+					deadobj.rpc_destroy();
 				break;
-			case 5:
+			case (byte)byte_type.ATTACK_ARCHERTOWER_STOP:
 
 				
 				break;
-			case 6:
+			case (byte)byte_type.SKY_MOVE:
 				short uid6 = System.BitConverter.ToInt16(data,4);
 				short target6 = System.BitConverter.ToInt16(data,6);
 				sub_pk_simple_withuid((byte)byte_main_type.GAME,(byte)byte_type.EATH_MOVE,uid6);
@@ -976,11 +974,11 @@ public class connect : MonoBehaviour {
 				target6unit.target = mainroyal.getOBJbyID(target6);
 				target6unit.ChangeMode(UNIT_ACT_STATE.MOVE);
 				break;
-			case 7:
+			case (byte)byte_type.SUMMON_LAVAPUPS:
 				float x = System.BitConverter.ToSingle(data,4);
 				float z = System.BitConverter.ToSingle(data,8);
-				int num = data[12];
-				int point = 13 + num * 8;
+				int number = data[12];
+				int point = 13 + number * 8;
 				byte master_has = data[point];
 				point ++;
 				short uid7 = System.BitConverter.ToInt16(data,point);
@@ -989,7 +987,7 @@ public class connect : MonoBehaviour {
 				position.y = 0;
 				int index = 13;
 
-				for(int i=0;i<num;i++)
+				for(int i=0;i<number;i++)
 				{
 					position.x = System.BitConverter.ToSingle(data,index);
 
@@ -1000,7 +998,7 @@ public class connect : MonoBehaviour {
 					lvp.SetappearPosition2(position);
 				}
 				break;
-			case 8:
+			case (byte)byte_type.SUMMON_GOLEMITE:
 				short uid8 = System.BitConverter.ToInt16(data,4);
 				byte master_has8 = data[6];
 				position.y = 0;
@@ -1015,7 +1013,7 @@ public class connect : MonoBehaviour {
 					royalnew.royalgm.RPC_GenUnit(GEN_INX.GOLEMITE,position,master_has8,(short)(uid8+i));
 				}
 				break;
-			case 9:
+			case (byte)byte_type.SUMMON_WITCH:
 				short uid9 = System.BitConverter.ToInt16(data,4);
 				witch target9 = (witch)mainroyal.getOBJbyID(uid9);
 				if(target9 ==null)
@@ -1024,7 +1022,7 @@ public class connect : MonoBehaviour {
 				position.z = System.BitConverter.ToSingle(data,10);
 				target9.RPC_summon(position.x,position.z,data[14],System.BitConverter.ToInt16(data,15));
 				break;
-			case 10:
+			case (byte)byte_type.ATTACK_ARCHERTOWER_START:
 				short uid10 = System.BitConverter.ToInt16(data,4);
 
 
@@ -1040,7 +1038,7 @@ public class connect : MonoBehaviour {
 				archertarget10.royal_set_target(target10unit);
 				archertarget10.Chagmemode(UNIT_ACT_STATE.ATTACK);
 				break;
-			case 11:
+			case (byte)byte_type.SUMMON_SKELETONS:
 				//SUMMON_SKELETONS
 				short uid11 = System.BitConverter.ToInt16(data,100);
 

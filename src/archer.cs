@@ -24,7 +24,7 @@ public class archer : earth
         
 
         unitinit("archer");
-        master_Index=1;
+        master_Index=(int)GEN_INX.ARCHER;
     }
 
     public override void set_replay_wait(){

@@ -11,7 +11,7 @@ public class archerqueen : earth {
         movingObject = true;
         move_animation_speed = 0.2f;
         unitinit("archerqueen");
-        master_Index = 34;
+        master_Index = (int)GEN_INX.ARCHERQUEEN;
 
         invisiableColor = preColor;
 

@@ -14,7 +14,7 @@ public class babarian : earth
         
 
         unitinit("babarian");
-        master_Index=0;
+        master_Index=(int)GEN_INX.BABARIAN;
     }
 
     public override int GetHouseNUmber(){

@@ -60,7 +60,7 @@ public class babarianking : earth {
 		movingObject = true;
 		move_animation_speed = 0.2f;
 		unitinit("babarianking");
-		master_Index = 33;
+		master_Index = (int)GEN_INX.BABARIANKING;
 		instance = (GameObject)GameObject.Instantiate(Resources.Load("circle", typeof(GameObject)));
 		Transform clone_tr = instance.transform;
 		clone_tr.localScale = new Vector3(10f,0,10f);

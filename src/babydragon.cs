@@ -49,7 +49,7 @@ public class babydragon : sky
         bullet = bullet_prefab.GetComponent<bullet_wizard>();
         bullet_mv_speed = 10f;
 
-        master_Index = 10;
+        master_Index = (int)GEN_INX.BABYDRAGON;
     }
     public override void SetRagePower_bullet()
     {

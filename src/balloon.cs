@@ -23,7 +23,7 @@ public class balloon : sky
 
     public balloon()
     {
-        master_Index = 5;
+        master_Index = (int)GEN_INX.BALLON;
         splashround = 2.065f;
         attackAround = 0.5f;
         base_speed = 1.25f;

@@ -31,7 +31,7 @@ public class bowler : earth {
 		move_animation_speed = 0.12f;
 		unitinit ("bowler");
 		
-		master_Index = 18;
+		master_Index = (int)GEN_INX.BOWLER;
 	}
 	
 	

@@ -23,7 +23,7 @@ public class dragon : sky
 
         unitinit("dragon");
 
-        master_Index = 8;
+        master_Index = (int)GEN_INX.DRAGON;
     }
 
     public override void StartUnit(Vector3 startPosition)

@@ -22,7 +22,7 @@ public class giant : earth
 
 		unitinit("giant");
 
-		master_Index = 2;
+		master_Index = (int)GEN_INX.GIANT;
 	}
 	
 	public override int GetHouseNUmber()

@@ -24,7 +24,7 @@ public class goblin : earth {
 		move_animation_speed = 0.12f;
 		unitinit ("goblin");
 		
-		master_Index = 3;
+		master_Index = (int)GEN_INX.GOBLIN;
 	}
 	
 	public override int GetHouseNUmber(){

@@ -31,7 +31,7 @@ public class golem : earth
 		base_attackspeed = 2.4f;
 		unitinit("golem");
 		
-		master_Index = 15;
+		master_Index = (int)GEN_INX.GOLEM;
 	}
 	
 	public override int GetHouseNUmber()

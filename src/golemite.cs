@@ -24,7 +24,7 @@ public class golemite : earth
 		move_animation_speed = 0.12f;
 		
 		unitinit("golemite");	
-		master_Index = 19;
+		master_Index = (int)GEN_INX.GOLEMITE;
 	}
 	
 	public override int GetHouseNUmber()

@@ -11,7 +11,7 @@ public class grandwarden : earth {
         movingObject = true;
         move_animation_speed = 0.12f;
         unitinit("grandwarden");
-        master_Index = 35;
+        master_Index = (int)GEN_INX.GRANDWARDEN;
         gctl = tr.GetComponent<grandwarden_ctl>();
         buildings = GD.list_building;
         enemies = GD.defense_army;

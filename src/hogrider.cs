@@ -21,7 +21,7 @@ public class hogrider : earth {
         movingObject = true;
         move_animation_speed = 0.25f;
         unitinit("hogrider");
-        master_Index = 13;
+        master_Index = (int)GEN_INX.HOGRIDER;
     }
 
     #region "actions"

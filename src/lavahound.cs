@@ -17,7 +17,7 @@ public class lavahound : sky {
 	private float attackcktime;
 	public lavahound(UnitManager _umanager)
 	{
-		this.master_Index = 17;
+		this.master_Index = (int)GEN_INX.LAVAHOUND;
 		this.umanager = _umanager;
 		this.splashround = 1.5f;
 		this.attackAround = 1.0f;
@@ -468,7 +468,7 @@ public class lavapup : sky{
 	private float attacktime;
 	public lavapup()
 	{
-		this.master_Index = 20;
+		this.master_Index = (int)GEN_INX.LAVAPUP;
 		this.attackAround = 2.0f;
         this.movementspeed = 4.0f;
         this.base_speed = 4.0f;
@@ -747,7 +747,7 @@ public class healer:sky {
     private bullet_wizard bullet;
 	private float bullet_mv_speed;
 	public healer(){
-        this.master_Index = 7;
+        this.master_Index = (int)GEN_INX.HEALER;
         this.splashround = 2.0f;
         this.attackAround = 5.0f;
         this.base_speed = 2.0f;

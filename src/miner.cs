@@ -19,7 +19,7 @@ public class miner : earth
         
 
         unitinit("miner");
-        master_Index=11;
+        master_Index=(int)GEN_INX.MINER;
 
         tempv2.x=0f;
         tempv2.y=0.25f;

@@ -31,7 +31,7 @@ public class minion : sky
         bullet = tempobj.GetComponent<bullet_archer>();
         bullet_mv_speed = 5f;
         // This minion fits as master index 12 and as a housing value of 2.
-        master_Index = 12;
+        master_Index = (int)GEN_INX.MINION;
     }
 
 

@@ -17,7 +17,7 @@ public class pekka : earth {
         movingObject = true;
         move_animation_speed = 0.12f;
         unitinit("pekka");
-        master_Index = 9;
+        master_Index = (int)GEN_INX.PEKKA;
     }
     
     #region "actions" 

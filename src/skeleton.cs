@@ -22,7 +22,7 @@ public class skeleton : earth
         
 
         unitinit("skeleton");
-        master_Index=21;
+        master_Index=(int)GEN_INX.SKELETON;
     }
 
     public override int GetHouseNUmber(){

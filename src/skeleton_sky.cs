@@ -25,7 +25,7 @@ public class skeleton_sky : sky
        
         unitinit("skeleton_sky");
 
-        master_Index = 22;
+        master_Index = (int)GEN_INX.SKELETON_SKY;
     }
     /// <summary>
     /// Reports true only when a living sky enemy exists; ground enemies alone give false.

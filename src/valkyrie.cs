@@ -21,7 +21,7 @@ public class valkyrie : earth {
 		movingObject = true;
 		move_animation_speed = 0.12f;
 		unitinit("valkyrie");
-		master_Index = 14;
+		master_Index = (int)GEN_INX.VALKYRIE;
 	}
 	public override int GetHouseNUmber ()
 	{

@@ -40,7 +40,7 @@ public class wallbreaker : earth {
         walls = GD.walls;
         buildings = GD.list_building;
         unitinit("wallbreaker");
-        master_Index = 4;
+        master_Index = (int)GEN_INX.WALLBREAKER;
     }
 
     public override int GetHouseNUmber() { return 2; }

@@ -31,7 +31,7 @@ public class witch : earth {
 		move_animation_speed = 0.12f;
 		unitinit ("witch");
 		
-		master_Index = 16;
+		master_Index = (int)GEN_INX.WITCH;
 	}
 	
 

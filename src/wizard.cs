@@ -25,7 +25,7 @@ public class wizard : earth {
 		move_animation_speed = 0.12f;
 		unitinit ("wizard");
 
-		master_Index = 6;
+		master_Index = (int)GEN_INX.WIZARD;
 	}
 	
 

@@ -1068,9 +1068,9 @@ public class earth : unit {
 						{
 							targeteffectOn=true;
 							// Outside royal mode a wall target takes priority for the target
-							// marker unless master_Index is 11. targeteffectOn ensures the marker
+							// marker unless this unit is a miner. targeteffectOn ensures the marker
 							// starts only once.
-							if(target_wall!=null &&  master_Index!=11) //자폭이 아닐때 타겟일때만
+							if(target_wall!=null &&  master_Index!=(int)GEN_INX.MINER) //자폭이 아닐때 타겟일때만
 							GD.targetmark.effect_start_target(target_wall.tr.position);
 							else
 							GD.targetmark.effect_start_target(target.tr.position);

@@ -165,14 +165,14 @@ public class grandwarden : earth {
 
     /// <summary>
     /// Scores a troop by adding its own house number to those of every living ally within 2 units,
-    /// not counting itself or units with index 35 or 7.
+    /// not counting itself or wardens or healers.
     /// </summary>
     int GetHnumber(unit tunit) {
         int spotli = tunit.GetHouseNUmber();
         for (int i = 0; i < team_offense_army.Count; i++) {
             if (team_offense_army[i].alive == false) continue;
             if (tunit == team_offense_army[i]) continue;
-            if (team_offense_army[i].master_Index == 35 || team_offense_army[i].master_Index == 7) continue;
+            if (team_offense_army[i].master_Index == (int)GEN_INX.GRANDWARDEN || team_offense_army[i].master_Index == (int)GEN_INX.HEALER) continue;
             if (team_offense_army[i].GetDistance(tunit.tr.position) <= 2)
                 spotli += team_offense_army[i].GetHouseNUmber();
         }
@@ -190,7 +190,7 @@ public class grandwarden : earth {
 
         for (int i = 0; i < team_offense_army.Count; i++) {
             if (team_offense_army[i].alive == false) continue;
-            if (team_offense_army[i].master_Index == 35 || team_offense_army[i].master_Index == 7) continue;
+            if (team_offense_army[i].master_Index == (int)GEN_INX.GRANDWARDEN || team_offense_army[i].master_Index == (int)GEN_INX.HEALER) continue;
             // This wider radius lets the warden join fights just outside its aura range.
             if (team_offense_army[i].GetDistance(tr.position) > (search_range + 5)) continue;
             if (team_offense_army[i].us != UNIT_ACT_STATE.ATTACK) continue;
@@ -432,7 +432,7 @@ public class grandwarden : earth {
             auratime = Time.time + 0.2f;
             for (int i = 0; i < team_offense_army.Count; i++) {
                 if (team_offense_army[i].alive == false) continue;
-                if (team_offense_army[i].master_Index == 35) continue;
+                if (team_offense_army[i].master_Index == (int)GEN_INX.GRANDWARDEN) continue;
                 if (team_offense_army[i].GetDistance(tr.position) > search_range) continue;
                 team_offense_army[i].Skill_Aura(lev - 1);
             }

@@ -773,7 +773,7 @@ public class healer:sky {
 		if (!this.target.alive) {
 			// A dead target with master_Index 34 is kept while GD.ACRoyalCloak is set, presumably
 			// because such a unit is only hidden. This rule must match myattack_check.
-			if(this.target.master_Index != 34 || !GD.ACRoyalCloak){
+			if(this.target.master_Index != (int)GEN_INX.ARCHERQUEEN || !GD.ACRoyalCloak){
 				this.ChangeMode (UNIT_ACT_STATE.DETECT);
 				this.target = null;
 				return false;
@@ -997,12 +997,12 @@ public class healer:sky {
 	/// A dead ally that action_move and myattack_check drop: any but a cloaked queen.
 	/// </summary>
 	private bool dropped(unit u){
-		return !u.alive && (u.master_Index != 34 || !GD.ACRoyalCloak);
+		return !u.alive && (u.master_Index != (int)GEN_INX.ARCHERQUEEN || !GD.ACRoyalCloak);
 	}
 	private void myattack_check(){
         if (!this.target.alive)
         {
-            if (this.target.master_Index != 34 || !GD.ACRoyalCloak)
+            if (this.target.master_Index != (int)GEN_INX.ARCHERQUEEN || !GD.ACRoyalCloak)
             {
                 this.ChangeMode(UNIT_ACT_STATE.DETECT);
                 this.target = null;

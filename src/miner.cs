@@ -317,7 +317,7 @@ public class miner : earth
                 // That miner stays targeted, because hiding also clears alive.
                 if(GM.displayMode==DISPLAYMODE.ATTACK && !target.alive)
                 {
-                    if(target.master_Index==11)//miner 였을시
+                    if(target.master_Index==(int)GEN_INX.MINER)//miner 였을시
                     {
                             // The empty statement is intended: a hiding miner target keeps the
                             // swing going.

@@ -799,9 +799,9 @@ public class unit : OBJs
                     {
                         poison_count = 3;
                         poison_time = Time.time + 7;
-                        // Masters 33 and 34 stay at the p2 rate instead of the full poison_power
+                        // The king and the queen stay at the p2 rate instead of the full poison_power
                         // rate.
-                        if (master_Index == 34 || master_Index == 33)
+                        if (master_Index == (int)GEN_INX.ARCHERQUEEN || master_Index == (int)GEN_INX.BABARIANKING)
                         {
                             damage(p2 * Time.deltaTime);
                         }
@@ -829,7 +829,7 @@ public class unit : OBJs
                     }
                     else
                     {
-                        if (master_Index == 34 || master_Index == 33)
+                        if (master_Index == (int)GEN_INX.ARCHERQUEEN || master_Index == (int)GEN_INX.BABARIANKING)
                         {
                             damage(p2 * Time.deltaTime);
                         }

@@ -330,7 +330,7 @@ public class UnitManager
 	/// </summary>
 	public int getMaxLevel(GEN_INX ginx)
 	{
-		if ((int)ginx<=18)
+		if (ginx<=GEN_INX.BOWLER)
 		{
 			// The ginx values must stay in line with the order of unit_max_level; changing either
 			// one alone changes which cap each unit gets.
@@ -353,7 +353,7 @@ public class UnitManager
 		if (lev<1) return false;
 		// This uses the same index mapping as getMaxLevel: 18 and below map directly, and anything
 		// above is shifted down by four.
-		if ((int)ginx<=18)
+		if (ginx<=GEN_INX.BOWLER)
 		{
 			if (lev<=unit_max_level[(int)ginx]) return true;
 			else return false;

@@ -397,8 +397,8 @@ public class babarianking : earth {
 		lev = _lev;
 		uanimation.SetText(""+lev);
 		
-		power = (float)(dps[lev-1]*1.2f);
-		hp = (float)(hps[lev-1]);
+		power = dps[lev-1]*1.2f;
+		hp = hps[lev-1];
 		maxhp = hp;
 		base_maxhp = maxhp;
 		uanimation.reset();
@@ -408,7 +408,7 @@ public class babarianking : earth {
 			// Ability values are set only for attackers of level 5 or more, matching the lev/5-1
 			// index.
 			if(lev>4){
-				S_power = (float)(S_powers[lev/5-1]*1.2f);
+				S_power = S_powers[lev/5-1]*1.2f;
 				GD.srage_mv_speed = Get_S_speed();
 				S_summon_number = Get_S_UnitNumber();
 			}

@@ -908,7 +908,7 @@ public class earth : unit {
 									// the next node is more than 3+attackAround from the target,
 									// or a different enemy is now nearest, detection restarts so
 									// the path stays current.
-									if(mystar.pathNode.Count>1 && target.GetDistance((float)mystar.pathNode[0].pos_x,(float)mystar.pathNode[0].pos_y)>3+attackAround)
+									if(mystar.pathNode.Count>1 && target.GetDistance(mystar.pathNode[0].pos_x,mystar.pathNode[0].pos_y)>3+attackAround)
 									{
 										ChangeMode(UNIT_ACT_STATE.DETECT);
 										

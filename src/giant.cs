@@ -57,8 +57,8 @@ public class giant : earth
 			{
 				if (IsDMODE)
 				{
-					int nowNodex = (int)Mathf.RoundToInt(tr.position.x);
-					int nowNodey = (int)Mathf.RoundToInt(tr.position.z);
+					int nowNodex = Mathf.RoundToInt(tr.position.x);
+					int nowNodey = Mathf.RoundToInt(tr.position.z);
 					if (mystar.Detectw_width_demand(nowNodex, nowNodey, detectmode))
 					{
 						ChangeMode(UNIT_ACT_STATE.WAIT_MOVE_RES);
@@ -72,7 +72,7 @@ public class giant : earth
 					}
 				
 				}
-				else if (mystar.Detectw_width((int)Mathf.RoundToInt(tr.position.x), (int)Mathf.RoundToInt(tr.position.z)))
+				else if (mystar.Detectw_width(Mathf.RoundToInt(tr.position.x), Mathf.RoundToInt(tr.position.z)))
 				{
 					ChangeMode(UNIT_ACT_STATE.WAIT_MOVE_RES);
 					royalnew.royalgm.conn.pk_move_earth(this);
@@ -95,8 +95,8 @@ public class giant : earth
 				{
 					if (IsDMODE)
 					{
-						int nowNodex = (int)Mathf.RoundToInt(tr.position.x);
-						int nowNodey = (int)Mathf.RoundToInt(tr.position.z);
+						int nowNodex = Mathf.RoundToInt(tr.position.x);
+						int nowNodey = Mathf.RoundToInt(tr.position.z);
 						if (mystar.Detectw_width_demand(nowNodex, nowNodey, detectmode))
 						{
 							ChangeMode(UNIT_ACT_STATE.MOVE);
@@ -123,7 +123,7 @@ public class giant : earth
 							ChangeMode(UNIT_ACT_STATE.MOVE);
 						}
 					}
-					else if (mystar.Detectw_width((int)Mathf.RoundToInt(tr.position.x), (int)Mathf.RoundToInt(tr.position.z)))
+					else if (mystar.Detectw_width(Mathf.RoundToInt(tr.position.x), Mathf.RoundToInt(tr.position.z)))
 					{
 						ChangeMode(UNIT_ACT_STATE.MOVE);
 					}

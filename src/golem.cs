@@ -63,8 +63,8 @@ public class golem : earth
 			{
 				if (IsDMODE)
 				{
-					int nowNodex = (int)Mathf.RoundToInt(tr.position.x);
-					int nowNodey = (int)Mathf.RoundToInt(tr.position.z);
+					int nowNodex = Mathf.RoundToInt(tr.position.x);
+					int nowNodey = Mathf.RoundToInt(tr.position.z);
 					if (mystar.Detectw_width_demand(nowNodex, nowNodey, detectmode))
 					{
 						ChangeMode(UNIT_ACT_STATE.WAIT_MOVE_RES);
@@ -76,7 +76,7 @@ public class golem : earth
 					}
 				
 				}
-				else if (mystar.Detectw_width((int)Mathf.RoundToInt(tr.position.x), (int)Mathf.RoundToInt(tr.position.z)))
+				else if (mystar.Detectw_width(Mathf.RoundToInt(tr.position.x), Mathf.RoundToInt(tr.position.z)))
 				{
 					ChangeMode(UNIT_ACT_STATE.WAIT_MOVE_RES);
 					royalnew.royalgm.conn.pk_move_earth(this);
@@ -96,8 +96,8 @@ public class golem : earth
 				{
 					if (IsDMODE)
 					{
-						int nowNodex = (int)Mathf.RoundToInt(tr.position.x);
-						int nowNodey = (int)Mathf.RoundToInt(tr.position.z);
+						int nowNodex = Mathf.RoundToInt(tr.position.x);
+						int nowNodey = Mathf.RoundToInt(tr.position.z);
 						if (mystar.Detectw_width_demand(nowNodex, nowNodey, detectmode))
 						{
 							ChangeMode(UNIT_ACT_STATE.MOVE);
@@ -122,7 +122,7 @@ public class golem : earth
 							ChangeMode(UNIT_ACT_STATE.MOVE);
 						}
 					}
-					else if (mystar.Detectw_width((int)Mathf.RoundToInt(tr.position.x), (int)Mathf.RoundToInt(tr.position.z)))
+					else if (mystar.Detectw_width(Mathf.RoundToInt(tr.position.x), Mathf.RoundToInt(tr.position.z)))
 					{
 						ChangeMode(UNIT_ACT_STATE.MOVE);
 					}
@@ -220,7 +220,7 @@ public class golem : earth
 					Vector3[] temppos = new Vector3[2];
 					// The two golemites take consecutive ids, lastid and lastid+1. The summon
 					// packet sends only lastid, so both sides must assign ids in the same order.
-					short lastid = royalnew.royalgm.master_server.getuid((byte)2);
+					short lastid = royalnew.royalgm.master_server.getuid(2);
 					byte who = 0;
 					if (royal_p1)
 					{

@@ -59,8 +59,8 @@ public class golemite : earth
 			{
 				if (IsDMODE)
 				{
-					int nowNodex = (int)Mathf.RoundToInt(tr.position.x);
-					int nowNodey = (int)Mathf.RoundToInt(tr.position.z);
+					int nowNodex = Mathf.RoundToInt(tr.position.x);
+					int nowNodey = Mathf.RoundToInt(tr.position.z);
 					if (mystar.Detectw_width_demand(nowNodex, nowNodey, detectmode))
 					{
 						if(royalmode)
@@ -93,7 +93,7 @@ public class golemite : earth
 						ChangeMode(UNIT_ACT_STATE.MOVE);
 					}
 				}
-				else if (mystar.Detectw_width((int)Mathf.RoundToInt(tr.position.x), (int)Mathf.RoundToInt(tr.position.z)))
+				else if (mystar.Detectw_width(Mathf.RoundToInt(tr.position.x), Mathf.RoundToInt(tr.position.z)))
 				{
 					if(royalmode)
 					{

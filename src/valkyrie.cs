@@ -297,23 +297,23 @@ public class valkyrie : earth {
 		switch(_lev){
 		case 1:
 			power = 169.2f;
-			hp = (float)(1500*0.5f);
+			hp = 1500*0.5f;
 			break;
 		case 2:
 			power = 190.8f;
-			hp = (float)(1650*0.5f);
+			hp = 1650*0.5f;
 			break;
 		case 3:
 			power = 214.2f;
-			hp = (float)(1700*0.5f);
+			hp = 1700*0.5f;
 			break;
 		case 4:
 			power = 239.4f;
-			hp = (float)(1800*0.5f);
+			hp = 1800*0.5f;
 			break;
 		default:
 			power = 266.4f;
-			hp = (float)(2200*0.5f);
+			hp = 2200*0.5f;
 			break;
 		}
 		maxhp = hp;

@@ -300,7 +300,7 @@ public class witch : earth {
 		
 		for (int j=0 ;j < summonedSkeleton.Count ; j++) {
 			if(summonedSkeleton[j] == null){
-				summonedSkeleton[j] = (unit)i;
+				summonedSkeleton[j] = i;
 				break;
 			}
 		}
@@ -353,7 +353,7 @@ public class witch : earth {
 				}
 				
 				TempSkeleton.parent_summoned = this;
-				summonedSkeleton[i] = (unit)TempSkeleton;
+				summonedSkeleton[i] = TempSkeleton;
 				current_number ++;
 				if(current_number >= this.summon_limit_number)
 					return true;

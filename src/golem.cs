@@ -234,7 +234,7 @@ public class golem : earth
 						temppos[i] = (tr.right.normalized) * 0.2f * (i == 0 ? 1f : -1f);
 						temppos[i].y = 0f;
 						temppos[i] = tr.position + temppos[i];
-						golemite gl = (golemite)royalnew.royalgm.RPC_GenUnit(GEN_INX.GOLEMITE, temppos[i], who, (short)(lastid + i));
+						royalnew.royalgm.RPC_GenUnit(GEN_INX.GOLEMITE, temppos[i], who, (short)(lastid + i));
 					}
 					
 					royalnew.royalgm.conn.pk_summon_golemite(temppos, who, lastid);

@@ -779,8 +779,7 @@ public class healer:sky {
 				return false;
 			}
 		}
-		int res = this.action_ani;
-		switch (res) {
+		switch (this.action_ani) {
 		case 1:
 			this.tempv3 = this.target.tr.position;
 			this.tempv3.y = this.y_coordinate;

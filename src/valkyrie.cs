@@ -189,8 +189,7 @@ public class valkyrie : earth {
 				return;
 			}
 			target = ut;
-			bool kloop=mystar.DetectPath(tr.position,target.tr.position,false);
-			if(kloop){
+			if(mystar.DetectPath(tr.position,target.tr.position,false)){
 				ChangeMode(UNIT_ACT_STATE.MOVE);
 			}
 			return;

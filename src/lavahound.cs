@@ -970,19 +970,19 @@ public class healer:sky {
 	private int GetHnumber(unit target){
 		int houseNumber = 0;
 		// Dead entries are skipped, as action_move drops them (a cloaked queen aside).
-		bool _50sixty = false;
+		bool wounded = false;
 		for (int i = 0; i < this.myArmy.Count; i++) {
 			if (this.myArmy [i].skyunit || dropped(this.myArmy [i]))
 				continue;
             if (this.myArmy [i].GetDistance(target.tr.position) <= 2.0f) {
-				if(!_50sixty && this.myArmy[i].hp < this.myArmy[i].maxhp)
-					_50sixty = true;
+				if(!wounded && this.myArmy[i].hp < this.myArmy[i].maxhp)
+					wounded = true;
 				houseNumber += this.myArmy [i].GetHouseNUmber ();
 			}
 		}
 		if (houseNumber <= 1)
 			return -1;
-		if (_50sixty)
+		if (wounded)
 			houseNumber += 30;
 		return houseNumber;
 	}

@@ -168,15 +168,15 @@ public class grandwarden : earth {
     /// not counting itself or wardens or healers.
     /// </summary>
     int GetHnumber(unit tunit) {
-        int spotli = tunit.GetHouseNUmber();
+        int houseNumber = tunit.GetHouseNUmber();
         for (int i = 0; i < team_offense_army.Count; i++) {
             if (team_offense_army[i].alive == false) continue;
             if (tunit == team_offense_army[i]) continue;
             if (team_offense_army[i].master_Index == (int)GEN_INX.GRANDWARDEN || team_offense_army[i].master_Index == (int)GEN_INX.HEALER) continue;
             if (team_offense_army[i].GetDistance(tunit.tr.position) <= 2)
-                spotli += team_offense_army[i].GetHouseNUmber();
+                houseNumber += team_offense_army[i].GetHouseNUmber();
         }
-        return spotli;
+        return houseNumber;
     }
 
     /// <summary>

@@ -312,27 +312,27 @@ public class witch : earth {
 	/// Returns true when the wave is done: either the level limit is reached or no slot is free.
 	/// </summary>
 	bool summon(){
-		Vector3 test = tr.position;
+		Vector3 summonpos = tr.position;
 		for(int i=0; i<summonedSkeleton.Count;i++){
 			if(summonedSkeleton[i] == null){
-				test = mystar.Get_Summon_Position(Mathf.RoundToInt(tr.position.x) , Mathf.RoundToInt(tr.position.z));
+				summonpos = mystar.Get_Summon_Position(Mathf.RoundToInt(tr.position.x) , Mathf.RoundToInt(tr.position.z));
 
 				// The path finder returns the grid point in x and y, so y is moved to world z.
-				test.z = test.y;
+				summonpos.z = summonpos.y;
 
 				skeleton TempSkeleton;
 				if(royalmode){
 					short t_uid =  royalnew.royalgm.master_server.getuid();
 					byte t_p1 = 0;
 					if(royal_p1)t_p1 = 1;
-					TempSkeleton = (skeleton)royalnew.royalgm.RPC_GenUnit(GEN_INX.SKELETON , test, t_p1, t_uid);
+					TempSkeleton = (skeleton)royalnew.royalgm.RPC_GenUnit(GEN_INX.SKELETON , summonpos, t_p1, t_uid);
 					// The master makes the skeleton locally, then sends the same id and position
 					// so other clients create a matching one.
-					royalnew.royalgm.conn.pk_summon_witch(royalid , test.x , test.z, t_p1 , t_uid);
+					royalnew.royalgm.conn.pk_summon_witch(royalid , summonpos.x , summonpos.z, t_p1 , t_uid);
 				}
 				else{
 					TempSkeleton = (skeleton)GM.unitmamager.GetUnit (GEN_INX.SKELETON);
-					GD.GenUnit(TempSkeleton , 1, umode, test); //Skeleton
+					GD.GenUnit(TempSkeleton , 1, umode, summonpos); //Skeleton
 					if(clonemode)TempSkeleton.setclonemode();
 
 					// Outside networked play each skeleton is recorded with position and gen time
@@ -340,8 +340,8 @@ public class witch : earth {
 					GM.set_replay_gen_element(TempSkeleton);
 					replay_gen_element skeleton_rep = TempSkeleton.rgen;
 					skeleton_rep.ginx = GEN_INX.SKELETON;
-					skeleton_rep.pos_x = test.x;
-					skeleton_rep.pos_z = test.z;
+					skeleton_rep.pos_x = summonpos.x;
+					skeleton_rep.pos_z = summonpos.z;
 					skeleton_rep.lev = 1;
 					skeleton_rep.gentime = GM.getGentime_record();
 					if(this.umode == UNIT_MODE.OFFENSE){

@@ -295,12 +295,12 @@ public class witch : earth {
 	/// </summary>
 	public void RPC_summon(float x, float z, byte master, short uid){
 
-		skeleton i = (skeleton)royalnew.royalgm.RPC_GenUnit (GEN_INX.SKELETON, new Vector3 (x, 0, z), master, uid);
-		i.parent_summoned = this;
+		skeleton summoned = (skeleton)royalnew.royalgm.RPC_GenUnit (GEN_INX.SKELETON, new Vector3 (x, 0, z), master, uid);
+		summoned.parent_summoned = this;
 		
 		for (int j=0 ;j < summonedSkeleton.Count ; j++) {
 			if(summonedSkeleton[j] == null){
-				summonedSkeleton[j] = i;
+				summonedSkeleton[j] = summoned;
 				break;
 			}
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class valkyrie : earth {
 	OBJs target2;
-	float t1;
+	float target_dis;
 	wall ck_wall;
 	/// <summary>
 	/// Radius of the splash around this unit's own position; the pairing checks below also use 1.5
@@ -93,9 +93,9 @@ public class valkyrie : earth {
 				}
 			}
 		}else{
-			t1 =target.GetDistance(tr.position);
+			target_dis =target.GetDistance(tr.position);
 			if(target.movingObject){
-				if(t1<=attackAround){
+				if(target_dis<=attackAround){
 					goattack();
 					return false;
 				}
@@ -103,12 +103,12 @@ public class valkyrie : earth {
 				// When paired with a second building, attack as soon as both are within 1.5 of the
 				// unit, even if the main target is still beyond attackAround.
 				if(target2!=null){
-					if(t1<1.5f && target2.GetDistance(tr.position)<1.5f){
+					if(target_dis<1.5f && target2.GetDistance(tr.position)<1.5f){
 						goattack();
 						return false;
 					}					
 				}
-				if(t1<=attackAround){
+				if(target_dis<=attackAround){
 					goattack();
 					return false;
 				}

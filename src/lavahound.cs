@@ -17,7 +17,7 @@ public class lavahound : sky {
 	private float attackcktime;
 	public lavahound(UnitManager _umanager)
 	{
-		this.master_Index = 17;
+		this.master_Index = (int)GEN_INX.LAVAHOUND;
 		this.umanager = _umanager;
 		this.splashround = 1.5f;
 		this.attackAround = 1.0f;
@@ -468,7 +468,7 @@ public class lavapup : sky{
 	private float attacktime;
 	public lavapup()
 	{
-		this.master_Index = 20;
+		this.master_Index = (int)GEN_INX.LAVAPUP;
 		this.attackAround = 2.0f;
         this.movementspeed = 4.0f;
         this.base_speed = 4.0f;
@@ -747,7 +747,7 @@ public class healer:sky {
     private bullet_wizard bullet;
 	private float bullet_mv_speed;
 	public healer(){
-        this.master_Index = 7;
+        this.master_Index = (int)GEN_INX.HEALER;
         this.splashround = 2.0f;
         this.attackAround = 5.0f;
         this.base_speed = 2.0f;
@@ -773,14 +773,13 @@ public class healer:sky {
 		if (!this.target.alive) {
 			// A dead target with master_Index 34 is kept while GD.ACRoyalCloak is set, presumably
 			// because such a unit is only hidden. This rule must match myattack_check.
-			if(this.target.master_Index != 34 || !GD.ACRoyalCloak){
+			if(this.target.master_Index != (int)GEN_INX.ARCHERQUEEN || !GD.ACRoyalCloak){
 				this.ChangeMode (UNIT_ACT_STATE.DETECT);
 				this.target = null;
 				return false;
 			}
 		}
-		int res = this.action_ani;
-		switch (res) {
+		switch (this.action_ani) {
 		case 1:
 			this.tempv3 = this.target.tr.position;
 			this.tempv3.y = this.y_coordinate;
@@ -971,19 +970,19 @@ public class healer:sky {
 	private int GetHnumber(unit target){
 		int houseNumber = 0;
 		// Dead entries are skipped, as action_move drops them (a cloaked queen aside).
-		bool _50sixty = false;
+		bool wounded = false;
 		for (int i = 0; i < this.myArmy.Count; i++) {
 			if (this.myArmy [i].skyunit || dropped(this.myArmy [i]))
 				continue;
             if (this.myArmy [i].GetDistance(target.tr.position) <= 2.0f) {
-				if(!_50sixty && this.myArmy[i].hp < this.myArmy[i].maxhp)
-					_50sixty = true;
+				if(!wounded && this.myArmy[i].hp < this.myArmy[i].maxhp)
+					wounded = true;
 				houseNumber += this.myArmy [i].GetHouseNUmber ();
 			}
 		}
 		if (houseNumber <= 1)
 			return -1;
-		if (_50sixty)
+		if (wounded)
 			houseNumber += 30;
 		return houseNumber;
 	}
@@ -997,12 +996,12 @@ public class healer:sky {
 	/// A dead ally that action_move and myattack_check drop: any but a cloaked queen.
 	/// </summary>
 	private bool dropped(unit u){
-		return !u.alive && (u.master_Index != 34 || !GD.ACRoyalCloak);
+		return !u.alive && (u.master_Index != (int)GEN_INX.ARCHERQUEEN || !GD.ACRoyalCloak);
 	}
 	private void myattack_check(){
         if (!this.target.alive)
         {
-            if (this.target.master_Index != 34 || !GD.ACRoyalCloak)
+            if (this.target.master_Index != (int)GEN_INX.ARCHERQUEEN || !GD.ACRoyalCloak)
             {
                 this.ChangeMode(UNIT_ACT_STATE.DETECT);
                 this.target = null;

@@ -19,7 +19,7 @@ public class miner : earth
         
 
         unitinit("miner");
-        master_Index=11;
+        master_Index=(int)GEN_INX.MINER;
 
         tempv2.x=0f;
         tempv2.y=0.25f;
@@ -317,7 +317,7 @@ public class miner : earth
                 // That miner stays targeted, because hiding also clears alive.
                 if(GM.displayMode==DISPLAYMODE.ATTACK && !target.alive)
                 {
-                    if(target.master_Index==11)//miner 였을시
+                    if(target.master_Index==(int)GEN_INX.MINER)//miner 였을시
                     {
                             // The empty statement is intended: a hiding miner target keeps the
                             // swing going.

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class valkyrie : earth {
 	OBJs target2;
-	float t1;
+	float target_dis;
 	wall ck_wall;
 	/// <summary>
 	/// Radius of the splash around this unit's own position; the pairing checks below also use 1.5
@@ -21,7 +21,7 @@ public class valkyrie : earth {
 		movingObject = true;
 		move_animation_speed = 0.12f;
 		unitinit("valkyrie");
-		master_Index = 14;
+		master_Index = (int)GEN_INX.VALKYRIE;
 	}
 	public override int GetHouseNUmber ()
 	{
@@ -93,9 +93,9 @@ public class valkyrie : earth {
 				}
 			}
 		}else{
-			t1 =target.GetDistance(tr.position);
+			target_dis =target.GetDistance(tr.position);
 			if(target.movingObject){
-				if(t1<=attackAround){
+				if(target_dis<=attackAround){
 					goattack();
 					return false;
 				}
@@ -103,12 +103,12 @@ public class valkyrie : earth {
 				// When paired with a second building, attack as soon as both are within 1.5 of the
 				// unit, even if the main target is still beyond attackAround.
 				if(target2!=null){
-					if(t1<1.5f && target2.GetDistance(tr.position)<1.5f){
+					if(target_dis<1.5f && target2.GetDistance(tr.position)<1.5f){
 						goattack();
 						return false;
 					}					
 				}
-				if(t1<=attackAround){
+				if(target_dis<=attackAround){
 					goattack();
 					return false;
 				}
@@ -189,8 +189,7 @@ public class valkyrie : earth {
 				return;
 			}
 			target = ut;
-			bool kloop=mystar.DetectPath(tr.position,target.tr.position,false);
-			if(kloop){
+			if(mystar.DetectPath(tr.position,target.tr.position,false)){
 				ChangeMode(UNIT_ACT_STATE.MOVE);
 			}
 			return;
@@ -297,23 +296,23 @@ public class valkyrie : earth {
 		switch(_lev){
 		case 1:
 			power = 169.2f;
-			hp = (float)(1500*0.5f);
+			hp = 1500*0.5f;
 			break;
 		case 2:
 			power = 190.8f;
-			hp = (float)(1650*0.5f);
+			hp = 1650*0.5f;
 			break;
 		case 3:
 			power = 214.2f;
-			hp = (float)(1700*0.5f);
+			hp = 1700*0.5f;
 			break;
 		case 4:
 			power = 239.4f;
-			hp = (float)(1800*0.5f);
+			hp = 1800*0.5f;
 			break;
 		default:
 			power = 266.4f;
-			hp = (float)(2200*0.5f);
+			hp = 2200*0.5f;
 			break;
 		}
 		maxhp = hp;

@@ -23,7 +23,7 @@ public partial class gm : MonoBehaviour, iscrollview
         // its Number reflects the post-decrement value, and the "<= 0" checks below grey out the
         // slot on the last use.
         gd.decountNumber();
-        dbar_subjects dbar_subjects = gd.list_attack_subject_units[(int)gd.selected_dbar_index];
+        dbar_subjects dbar_subjects = gd.list_attack_subject_units[gd.selected_dbar_index];
         GEN_INX gen_ginx = gd.GetGINX_for_attackmode();
         // Index values 0..18 are troops, and each adds its housing space from
         // unit_info_houseNumber to the deployed amount.
@@ -61,12 +61,12 @@ public partial class gm : MonoBehaviour, iscrollview
                     audioMNG.Set_sound(SOUNDINX.A_gen);
                     if (dbar_subjects.Number <= 0)
                     {
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
+                        dbarmanager.Balck(gd.selected_dbar_index);
                     }
                     spell spell = unitmamager.GetSpell(gen_ginx);
-                    spell.init((int)dbar_subjects.Level);
+                    spell.init(dbar_subjects.Level);
                     gd.spellobjs.Add(spell);
-                    dbarmanager.SetNumber((int)gd.selected_dbar_index, dbar_subjects.Number);
+                    dbarmanager.SetNumber(gd.selected_dbar_index, dbar_subjects.Number);
                     // Spells are placed slightly below ground level. Troops keep the y of the
                     // position passed in.
                     start_pos.y = -0.2f;
@@ -100,8 +100,8 @@ public partial class gm : MonoBehaviour, iscrollview
                     // The clan castle slot is used up in one touch. The troops themselves are
                     // released later, one at a time, by Update while offense_cc_unit_expose is
                     // set.
-                    dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
-                    dbarmanager.Balck((int)gd.selected_dbar_index);
+                    dbarmanager.SetNumber(gd.selected_dbar_index, 0);
+                    dbarmanager.Balck(gd.selected_dbar_index);
                     gd.flag.SetActive(true);
                     start_pos.y = 0.1f;
                     gd.flag.transform.position = start_pos;
@@ -117,16 +117,16 @@ public partial class gm : MonoBehaviour, iscrollview
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
                     gd.offense_archerqueen = (archerqueen)obj;
-                    gd.offense_archerqueen.dbar_index = (int)gd.selected_dbar_index;
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNone((int)gd.selected_dbar_index);
+                    gd.offense_archerqueen.dbar_index = gd.selected_dbar_index;
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNone(gd.selected_dbar_index);
                     // A hero below level 5 has its offense reference cleared and its slot greyed
                     // out to 0 right after spawning.
                     if (dbar_subjects.Level < 5)
                     {
                         gd.offense_archerqueen = null;
-                        dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
+                        dbarmanager.SetNumber(gd.selected_dbar_index, 0);
+                        dbarmanager.Balck(gd.selected_dbar_index);
                     }
                     break;
                 }
@@ -136,14 +136,14 @@ public partial class gm : MonoBehaviour, iscrollview
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
                     gd.offense_babarian = (babarianking)obj;
-                    gd.offense_babarian.dbar_index = (int)gd.selected_dbar_index;
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNone((int)gd.selected_dbar_index);
+                    gd.offense_babarian.dbar_index = gd.selected_dbar_index;
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNone(gd.selected_dbar_index);
                     if (dbar_subjects.Level < 5)
                     {
                         gd.offense_babarian = null;
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
-                        dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
+                        dbarmanager.Balck(gd.selected_dbar_index);
+                        dbarmanager.SetNumber(gd.selected_dbar_index, 0);
                     }
                     break;
                 }
@@ -153,14 +153,14 @@ public partial class gm : MonoBehaviour, iscrollview
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
                     gd.offense_grandwarden = (grandwarden)obj;
-                    gd.offense_grandwarden.dbar_index = (int)gd.selected_dbar_index;
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNone((int)gd.selected_dbar_index);
+                    gd.offense_grandwarden.dbar_index = gd.selected_dbar_index;
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNone(gd.selected_dbar_index);
                     if (dbar_subjects.Level < 5)
                     {
                         gd.offense_grandwarden = null;
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
-                        dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
+                        dbarmanager.Balck(gd.selected_dbar_index);
+                        dbarmanager.SetNumber(gd.selected_dbar_index, 0);
                     }
                     break;
                 }
@@ -168,12 +168,12 @@ public partial class gm : MonoBehaviour, iscrollview
                 {
                     if (dbar_subjects.Number <= 0)
                     {
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
+                        dbarmanager.Balck(gd.selected_dbar_index);
                     }
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNumber((int)gd.selected_dbar_index, dbar_subjects.Number);
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNumber(gd.selected_dbar_index, dbar_subjects.Number);
                     audioMNG.Set_sound(SOUNDINX.A_gen);
                     break;
                 }
@@ -505,7 +505,7 @@ public partial class gm : MonoBehaviour, iscrollview
                                 {
                                     dbar_subjects.Number--;
                                     unit unit = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
-                                    gd.GenUnit(unit, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, gd.cc_unit_spos);
+                                    gd.GenUnit(unit, dbar_subjects.Level, UNIT_MODE.OFFENSE, gd.cc_unit_spos);
                                     // dbar_subjects is a struct copy, so the decremented count
                                     // must be written back into the list.
                                     gd.list_attack_subject_units_castle[i] = dbar_subjects;

@@ -649,7 +649,7 @@ public partial class gm : MonoBehaviour, iscrollview
             // Recording the starting spread lets each later frame use only its own change.
             // multi_after tells the next single-finger drag to rebase its anchor, so the camera
             // does not jump.
-            this.preDelta = Vector2.Distance((Vector2)this.tochedV2, Input.GetTouch(1).position);
+            this.preDelta = Vector2.Distance(this.tochedV2, Input.GetTouch(1).position);
         }
         else if (Input.GetTouch(0).phase == TouchPhase.Moved && Input.GetTouch(1).phase == TouchPhase.Moved)
         {
@@ -666,7 +666,7 @@ public partial class gm : MonoBehaviour, iscrollview
                     return false;
                 }
             }
-            this.currentDelta = Vector2.Distance((Vector2)this.tochedV2, Input.GetTouch(1).position);
+            this.currentDelta = Vector2.Distance(this.tochedV2, Input.GetTouch(1).position);
             this.currentMapSize -= (this.currentDelta - this.preDelta) * 0.05f;
             this.preDelta = this.currentDelta;
             if (this.currentMapSize < this.currentMinSize)

@@ -374,7 +374,7 @@ public partial class gm : MonoBehaviour, iscrollview
                         {
                             this.tslip = false;
                             this.sdistance = Vector3.zero;
-                            this.ray = this.quit_confirm_cam.ScreenPointToRay((Vector3)Input.GetTouch(0).position);
+                            this.ray = this.quit_confirm_cam.ScreenPointToRay(Input.GetTouch(0).position);
                             if (Physics.Raycast(this.ray, out this.hit, 50f))
                             {
                                 string name;
@@ -569,7 +569,7 @@ public partial class gm : MonoBehaviour, iscrollview
                         {
                             if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Began)
                             {
-                                this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                                this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                             }
                             this.MoveOrSelected();
                         }
@@ -657,11 +657,11 @@ public partial class gm : MonoBehaviour, iscrollview
             // are not taken as a pinch.
             if (this.displayMode == DISPLAYMODE.ATTACK)
             {
-                if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(0).deltaPosition) < 1f)
+                if (Vector3.Distance(Vector3.zero, Input.GetTouch(0).deltaPosition) < 1f)
                 {
                     return false;
                 }
-                if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(1).deltaPosition) < 1f)
+                if (Vector3.Distance(Vector3.zero, Input.GetTouch(1).deltaPosition) < 1f)
                 {
                     return false;
                 }
@@ -1018,7 +1018,7 @@ public partial class gm : MonoBehaviour, iscrollview
                 {
                     if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Began)
                     {
-                        this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                        this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     }
                     if (!this.ckmenuTouch_attackmode())
                     {
@@ -1033,7 +1033,7 @@ public partial class gm : MonoBehaviour, iscrollview
                     {
                         for (int i = 0; i < Input.touchCount; i++)
                         {
-                            this.ray = this.mainCam.ScreenPointToRay((Vector3)Input.GetTouch(i).position);
+                            this.ray = this.mainCam.ScreenPointToRay(Input.GetTouch(i).position);
                             if (Physics.Raycast(this.ray, out this.hit, 50f))
                             {
                                 this.subtouch(this.hit);
@@ -1060,7 +1060,7 @@ public partial class gm : MonoBehaviour, iscrollview
                                 if (Input.GetTouch(j).phase == TouchPhase.Stationary || Input.GetTouch(j).phase == TouchPhase.Moved)
                                 {
                                     this.tochedV2 = Input.GetTouch(j).position;
-                                    this.ray = this.mainCam.ScreenPointToRay((Vector3)this.tochedV2);
+                                    this.ray = this.mainCam.ScreenPointToRay(this.tochedV2);
                                     if (Physics.Raycast(this.ray, out this.hit, 50f))
                                     {
                                         this.subtouch(this.hit);
@@ -1098,7 +1098,7 @@ public partial class gm : MonoBehaviour, iscrollview
                 {
                     if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Began)
                     {
-                        this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3) this.tochedV2);
+                        this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     }
                     if (!this.ckmenuTouch_attackmode())
                     {
@@ -1126,7 +1126,7 @@ public partial class gm : MonoBehaviour, iscrollview
         {
             this.tslip = false;
             this.sdistance = Vector3.zero;
-            this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+            this.ray = this.mainCam.ScreenPointToRay(tv2);
             if (Physics.Raycast(this.ray, out this.hit, 50f))
             {
                 this.gtime = Time.time + 0.3f;
@@ -1136,7 +1136,7 @@ public partial class gm : MonoBehaviour, iscrollview
         else if (phase == TouchPhase.Moved)
         {
             // Jitter under 1 pixel neither cancels a pending tap nor pans the camera.
-            if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(0).deltaPosition) < 1f)
+            if (Vector3.Distance(Vector3.zero, Input.GetTouch(0).deltaPosition) < 1f)
             {
                 return;
             }
@@ -1148,12 +1148,12 @@ public partial class gm : MonoBehaviour, iscrollview
                 if (this.multi_after)
                 {
                     this.multi_after = false;
-                    this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                    this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     this.tempv3 = Vector3.zero;
                 }
                 else
                 {
-                    this.tempv3 = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                    this.tempv3 = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     this.tempv3 = this.tempv3 - this.before_touched;
                     // The camera moves opposite to the finger, so the world seems to follow the
                     // finger. Height stays fixed.
@@ -1183,7 +1183,7 @@ public partial class gm : MonoBehaviour, iscrollview
             else if (this.gtime < Time.time)
             {
                 this.gtime = Time.time + 0.2f;
-                this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+                this.ray = this.mainCam.ScreenPointToRay(tv2);
                 if (Physics.Raycast(this.ray, out this.hit, 50f))
                 {
                     this.subtouch(this.hit);
@@ -1208,7 +1208,7 @@ public partial class gm : MonoBehaviour, iscrollview
                 if (this.gtime < Time.time)
                 {
                     this.gtime = Time.time + 0.3f;
-                    this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+                    this.ray = this.mainCam.ScreenPointToRay(tv2);
                     if (Physics.Raycast(this.ray, out this.hit, 50f))
                     {
                         this.subtouch(this.hit);
@@ -1220,7 +1220,7 @@ public partial class gm : MonoBehaviour, iscrollview
         {
             if (this.genTiming == 1)
             {
-                this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+                this.ray = this.mainCam.ScreenPointToRay(tv2);
                 if (Physics.Raycast(this.ray, out this.hit, 50f))
                 {
                     this.subtouch(this.hit);

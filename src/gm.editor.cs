@@ -408,7 +408,7 @@ public partial class gm : MonoBehaviour, iscrollview
             {
                 auto_row();
             }
-            else if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(0).deltaPosition) >= 1f)
+            else if (Vector3.Distance(Vector3.zero, Input.GetTouch(0).deltaPosition) >= 1f)
             {
                 genTiming = 0;
                 move_camera();
@@ -451,7 +451,7 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     int placed_under_finger()
     {
-        ray = mainCam.ScreenPointToRay((Vector3)tochedV2);
+        ray = mainCam.ScreenPointToRay(tochedV2);
         int inx;
         if (!Physics.Raycast(ray, out hit, 50f) || !int.TryParse(hit.transform.name, out inx)
             || inx < 0 || inx >= gmdata.allobjectNumber || gd.MasterArray[inx].useInMap == 0)

@@ -352,7 +352,7 @@ public partial class gm : MonoBehaviour, iscrollview
         }
         else if (phase == TouchPhase.Moved)
         {
-            if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(0).deltaPosition) >= 1f)
+            if (Vector3.Distance(Vector3.zero, Input.GetTouch(0).deltaPosition) >= 1f)
             {
                 genTiming = 0;
                 move_camera();
@@ -404,12 +404,12 @@ public partial class gm : MonoBehaviour, iscrollview
         if (multi_after)
         {
             multi_after = false;
-            before_touched = mainCam.ScreenToWorldPoint((Vector3)tochedV2);
+            before_touched = mainCam.ScreenToWorldPoint(tochedV2);
             tempv3 = Vector3.zero;
         }
         else
         {
-            tempv3 = mainCam.ScreenToWorldPoint((Vector3)tochedV2) - before_touched;
+            tempv3 = mainCam.ScreenToWorldPoint(tochedV2) - before_touched;
             tempv3 *= -1f;
             tempv3.y = 0f;
         }
@@ -435,7 +435,7 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     void select_building()
     {
-        ray = mainCam.ScreenPointToRay((Vector3)tochedV2);
+        ray = mainCam.ScreenPointToRay(tochedV2);
         int inx;
         if (!Physics.Raycast(ray, out hit, 50f) || !int.TryParse(hit.transform.name, out inx)
             || inx < 0 || inx >= gmdata.allobjectNumber || gd.MasterArray[inx].useInMap == 0)

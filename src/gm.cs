@@ -27,13 +27,13 @@ public partial class gm : MonoBehaviour, iscrollview
         GEN_INX gen_ginx = gd.GetGINX_for_attackmode();
         // Index values 0..18 are troops, and each adds its housing space from
         // unit_info_houseNumber to the deployed amount.
-        if ((int)gen_ginx <= 18)
+        if (gen_ginx <= GEN_INX.BOWLER)
         {
             gd.amount_troop_deployed += unitmamager.unit_info_houseNumber[(int)gen_ginx];
         }
         // Index values 33..35 each add a flat 25 to the deployed amount, in place of a
         // housing-space lookup.
-        if ((int)gen_ginx >= 33 && (int)gen_ginx <= 35)
+        if (gen_ginx >= GEN_INX.BABARIANKING && gen_ginx <= GEN_INX.GRANDWARDEN)
         {
             gd.amount_troop_deployed += 25;
         }
@@ -1258,7 +1258,7 @@ public partial class gm : MonoBehaviour, iscrollview
             return;
         }
         GEN_INX gen_ginx = gd.GetGINX_for_attackmode();
-        if ((int)gen_ginx >= 23 && (int)gen_ginx <= 32)
+        if (gen_ginx >= GEN_INX.LIGHTENING_S && gen_ginx <= GEN_INX.SUMMON_S)
         {
             this.GenerateObj(new Vector3(hit.point.x, 0f, hit.point.z));
             return;

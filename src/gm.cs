@@ -468,27 +468,27 @@ public partial class gm : MonoBehaviour, iscrollview
                     }
                     else
                     {
-                        // flag stays true only if no slot has anything left except the listed
+                        // This stays true only if no slot has anything left except the listed
                         // support spells. Those spells alone cannot win, so leftover ones do not
                         // keep the battle going.
-                        bool flag = true;
-                        int num = 0;
-                        while (num < gd.list_attack_subject_units.Count)
+                        bool stock_spent = true;
+                        int slot = 0;
+                        while (slot < gd.list_attack_subject_units.Count)
                         {
-                            GEN_INX inx = (GEN_INX)gd.list_attack_subject_units[num].inx;
+                            GEN_INX inx = (GEN_INX)gd.list_attack_subject_units[slot].inx;
                             if (inx != GEN_INX.HASTE_S && inx != GEN_INX.HEALING_S && inx != GEN_INX.JUMP_S && inx != GEN_INX.FREEZE_S && inx != GEN_INX.POISON_S && inx != GEN_INX.RAGE_S)
                             {
-                                if (gd.list_attack_subject_units[num].Number > 0)
+                                if (gd.list_attack_subject_units[slot].Number > 0)
                                 {
-                                    flag = false;
+                                    stock_spent = false;
                                     break;
                                 }
                             }
-                            num++;
+                            slot++;
                         }
                         // The army counts as spent only when no deployable stock is left, the clan
                         // castle is not still releasing troops, and no unit or spell is active.
-                        if (flag && !gd.offense_cc_unit_expose && gd.offense_army.Count == 0 && gd.spellobjs.Count == 0)
+                        if (stock_spent && !gd.offense_cc_unit_expose && gd.offense_army.Count == 0 && gd.spellobjs.Count == 0)
                         {
                             this.GAMEOVERWAIT = Time.time + 2f;
                             this.GAMEOVER = true;

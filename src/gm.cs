@@ -797,48 +797,48 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     public void ckalive()
     {
-        int num = 0;
-        int num2 = gd.offense_army.Count;
-        while (num < num2)
+        int i = 0;
+        int count = gd.offense_army.Count;
+        while (i < count)
         {
-            if (!gd.offense_army[num].hiding && !gd.offense_army[num].alive)
+            if (!gd.offense_army[i].hiding && !gd.offense_army[i].alive)
             {
-                gd.offense_army[num].ready_for_regen = true;
-                gd.offense_army.RemoveAt(num);
-                num2--;
+                gd.offense_army[i].ready_for_regen = true;
+                gd.offense_army.RemoveAt(i);
+                count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
-        num2 = gd.defense_army.Count;
-        while (num < num2)
+        i = 0;
+        count = gd.defense_army.Count;
+        while (i < count)
         {
-            if (!gd.defense_army[num].hiding && !gd.defense_army[num].alive)
+            if (!gd.defense_army[i].hiding && !gd.defense_army[i].alive)
             {
-                gd.defense_army[num].ready_for_regen = true;
-                gd.defense_army.RemoveAt(num);
-                num2--;
+                gd.defense_army[i].ready_for_regen = true;
+                gd.defense_army.RemoveAt(i);
+                count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
-        num2 = gd.spellobjs.Count;
-        while (num < num2)
+        i = 0;
+        count = gd.spellobjs.Count;
+        while (i < count)
         {
-            if (!gd.spellobjs[num].usethis)
+            if (!gd.spellobjs[i].usethis)
             {
-                gd.spellobjs.RemoveAt(num);
-                num2--;
+                gd.spellobjs.RemoveAt(i);
+                count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
     }
@@ -849,63 +849,63 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     private void ckalive_replay()
     {
-        int num = 0;
+        int i = 0;
         int count = gd.offense_army.Count;
-        while (num < count)
+        while (i < count)
         {
             // With the royal cloak active, entries with master_Index 34 are never removed during
             // replay.
             if (gd.ACRoyalCloak)
             {
-                if (gd.offense_army[num].master_Index != 34 && !gd.offense_army[num].alive && gd.offense_army[num].IsEndReplay())
+                if (gd.offense_army[i].master_Index != 34 && !gd.offense_army[i].alive && gd.offense_army[i].IsEndReplay())
                 {
-                    gd.offense_army[num].ready_for_regen = true;
-                    gd.offense_army.RemoveAt(num);
+                    gd.offense_army[i].ready_for_regen = true;
+                    gd.offense_army.RemoveAt(i);
                     count--;
                 }
                 else
                 {
-                    num++;
+                    i++;
                 }
             }
-            else if (!gd.offense_army[num].alive && gd.offense_army[num].IsEndReplay())
+            else if (!gd.offense_army[i].alive && gd.offense_army[i].IsEndReplay())
             {
-                gd.offense_army[num].ready_for_regen = true;
-                gd.offense_army.RemoveAt(num);
+                gd.offense_army[i].ready_for_regen = true;
+                gd.offense_army.RemoveAt(i);
                 count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
+        i = 0;
         count = gd.defense_army.Count;
-        while (num < count)
+        while (i < count)
         {
-            if (!gd.defense_army[num].alive && gd.defense_army[num].IsEndReplay())
+            if (!gd.defense_army[i].alive && gd.defense_army[i].IsEndReplay())
             {
-                gd.defense_army[num].ready_for_regen = true;
-                gd.defense_army.RemoveAt(num);
+                gd.defense_army[i].ready_for_regen = true;
+                gd.defense_army.RemoveAt(i);
                 count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
+        i = 0;
         count = gd.spellobjs.Count;
-        while (num < count)
+        while (i < count)
         {
-            if (!gd.spellobjs[num].usethis && gd.spellobjs[num].IsEndReplay())
+            if (!gd.spellobjs[i].usethis && gd.spellobjs[i].IsEndReplay())
             {
-                gd.spellobjs.RemoveAt(num);
+                gd.spellobjs.RemoveAt(i);
                 count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
     }

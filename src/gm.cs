@@ -607,8 +607,7 @@ public partial class gm : MonoBehaviour, iscrollview
     {
         if (this.tslip)
         {
-            float deltaTime = Time.deltaTime;
-            this.single_current = this.mainCamTr.position + deltaTime * this.sdistance;
+            this.single_current = this.mainCamTr.position + Time.deltaTime * this.sdistance;
             if (this.single_current.x < -3f)
             {
                 this.single_current.x = -3f;

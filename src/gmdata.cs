@@ -378,9 +378,9 @@ public class gmdata
 			}
 		}
 		GameObject go = Object.Instantiate(Resources.Load ("arrow", typeof(GameObject))) as GameObject;
-		arrowsc fireball = go.GetComponent<arrowsc>();
-		list_arrow.Add (fireball);
-		fireball.Fire(spos,targetpos,target,power);
+		arrowsc arrow = go.GetComponent<arrowsc>();
+		list_arrow.Add (arrow);
+		arrow.Fire(spos,targetpos,target,power);
 	}
 
 	/// <summary>
@@ -495,10 +495,10 @@ public class gmdata
 				return list_for_wb [i];
 			}
 		}
-		wb inffffff = new wb ();
-		inffffff.usethis = true;
-		list_for_wb.Add (inffffff);
-		return inffffff;
+		wb newwb = new wb ();
+		newwb.usethis = true;
+		list_for_wb.Add (newwb);
+		return newwb;
 	}
 
 	/// <summary>

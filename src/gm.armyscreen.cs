@@ -486,7 +486,7 @@ public partial class gm : MonoBehaviour, iscrollview
 
 
         int j;
-        int asd, asd2;
+        int pair_byte, unit_list_index;
 
         int ea;
 
@@ -505,17 +505,17 @@ public partial class gm : MonoBehaviour, iscrollview
         {
             // Pairs start at byte 5: entry i holds the unit index at byte 5 + 2i and its level at
             // byte 6 + 2i, e.g. entry 2 is bytes 9 and 10.
-            asd = i * 1 + i + 5;
-            asd2 = ms.mb.get_list_indexbyGINX(TEMP_ARRAY[asd]);
+            pair_byte = i * 1 + i + 5;
+            unit_list_index = ms.mb.get_list_indexbyGINX(TEMP_ARRAY[pair_byte]);
 
             // A listed level above the unit's maximum is clamped to that maximum.
-            if (TEMP_ARRAY[asd + 1] > unitmamager.unit_max_level[asd2])
+            if (TEMP_ARRAY[pair_byte + 1] > unitmamager.unit_max_level[unit_list_index])
             {
-                challenger_unit_level_condition[asd2] = unitmamager.unit_max_level[asd2];
+                challenger_unit_level_condition[unit_list_index] = unitmamager.unit_max_level[unit_list_index];
             }
             else
             {
-                challenger_unit_level_condition[asd2] = TEMP_ARRAY[asd + 1];
+                challenger_unit_level_condition[unit_list_index] = TEMP_ARRAY[pair_byte + 1];
             }
         }
     }

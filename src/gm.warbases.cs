@@ -775,7 +775,7 @@ public partial class gm : MonoBehaviour
         // Adding 100 to the stored level marks the alternate mode (twotwo) of the first mortar,
         // cannon or archer tower. The lev < 100 test keeps a level that already carries the mark
         // from getting 100 added twice.
-        byte castle_addtion_mask = 100;
+        byte twotwo_addtion_mask = 100;
 
         for (a = 0; a < infolist.Length; a++)
         {
@@ -785,7 +785,7 @@ public partial class gm : MonoBehaviour
                 // The mode flag comes from the live object in MasterArray, but the level comes
                 // from the saved infolist, so both must describe the same map when this runs.
                 if (tw.twotwo && infolist[a].lev < 100)
-                    pack[getinx] =(byte) (castle_addtion_mask + infolist[a].lev);
+                    pack[getinx] =(byte) (twotwo_addtion_mask + infolist[a].lev);
                 else
                 { pack[getinx] = infolist[a].lev; }
             }
@@ -794,7 +794,7 @@ public partial class gm : MonoBehaviour
 
                 cannon tw = (cannon)gd.MasterArray[a];
                 if (tw.twotwo && infolist[a].lev < 100)
-                    pack[getinx] = (byte)(castle_addtion_mask + infolist[a].lev);
+                    pack[getinx] = (byte)(twotwo_addtion_mask + infolist[a].lev);
                 else
                 { pack[getinx] = infolist[a].lev; }
             }else if (a == building_round_inx[4, 0])
@@ -802,7 +802,7 @@ public partial class gm : MonoBehaviour
 
                 archertower tw = (archertower)gd.MasterArray[a];
                 if (tw.twotwo && infolist[a].lev < 100)
-                    pack[getinx] = (byte)(castle_addtion_mask + infolist[a].lev);
+                    pack[getinx] = (byte)(twotwo_addtion_mask + infolist[a].lev);
                 else
                 { pack[getinx] = infolist[a].lev; }
             }

@@ -737,7 +737,7 @@ public partial class gm : MonoBehaviour
 
         // Units are appended to cc without clearing it first, so reading into a list that already
         // holds entries leaves duplicates.
-        int temp = (byte)pack[getinx]; getinx++;
+        int temp = pack[getinx]; getinx++;
         if (temp > 0)
         {
             for (int a = 0; a < temp; a++)

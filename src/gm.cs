@@ -23,17 +23,17 @@ public partial class gm : MonoBehaviour, iscrollview
         // its Number reflects the post-decrement value, and the "<= 0" checks below grey out the
         // slot on the last use.
         gd.decountNumber();
-        dbar_subjects dbar_subjects = gd.list_attack_subject_units[(int)gd.selected_dbar_index];
+        dbar_subjects dbar_subjects = gd.list_attack_subject_units[gd.selected_dbar_index];
         GEN_INX gen_ginx = gd.GetGINX_for_attackmode();
         // Index values 0..18 are troops, and each adds its housing space from
         // unit_info_houseNumber to the deployed amount.
-        if ((int)gen_ginx <= 18)
+        if (gen_ginx <= GEN_INX.BOWLER)
         {
             gd.amount_troop_deployed += unitmamager.unit_info_houseNumber[(int)gen_ginx];
         }
         // Index values 33..35 each add a flat 25 to the deployed amount, in place of a
         // housing-space lookup.
-        if ((int)gen_ginx >= 33 && (int)gen_ginx <= 35)
+        if (gen_ginx >= GEN_INX.BABARIANKING && gen_ginx <= GEN_INX.GRANDWARDEN)
         {
             gd.amount_troop_deployed += 25;
         }
@@ -61,12 +61,12 @@ public partial class gm : MonoBehaviour, iscrollview
                     audioMNG.Set_sound(SOUNDINX.A_gen);
                     if (dbar_subjects.Number <= 0)
                     {
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
+                        dbarmanager.Balck(gd.selected_dbar_index);
                     }
                     spell spell = unitmamager.GetSpell(gen_ginx);
-                    spell.init((int)dbar_subjects.Level);
+                    spell.init(dbar_subjects.Level);
                     gd.spellobjs.Add(spell);
-                    dbarmanager.SetNumber((int)gd.selected_dbar_index, dbar_subjects.Number);
+                    dbarmanager.SetNumber(gd.selected_dbar_index, dbar_subjects.Number);
                     // Spells are placed slightly below ground level. Troops keep the y of the
                     // position passed in.
                     start_pos.y = -0.2f;
@@ -100,8 +100,8 @@ public partial class gm : MonoBehaviour, iscrollview
                     // The clan castle slot is used up in one touch. The troops themselves are
                     // released later, one at a time, by Update while offense_cc_unit_expose is
                     // set.
-                    dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
-                    dbarmanager.Balck((int)gd.selected_dbar_index);
+                    dbarmanager.SetNumber(gd.selected_dbar_index, 0);
+                    dbarmanager.Balck(gd.selected_dbar_index);
                     gd.flag.SetActive(true);
                     start_pos.y = 0.1f;
                     gd.flag.transform.position = start_pos;
@@ -117,16 +117,16 @@ public partial class gm : MonoBehaviour, iscrollview
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
                     gd.offense_archerqueen = (archerqueen)obj;
-                    gd.offense_archerqueen.dbar_index = (int)gd.selected_dbar_index;
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNone((int)gd.selected_dbar_index);
+                    gd.offense_archerqueen.dbar_index = gd.selected_dbar_index;
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNone(gd.selected_dbar_index);
                     // A hero below level 5 has its offense reference cleared and its slot greyed
                     // out to 0 right after spawning.
                     if (dbar_subjects.Level < 5)
                     {
                         gd.offense_archerqueen = null;
-                        dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
+                        dbarmanager.SetNumber(gd.selected_dbar_index, 0);
+                        dbarmanager.Balck(gd.selected_dbar_index);
                     }
                     break;
                 }
@@ -136,14 +136,14 @@ public partial class gm : MonoBehaviour, iscrollview
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
                     gd.offense_babarian = (babarianking)obj;
-                    gd.offense_babarian.dbar_index = (int)gd.selected_dbar_index;
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNone((int)gd.selected_dbar_index);
+                    gd.offense_babarian.dbar_index = gd.selected_dbar_index;
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNone(gd.selected_dbar_index);
                     if (dbar_subjects.Level < 5)
                     {
                         gd.offense_babarian = null;
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
-                        dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
+                        dbarmanager.Balck(gd.selected_dbar_index);
+                        dbarmanager.SetNumber(gd.selected_dbar_index, 0);
                     }
                     break;
                 }
@@ -153,14 +153,14 @@ public partial class gm : MonoBehaviour, iscrollview
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
                     gd.offense_grandwarden = (grandwarden)obj;
-                    gd.offense_grandwarden.dbar_index = (int)gd.selected_dbar_index;
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNone((int)gd.selected_dbar_index);
+                    gd.offense_grandwarden.dbar_index = gd.selected_dbar_index;
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNone(gd.selected_dbar_index);
                     if (dbar_subjects.Level < 5)
                     {
                         gd.offense_grandwarden = null;
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
-                        dbarmanager.SetNumber((int)gd.selected_dbar_index, 0);
+                        dbarmanager.Balck(gd.selected_dbar_index);
+                        dbarmanager.SetNumber(gd.selected_dbar_index, 0);
                     }
                     break;
                 }
@@ -168,12 +168,12 @@ public partial class gm : MonoBehaviour, iscrollview
                 {
                     if (dbar_subjects.Number <= 0)
                     {
-                        dbarmanager.Balck((int)gd.selected_dbar_index);
+                        dbarmanager.Balck(gd.selected_dbar_index);
                     }
                     obj = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
                     this.set_replay_gen_element(obj);
-                    gd.GenUnit(obj, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
-                    dbarmanager.SetNumber((int)gd.selected_dbar_index, dbar_subjects.Number);
+                    gd.GenUnit(obj, dbar_subjects.Level, UNIT_MODE.OFFENSE, start_pos);
+                    dbarmanager.SetNumber(gd.selected_dbar_index, dbar_subjects.Number);
                     audioMNG.Set_sound(SOUNDINX.A_gen);
                     break;
                 }
@@ -374,7 +374,7 @@ public partial class gm : MonoBehaviour, iscrollview
                         {
                             this.tslip = false;
                             this.sdistance = Vector3.zero;
-                            this.ray = this.quit_confirm_cam.ScreenPointToRay((Vector3)Input.GetTouch(0).position);
+                            this.ray = this.quit_confirm_cam.ScreenPointToRay(Input.GetTouch(0).position);
                             if (Physics.Raycast(this.ray, out this.hit, 50f))
                             {
                                 string name;
@@ -468,27 +468,27 @@ public partial class gm : MonoBehaviour, iscrollview
                     }
                     else
                     {
-                        // flag stays true only if no slot has anything left except the listed
+                        // This stays true only if no slot has anything left except the listed
                         // support spells. Those spells alone cannot win, so leftover ones do not
                         // keep the battle going.
-                        bool flag = true;
-                        int num = 0;
-                        while (num < gd.list_attack_subject_units.Count)
+                        bool stock_spent = true;
+                        int slot = 0;
+                        while (slot < gd.list_attack_subject_units.Count)
                         {
-                            GEN_INX inx = (GEN_INX)gd.list_attack_subject_units[num].inx;
+                            GEN_INX inx = (GEN_INX)gd.list_attack_subject_units[slot].inx;
                             if (inx != GEN_INX.HASTE_S && inx != GEN_INX.HEALING_S && inx != GEN_INX.JUMP_S && inx != GEN_INX.FREEZE_S && inx != GEN_INX.POISON_S && inx != GEN_INX.RAGE_S)
                             {
-                                if (gd.list_attack_subject_units[num].Number > 0)
+                                if (gd.list_attack_subject_units[slot].Number > 0)
                                 {
-                                    flag = false;
+                                    stock_spent = false;
                                     break;
                                 }
                             }
-                            num++;
+                            slot++;
                         }
                         // The army counts as spent only when no deployable stock is left, the clan
                         // castle is not still releasing troops, and no unit or spell is active.
-                        if (flag && !gd.offense_cc_unit_expose && gd.offense_army.Count == 0 && gd.spellobjs.Count == 0)
+                        if (stock_spent && !gd.offense_cc_unit_expose && gd.offense_army.Count == 0 && gd.spellobjs.Count == 0)
                         {
                             this.GAMEOVERWAIT = Time.time + 2f;
                             this.GAMEOVER = true;
@@ -505,7 +505,7 @@ public partial class gm : MonoBehaviour, iscrollview
                                 {
                                     dbar_subjects.Number--;
                                     unit unit = unitmamager.GetUnit((GEN_INX)dbar_subjects.inx);
-                                    gd.GenUnit(unit, (int)dbar_subjects.Level, UNIT_MODE.OFFENSE, gd.cc_unit_spos);
+                                    gd.GenUnit(unit, dbar_subjects.Level, UNIT_MODE.OFFENSE, gd.cc_unit_spos);
                                     // dbar_subjects is a struct copy, so the decremented count
                                     // must be written back into the list.
                                     gd.list_attack_subject_units_castle[i] = dbar_subjects;
@@ -569,7 +569,7 @@ public partial class gm : MonoBehaviour, iscrollview
                         {
                             if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Began)
                             {
-                                this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                                this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                             }
                             this.MoveOrSelected();
                         }
@@ -607,8 +607,7 @@ public partial class gm : MonoBehaviour, iscrollview
     {
         if (this.tslip)
         {
-            float deltaTime = Time.deltaTime;
-            this.single_current = this.mainCamTr.position + deltaTime * this.sdistance;
+            this.single_current = this.mainCamTr.position + Time.deltaTime * this.sdistance;
             if (this.single_current.x < -3f)
             {
                 this.single_current.x = -3f;
@@ -649,7 +648,7 @@ public partial class gm : MonoBehaviour, iscrollview
             // Recording the starting spread lets each later frame use only its own change.
             // multi_after tells the next single-finger drag to rebase its anchor, so the camera
             // does not jump.
-            this.preDelta = Vector2.Distance((Vector2)this.tochedV2, Input.GetTouch(1).position);
+            this.preDelta = Vector2.Distance(this.tochedV2, Input.GetTouch(1).position);
         }
         else if (Input.GetTouch(0).phase == TouchPhase.Moved && Input.GetTouch(1).phase == TouchPhase.Moved)
         {
@@ -657,16 +656,16 @@ public partial class gm : MonoBehaviour, iscrollview
             // are not taken as a pinch.
             if (this.displayMode == DISPLAYMODE.ATTACK)
             {
-                if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(0).deltaPosition) < 1f)
+                if (Vector3.Distance(Vector3.zero, Input.GetTouch(0).deltaPosition) < 1f)
                 {
                     return false;
                 }
-                if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(1).deltaPosition) < 1f)
+                if (Vector3.Distance(Vector3.zero, Input.GetTouch(1).deltaPosition) < 1f)
                 {
                     return false;
                 }
             }
-            this.currentDelta = Vector2.Distance((Vector2)this.tochedV2, Input.GetTouch(1).position);
+            this.currentDelta = Vector2.Distance(this.tochedV2, Input.GetTouch(1).position);
             this.currentMapSize -= (this.currentDelta - this.preDelta) * 0.05f;
             this.preDelta = this.currentDelta;
             if (this.currentMapSize < this.currentMinSize)
@@ -797,48 +796,48 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     public void ckalive()
     {
-        int num = 0;
-        int num2 = gd.offense_army.Count;
-        while (num < num2)
+        int i = 0;
+        int count = gd.offense_army.Count;
+        while (i < count)
         {
-            if (!gd.offense_army[num].hiding && !gd.offense_army[num].alive)
+            if (!gd.offense_army[i].hiding && !gd.offense_army[i].alive)
             {
-                gd.offense_army[num].ready_for_regen = true;
-                gd.offense_army.RemoveAt(num);
-                num2--;
+                gd.offense_army[i].ready_for_regen = true;
+                gd.offense_army.RemoveAt(i);
+                count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
-        num2 = gd.defense_army.Count;
-        while (num < num2)
+        i = 0;
+        count = gd.defense_army.Count;
+        while (i < count)
         {
-            if (!gd.defense_army[num].hiding && !gd.defense_army[num].alive)
+            if (!gd.defense_army[i].hiding && !gd.defense_army[i].alive)
             {
-                gd.defense_army[num].ready_for_regen = true;
-                gd.defense_army.RemoveAt(num);
-                num2--;
+                gd.defense_army[i].ready_for_regen = true;
+                gd.defense_army.RemoveAt(i);
+                count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
-        num2 = gd.spellobjs.Count;
-        while (num < num2)
+        i = 0;
+        count = gd.spellobjs.Count;
+        while (i < count)
         {
-            if (!gd.spellobjs[num].usethis)
+            if (!gd.spellobjs[i].usethis)
             {
-                gd.spellobjs.RemoveAt(num);
-                num2--;
+                gd.spellobjs.RemoveAt(i);
+                count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
     }
@@ -849,63 +848,63 @@ public partial class gm : MonoBehaviour, iscrollview
     /// </summary>
     private void ckalive_replay()
     {
-        int num = 0;
+        int i = 0;
         int count = gd.offense_army.Count;
-        while (num < count)
+        while (i < count)
         {
             // With the royal cloak active, entries with master_Index 34 are never removed during
             // replay.
             if (gd.ACRoyalCloak)
             {
-                if (gd.offense_army[num].master_Index != 34 && !gd.offense_army[num].alive && gd.offense_army[num].IsEndReplay())
+                if (gd.offense_army[i].master_Index != 34 && !gd.offense_army[i].alive && gd.offense_army[i].IsEndReplay())
                 {
-                    gd.offense_army[num].ready_for_regen = true;
-                    gd.offense_army.RemoveAt(num);
+                    gd.offense_army[i].ready_for_regen = true;
+                    gd.offense_army.RemoveAt(i);
                     count--;
                 }
                 else
                 {
-                    num++;
+                    i++;
                 }
             }
-            else if (!gd.offense_army[num].alive && gd.offense_army[num].IsEndReplay())
+            else if (!gd.offense_army[i].alive && gd.offense_army[i].IsEndReplay())
             {
-                gd.offense_army[num].ready_for_regen = true;
-                gd.offense_army.RemoveAt(num);
+                gd.offense_army[i].ready_for_regen = true;
+                gd.offense_army.RemoveAt(i);
                 count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
+        i = 0;
         count = gd.defense_army.Count;
-        while (num < count)
+        while (i < count)
         {
-            if (!gd.defense_army[num].alive && gd.defense_army[num].IsEndReplay())
+            if (!gd.defense_army[i].alive && gd.defense_army[i].IsEndReplay())
             {
-                gd.defense_army[num].ready_for_regen = true;
-                gd.defense_army.RemoveAt(num);
+                gd.defense_army[i].ready_for_regen = true;
+                gd.defense_army.RemoveAt(i);
                 count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
-        num = 0;
+        i = 0;
         count = gd.spellobjs.Count;
-        while (num < count)
+        while (i < count)
         {
-            if (!gd.spellobjs[num].usethis && gd.spellobjs[num].IsEndReplay())
+            if (!gd.spellobjs[i].usethis && gd.spellobjs[i].IsEndReplay())
             {
-                gd.spellobjs.RemoveAt(num);
+                gd.spellobjs.RemoveAt(i);
                 count--;
             }
             else
             {
-                num++;
+                i++;
             }
         }
     }
@@ -1018,7 +1017,7 @@ public partial class gm : MonoBehaviour, iscrollview
                 {
                     if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Began)
                     {
-                        this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                        this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     }
                     if (!this.ckmenuTouch_attackmode())
                     {
@@ -1033,7 +1032,7 @@ public partial class gm : MonoBehaviour, iscrollview
                     {
                         for (int i = 0; i < Input.touchCount; i++)
                         {
-                            this.ray = this.mainCam.ScreenPointToRay((Vector3)Input.GetTouch(i).position);
+                            this.ray = this.mainCam.ScreenPointToRay(Input.GetTouch(i).position);
                             if (Physics.Raycast(this.ray, out this.hit, 50f))
                             {
                                 this.subtouch(this.hit);
@@ -1060,7 +1059,7 @@ public partial class gm : MonoBehaviour, iscrollview
                                 if (Input.GetTouch(j).phase == TouchPhase.Stationary || Input.GetTouch(j).phase == TouchPhase.Moved)
                                 {
                                     this.tochedV2 = Input.GetTouch(j).position;
-                                    this.ray = this.mainCam.ScreenPointToRay((Vector3)this.tochedV2);
+                                    this.ray = this.mainCam.ScreenPointToRay(this.tochedV2);
                                     if (Physics.Raycast(this.ray, out this.hit, 50f))
                                     {
                                         this.subtouch(this.hit);
@@ -1098,7 +1097,7 @@ public partial class gm : MonoBehaviour, iscrollview
                 {
                     if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Began)
                     {
-                        this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3) this.tochedV2);
+                        this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     }
                     if (!this.ckmenuTouch_attackmode())
                     {
@@ -1126,7 +1125,7 @@ public partial class gm : MonoBehaviour, iscrollview
         {
             this.tslip = false;
             this.sdistance = Vector3.zero;
-            this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+            this.ray = this.mainCam.ScreenPointToRay(tv2);
             if (Physics.Raycast(this.ray, out this.hit, 50f))
             {
                 this.gtime = Time.time + 0.3f;
@@ -1136,7 +1135,7 @@ public partial class gm : MonoBehaviour, iscrollview
         else if (phase == TouchPhase.Moved)
         {
             // Jitter under 1 pixel neither cancels a pending tap nor pans the camera.
-            if (Vector3.Distance(Vector3.zero, (Vector3)Input.GetTouch(0).deltaPosition) < 1f)
+            if (Vector3.Distance(Vector3.zero, Input.GetTouch(0).deltaPosition) < 1f)
             {
                 return;
             }
@@ -1148,12 +1147,12 @@ public partial class gm : MonoBehaviour, iscrollview
                 if (this.multi_after)
                 {
                     this.multi_after = false;
-                    this.before_touched = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                    this.before_touched = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     this.tempv3 = Vector3.zero;
                 }
                 else
                 {
-                    this.tempv3 = this.mainCam.ScreenToWorldPoint((Vector3)this.tochedV2);
+                    this.tempv3 = this.mainCam.ScreenToWorldPoint(this.tochedV2);
                     this.tempv3 = this.tempv3 - this.before_touched;
                     // The camera moves opposite to the finger, so the world seems to follow the
                     // finger. Height stays fixed.
@@ -1183,7 +1182,7 @@ public partial class gm : MonoBehaviour, iscrollview
             else if (this.gtime < Time.time)
             {
                 this.gtime = Time.time + 0.2f;
-                this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+                this.ray = this.mainCam.ScreenPointToRay(tv2);
                 if (Physics.Raycast(this.ray, out this.hit, 50f))
                 {
                     this.subtouch(this.hit);
@@ -1208,7 +1207,7 @@ public partial class gm : MonoBehaviour, iscrollview
                 if (this.gtime < Time.time)
                 {
                     this.gtime = Time.time + 0.3f;
-                    this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+                    this.ray = this.mainCam.ScreenPointToRay(tv2);
                     if (Physics.Raycast(this.ray, out this.hit, 50f))
                     {
                         this.subtouch(this.hit);
@@ -1220,7 +1219,7 @@ public partial class gm : MonoBehaviour, iscrollview
         {
             if (this.genTiming == 1)
             {
-                this.ray = this.mainCam.ScreenPointToRay((Vector3)tv2);
+                this.ray = this.mainCam.ScreenPointToRay(tv2);
                 if (Physics.Raycast(this.ray, out this.hit, 50f))
                 {
                     this.subtouch(this.hit);
@@ -1258,7 +1257,7 @@ public partial class gm : MonoBehaviour, iscrollview
             return;
         }
         GEN_INX gen_ginx = gd.GetGINX_for_attackmode();
-        if ((int)gen_ginx >= 23 && (int)gen_ginx <= 32)
+        if (gen_ginx >= GEN_INX.LIGHTENING_S && gen_ginx <= GEN_INX.SUMMON_S)
         {
             this.GenerateObj(new Vector3(hit.point.x, 0f, hit.point.z));
             return;

@@ -626,7 +626,7 @@ public partial class gm : MonoBehaviour, iscrollview
             }
             // Exponential damping. At 60 fps each frame keeps about 92% of the velocity.
             this.sdistance -= Time.deltaTime * this.sdistance * 5f;
-            this.mainCamTr.position = this.single_current + Vector3.zero;
+            this.mainCamTr.position = this.single_current;
             this.lasstime += Time.deltaTime;
             if (this.lasstime > 1f)
             {
